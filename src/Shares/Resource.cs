@@ -10,6 +10,7 @@ using System.Data.OleDb;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using NPOI.SS.UserModel;
+using LOGIC = AlmeVo.Shares;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 

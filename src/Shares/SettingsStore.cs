@@ -204,4 +204,16 @@ namespace AlmeVo.Shares
         #endregion
 
     }
+
+    /// <summary>
+    /// Where a SettingsStore keeps its file.
+    /// </summary>
+    public enum SettingsStoreLocation
+    {
+        SpecifiedFile,
+        UserProductLevel,
+        UserApplicationLevel,
+        AllUsersProductLevel,
+        AllUsersApplicationLevel
+    }
 }

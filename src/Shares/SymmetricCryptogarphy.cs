@@ -112,4 +112,12 @@ namespace AlmeVo.Shares
         #endregion
 
     }
+
+    public enum SymmetricAlgorimthType
+    {
+        DES,
+        RC2,
+        Rijndael,
+        TripleDES
+    }
 }
