@@ -137,7 +137,9 @@ CREATE TABLE PCATTYPE (
   proj_catg_short_len  INT,
   proj_catg_type       TEXT,
   delete_date          DATETIME
-
+,
+  proj_catg_type_wt REAL,
+  max_proj_catg_wt REAL
 );
 
 CREATE TABLE PCATVAL (
@@ -149,7 +151,8 @@ CREATE TABLE PCATVAL (
   proj_catg_name        TEXT,
   delete_date           DATETIME,
   delete_session_id     INT
-
+,
+  proj_catg_wt REAL
 );
 
 CREATE TABLE PROJPCAT (
@@ -212,7 +215,11 @@ CREATE TABLE UDFTYPE (
   indicator_expression          TEXT,
   summary_indicator_expression  TEXT,
   delete_date                   DATETIME
-
+,
+  udf_code_short_len INT,
+  disp_data_flag TEXT,
+  disp_indicator_flag TEXT,
+  summary_method TEXT
 );
 
 CREATE TABLE UDFCODE (
@@ -236,8 +243,8 @@ CREATE TABLE UDFVALUE (
   create_date    DATETIME,
   create_user    TEXT,
   delete_date    DATETIME,
+  table_name     TEXT,
   PRIMARY KEY (udf_type_id, fk_id)
-
 );
 
 CREATE TABLE COSTTYPE (
@@ -347,7 +354,11 @@ CREATE TABLE RSRC (
   unit_id                 INT,
   rsrc_notes              TEXT,
   delete_date             DATETIME
-
+,
+  timesheet_flag TEXT,
+  ts_approve_user_id INT,
+  xfer_complete_day_cnt INT,
+  xfer_notstart_day_cnt INT
 );
 
 CREATE TABLE RSRCRATE (
@@ -445,7 +456,8 @@ CREATE TABLE TASK (
   create_date             DATETIME,
   delete_date             DATETIME,
   delete_session_id       INT
-
+,
+  review_end_date DATETIME
 );
 
 CREATE TABLE TASKRSRC (
@@ -491,7 +503,9 @@ CREATE TABLE TASKRSRC (
   cost_per_qty_source_type  TEXT,
   delete_date               DATETIME,
   delete_session_id         INT
-
+,
+  pend_complete_pct REAL,
+  pend_remain_qty REAL
 );
 
 CREATE TABLE TASKPRED (
@@ -581,7 +595,8 @@ CREATE TABLE USERS (
   notify_prefs               TEXT,
   failed_login_attempts_cnt  INT,
   delete_date                DATETIME
-
+,
+  report_user_flag TEXT
 );
 
 CREATE TABLE USERENG (
