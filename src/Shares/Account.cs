@@ -14,8 +14,8 @@ namespace AlmeVo.Shares
         {
             Dictionary<int, int> acctMap = new Dictionary<int, int>();
             string sql = "SELECT acct_id,parent_acct_id,acct_short_name,acct_name,acct_seq_num,acct_descr FROM ACCOUNT WHERE delete_date is null";
-            List<object[]> srcAccts = ActvCode.loadRows(sql, connSrc, dbType);
-            List<object[]> destAccts = ActvCode.loadRows(sql, connDest, destDBType);
+            List<object[]> srcAccts = ActvCode.loadRows(sql, connSrc);
+            List<object[]> destAccts = ActvCode.loadRows(sql, connDest);
             int nextId = Common.getNextId("acct_id", "ACCOUNT", Common.sbDestConn.ToString(), destDBType);
             // Each pass copies the accounts whose parent is already mapped, so parents come first.
             bool added = true;

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using System.Data.SQLite;
-using System.Data.SqlClient;
-using Oracle.ManagedDataAccess.Client;
 
 namespace AlmeVo.Shares
 {
@@ -13,19 +10,15 @@ namespace AlmeVo.Shares
         /// <summary>
         /// Runs a query and returns its rows; used by the copy classes without a reader per type.
         /// </summary>
-        public static List<object[]> loadRows(string sql, object conn, string dbType)
+        public static List<object[]> loadRows(string sql, object conn)
         {
             List<object[]> rows = new List<object[]>();
             IDbCommand cmd = null;
             IDataReader dr = null;
             try
             {
-                if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
-                    cmd = new OracleCommand(sql, (OracleConnection)conn);
-                else if (dbType.ToLower().Equals("sqlite"))
-                    cmd = new SQLiteCommand(sql, (SQLiteConnection)conn);
-                else
-                    cmd = new SqlCommand(sql, (SqlConnection)conn);
+                cmd = ((IDbConnection)conn).CreateCommand();
+                cmd.CommandText = sql;
                 dr = cmd.ExecuteReader();
                 while (dr.Read())
                 {
@@ -57,8 +50,8 @@ namespace AlmeVo.Shares
         {
             Dictionary<int, int> typeMap = new Dictionary<int, int>();
             string sql = "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id,seq_num FROM ACTVTYPE WHERE delete_date is null";
-            List<object[]> srcTypes = loadRows(proj_id == 0 ? sql : sql + " AND (proj_id is null OR actv_code_type_scope='AS_EPS' OR proj_id=" + proj_id + ")", connSrc, dbType);
-            List<object[]> destTypes = loadRows(sql, connDest, destDBType);
+            List<object[]> srcTypes = loadRows(proj_id == 0 ? sql : sql + " AND (proj_id is null OR actv_code_type_scope='AS_EPS' OR proj_id=" + proj_id + ")", connSrc);
+            List<object[]> destTypes = loadRows(sql, connDest);
             int nextId = Common.getNextId("actv_code_type_id", "ACTVTYPE", Common.sbDestConn.ToString(), destDBType);
             foreach (object[] type in srcTypes)
             {
@@ -108,8 +101,8 @@ namespace AlmeVo.Shares
         {
             Dictionary<int, int> codeMap = new Dictionary<int, int>();
             string sql = "SELECT actv_code_id,actv_code_type_id,short_name,actv_code_name,parent_actv_code_id,seq_num FROM ACTVCODE WHERE delete_date is null";
-            List<object[]> srcCodes = loadRows(sql, connSrc, dbType);
-            List<object[]> destCodes = loadRows(sql, connDest, destDBType);
+            List<object[]> srcCodes = loadRows(sql, connSrc);
+            List<object[]> destCodes = loadRows(sql, connDest);
             int nextId = Common.getNextId("actv_code_id", "ACTVCODE", Common.sbDestConn.ToString(), destDBType);
             // Each pass copies the codes whose parent is already mapped, so parents come first.
             bool added = true;

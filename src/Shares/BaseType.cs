@@ -14,9 +14,9 @@ namespace AlmeVo.Shares
         {
             Dictionary<int, int> baseTypes = new Dictionary<int, int>();
             string sql = "SELECT base_type_id,seq_num,base_type FROM BASETYPE WHERE delete_date is null";
-            List<object[]> destTypes = ActvCode.loadRows(sql, connDest, destDBType);
+            List<object[]> destTypes = ActvCode.loadRows(sql, connDest);
             int nextId = Common.getNextId("base_type_id", "BASETYPE", Common.sbDestConn.ToString(), destDBType);
-            foreach (object[] type in ActvCode.loadRows(sql, connSrc, dbType))
+            foreach (object[] type in ActvCode.loadRows(sql, connSrc))
             {
                 int destId = 0;
                 foreach (object[] dest in destTypes)

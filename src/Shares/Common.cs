@@ -190,15 +190,10 @@ namespace AlmeVo.Shares
 
         public static object getScalarValue(string sql, object conn, string dbType)
         {
-            IDbCommand cmd = null;
+            IDbCommand cmd = ((IDbConnection)conn).CreateCommand();
             try
             {
-                if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
-                    cmd = new OracleCommand(sql, (OracleConnection)conn);
-                else if (dbType.ToLower().Equals("sqlite"))
-                    cmd = new SQLiteCommand(sql, (SQLiteConnection)conn);
-                else
-                    cmd = new SqlCommand(sql, (SqlConnection)conn);
+                cmd.CommandText = sql;
                 return cmd.ExecuteScalar();
             }
             finally
