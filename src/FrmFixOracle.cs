@@ -30,8 +30,6 @@ namespace AlmeVo
             OracleConnection cn = null;
             OracleCommand cmd = null, unlock_cmd = null;
             btnFix.Enabled = false;
-            // Connection values come from saved settings, not from the text boxes, so edits to
-            // user or password on screen are not used unless saved elsewhere.
             StringBuilder connectStr = new StringBuilder("Data Source=").Append("(DESCRIPTION=")
             .Append("(ADDRESS_LIST=")
             .Append("(ADDRESS = (PROTOCOL = TCP)")
@@ -39,8 +37,8 @@ namespace AlmeVo
             .Append("(PORT = ").Append(settings.getSetting("port")).Append(")))")
             .Append("(CONNECT_DATA =")
             .Append("(SERVICE_NAME = ").Append(settings.getSetting("instance")).Append(")));")
-            .Append("User Id=").Append(settings.getSetting("user")).Append(";")
-            .Append("Password=").Append(settings.getSetting("password")).Append(";");
+            .Append("User Id=").Append(txtUser.Text).Append(";")
+            .Append("Password=").Append(txtPassword.Text).Append(";");
 
             try
             {

@@ -733,7 +733,7 @@ namespace AlmeVo
                         txtMesg.Text = ex.Message;
                         Refresh();
                         ocom.CommandText = "update " + (String.IsNullOrEmpty(mySchema) ? "" : mySchema) +
-                        "PROJWBS set delete_session_id=null, delete_date=null where wbs_id=0" + projectId;
+                        "PROJWBS set delete_session_id=null, delete_date=null where proj_id=0" + projectId;
                         ocom.ExecuteNonQuery();
                     }
                 }
