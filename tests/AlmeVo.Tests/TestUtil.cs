@@ -119,6 +119,7 @@ namespace AlmeVo.Tests
             while (running)
             {
                 Thread.Sleep(100);
+                if (!running) return;
                 try
                 {
                     foreach (Form f in Application.OpenForms)
