@@ -744,7 +744,7 @@ namespace AlmeVo.Shares
         private static int getRootObsId(dynamic conn, string dbType)
         {
             int rootObsId = 0;
-            dynamic dbObj;
+            object dbObj;
             dynamic cmd = null;
             try
             {
@@ -791,7 +791,7 @@ namespace AlmeVo.Shares
         public static int getObsIdByName(string obsName, dynamic conn, string dbType)
         {
             int obsId = 0;
-            dynamic dbObj;
+            object dbObj;
             dynamic cmd = null;
             try
             {

@@ -316,7 +316,7 @@ namespace AlmeVo.Shares
             // call see earlier inserts.
             Dictionary<int,string> pcatTypes = RcatVal.loadRcatTypes(conn, dbType);
             Dictionary<int, string> pcatValues = RcatVal.loadRcatVals(conn, dbType);
-            // Maps each inserted or found row[0] to its value id, so a later row can name it as
+            // Maps each inserted or found row[1] code to its value id, so a later row can name it as
             // parent in row[3].
             Dictionary<string, int> pcrValNew = new Dictionary<string, int>();
             // These dictionaries stay empty, so addRcatVal writes the type id and parent exactly
@@ -354,8 +354,8 @@ namespace AlmeVo.Shares
                 pcrTypeId = getTypeId(Convert.ToString(row[4]), pcatTypes);
                 if (pcrTypeId < 1)
                     continue;
-                // An existing value is found by its row[2] short name within the same type id.
-                pcrId = getValueId(pcrTypeId, Convert.ToString(row[2]), pcatValues);
+                // An existing value is found by its row[1] code within the same type id.
+                pcrId = getValueId(pcrTypeId, Convert.ToString(row[1]), pcatValues);
                 if (pcrId < 1)
                 {
                     pcrParent = Convert.ToString(row[3]);
@@ -365,21 +365,20 @@ namespace AlmeVo.Shares
                         pcrParent = Convert.ToString(pcrValNew[pcrParent]);
                     else
                         pcrParent = "";
-                    // Here row[0] takes the short-name position and row[1] the name position.
-                    codeData = Convert.ToString(row[0]) + "|" + pcrTypeId + "|" + seqNum + "|" + pcrParent + "|" + Convert.ToString(row[1]);
+                    codeData = Convert.ToString(row[1]) + "|" + pcrTypeId + "|" + seqNum + "|" + pcrParent + "|" + Convert.ToString(row[0]);
                     errStr = addRcatVal(nextId, codeData, dblkVals, dblkVals, conn, dbType);
                     if (string.IsNullOrEmpty(errStr))
                     {
                         pcatValues.Add(nextId, codeData);
-                        pcrValNew.Add(Convert.ToString(row[0]), nextId);
+                        pcrValNew.Add(Convert.ToString(row[1]), nextId);
                         nextId++;
                         seqNum++;
                     }
                     else
                         Common.writeLog("add Resource Code Value error: \r\n" + Convert.ToString(row[1]) + "[" + Convert.ToString(row[2]) + "]\r\n" + errStr, "AddResourceCodeValue");
                 }//if prcId<1
-                else if(!pcrValNew.ContainsKey(Convert.ToString(row[0])))
-                    pcrValNew.Add(Convert.ToString(row[0]), pcrId);
+                else if(!pcrValNew.ContainsKey(Convert.ToString(row[1])))
+                    pcrValNew.Add(Convert.ToString(row[1]), pcrId);
             }
             // errStr holds only the result of the last insert attempted, so earlier failures
             // appear only in the log.
