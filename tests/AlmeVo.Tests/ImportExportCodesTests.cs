@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -27,8 +26,6 @@ namespace AlmeVo.Tests
                 TestUtil.Click(f, kind == null ? "btnExport" : "btnImport");
                 result = TestUtil.Field<Label>(f, "lblResult").Text + d.All();
             }
-            // A disposed watcher may look once more and would cancel the next run's file dialog.
-            Thread.Sleep(300);
             main.Dispose();
             return result;
         }
