@@ -119,7 +119,7 @@ namespace AlmeVo
             // 
             this.AutoScaleDimensions = new SizeF(9F, 20F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(540, 300);
+            this.ClientSize = new Size(600, 300);
             this.Controls.Add(lblResult);
             this.Controls.Add(btnExit);
             this.Controls.Add(btnKeep);
