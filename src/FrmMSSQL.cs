@@ -39,7 +39,7 @@ namespace AlmeVo
         {
             FrmConnection frmConn = new FrmConnection();
             frmConn.ShowDialog();
-            if (this.DialogResult != DialogResult.None && this.DialogResult == DialogResult.OK
+            if (frmConn.DialogResult != DialogResult.None && frmConn.DialogResult == DialogResult.OK
                     && this.settings != null)
                 this.settings = new Settings_Util();
             frmConn.Dispose();
@@ -90,9 +90,9 @@ namespace AlmeVo
                             cmd.CommandTimeout = 7200;
                             cmd.ExecuteNonQuery();
                             txtMesg.Text = "Backup is complete, the backup file is " + backupFile;
-                            if (!backupFile.Equals(settings.getSetting("backupLocation"),
+                            if (!fbrDialog.SelectedPath.Equals(settings.getSetting("backupLocation"),
                                         StringComparison.CurrentCultureIgnoreCase))
-                                settings.saveSetting("backupLocation", backupFile);
+                                settings.saveSetting("backupLocation", fbrDialog.SelectedPath);
                         } catch (Exception ve) {
                             txtMesg.Text = "Backup failed. " + Environment.NewLine
                                     + ve.Message;
