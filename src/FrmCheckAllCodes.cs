@@ -318,8 +318,8 @@ namespace AlmeVo
                             sb.Append(udfIds.ToString());
                             codeValues.Add(sb.ToString());
                             // Reading stops once more than 8000 distinct UDF values are cached.
-                            // Values beyond that are neither shown nor taken into account when
-                            // merging.
+                            // Values beyond that, and the skipped copies, are not shown; merging
+                            // moves them with the rest of their type.
                             if (codeValues.Count > 8000)
                             {
                                 break;
@@ -804,8 +804,9 @@ namespace AlmeVo
         /// receives the caller's codesOld, that is the values of the types being dropped. Values
         /// not in codesRemove move under typeId as they are. Values in codesRemove have their
         /// assignments repointed through removeIdMap, and then the value rows go. Last, the
-        /// assignments still tied to the dropped type ids are deleted, or for UDFs the dropped UDF
-        /// types themselves.
+        /// assignments still tied to the dropped type ids are deleted with those types, or for UDFs
+        /// the values still on the dropped UDF types move to typeId where the record has none, and
+        /// the dropped UDF types go.
         /// </summary>
         private string consolidateCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
@@ -834,7 +835,7 @@ namespace AlmeVo
                     {
                         if (cboCodes.Text.EndsWith("UDFs"))
                         {
-                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ")";
+                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ") AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
@@ -870,7 +871,7 @@ namespace AlmeVo
                         {
                             if (cboCodes.Text.EndsWith("UDFs"))
                             {
-                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId;
+                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
@@ -896,7 +897,7 @@ namespace AlmeVo
                             {
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
-                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId;
+                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                     cmd.ExecuteNonQuery();
                                 }
                                 else if (cboCodes.Text.StartsWith("Project"))
@@ -912,12 +913,12 @@ namespace AlmeVo
                             }
                         }
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
@@ -930,18 +931,16 @@ namespace AlmeVo
                         oldId = id;
                         sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    // Runs the command text set just above a second time.
-                    cmd.ExecuteNonQuery();
                 }
                 // Turns ",5,9," into "5,9" for the IN list. Because the merge needs two or more
                 // definitions, at least one id is left here.
@@ -950,6 +949,8 @@ namespace AlmeVo
                 {
                     if (cboCodes.Text.EndsWith("UDFs"))
                     {
+                        cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE udf_type_id in (" + typeIdsToGo + ") AND fk_id NOT IN (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "DELETE FROM UDFTYPE WHERE udf_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -957,10 +958,14 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM PCATTYPE WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
                     }
                     else if (cboCodes.Text.StartsWith("Resource"))
                     {
                         cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM RCATTYPE WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
                 }
@@ -1002,7 +1007,7 @@ namespace AlmeVo
                     {
                         if (cboCodes.Text.EndsWith("UDFs"))
                         {
-                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ")";
+                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ") AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
@@ -1035,7 +1040,7 @@ namespace AlmeVo
                         {
                             if (cboCodes.Text.EndsWith("UDFs"))
                             {
-                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId;
+                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
@@ -1053,11 +1058,11 @@ namespace AlmeVo
                         catch (Exception ex)
                         {
                             Common.writeLog("update codes error " + ex.Message + ", the sql is " + cmd.CommandText, "ACTVCODEUpdate");
-                            if (ex.Message.Contains("duplicate key"))
+                            if (ex.Message.Contains("ORA-00001"))
                             {
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
-                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId;
+                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                     cmd.ExecuteNonQuery();
                                 }
                                 else if (cboCodes.Text.StartsWith("Project"))
@@ -1073,12 +1078,12 @@ namespace AlmeVo
                             }
                         }
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
@@ -1089,17 +1094,16 @@ namespace AlmeVo
                         oldId = id;
                         sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    cmd.ExecuteNonQuery();
                 }
                 // Turns ",5,9," into "5,9" for the IN list.
                 if (typeIdsToGo.StartsWith(",")) typeIdsToGo = typeIdsToGo.Substring(1, typeIdsToGo.Length - 2);
@@ -1107,6 +1111,8 @@ namespace AlmeVo
                 {
                     if (cboCodes.Text.EndsWith("UDFs"))
                     {
+                        cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE udf_type_id in (" + typeIdsToGo + ") AND fk_id NOT IN (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "DELETE FROM UDFTYPE WHERE udf_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -1114,10 +1120,14 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM PCATTYPE WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
                     }
                     else if (cboCodes.Text.StartsWith("Resource"))
                     {
                         cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM RCATTYPE WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
                 }
@@ -1158,7 +1168,7 @@ namespace AlmeVo
                     {
                         if (cboCodes.Text.EndsWith("UDFs"))
                         {
-                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ")";
+                            cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id in (" + sb.ToString() + ") AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
@@ -1191,7 +1201,7 @@ namespace AlmeVo
                         {
                             if (cboCodes.Text.EndsWith("UDFs"))
                             {
-                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId;
+                                cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
@@ -1209,11 +1219,11 @@ namespace AlmeVo
                         catch (Exception ex)
                         {
                             Common.writeLog("update codes error " + ex.Message + ", the sql is " + cmd.CommandText, "ACTVCODEUpdate - SQLite");
-                            if (ex.Message.Contains("duplicate key"))
+                            if (ex.Message.Contains("UNIQUE constraint"))
                             {
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
-                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId;
+                                    cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
                                     cmd.ExecuteNonQuery();
                                 }
                                 else if (cboCodes.Text.StartsWith("Project"))
@@ -1229,12 +1239,12 @@ namespace AlmeVo
                             }
                         }
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
@@ -1245,17 +1255,16 @@ namespace AlmeVo
                         oldId = id;
                         sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
                     }
-                    if (cboCodes.Text.StartsWith("Project"))
+                    if (cboCodes.Text.Equals("Project Codes"))
                     {
                         cmd.CommandText = "DELETE FROM PCATVAL WHERE proj_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    else if (cboCodes.Text.StartsWith("Resource"))
+                    else if (cboCodes.Text.Equals("Resource Codes"))
                     {
                         cmd.CommandText = "DELETE FROM RCATVAL WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    cmd.ExecuteNonQuery();
                 }
                 // Turns ",5,9," into "5,9" for the IN list.
                 if (typeIdsToGo.StartsWith(",")) typeIdsToGo = typeIdsToGo.Substring(1, typeIdsToGo.Length - 2);
@@ -1263,6 +1272,8 @@ namespace AlmeVo
                 {
                     if (cboCodes.Text.EndsWith("UDFs"))
                     {
+                        cmd.CommandText = "UPDATE UDFVALUE SET udf_type_id = " + typeId + " WHERE udf_type_id in (" + typeIdsToGo + ") AND fk_id NOT IN (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "DELETE FROM UDFTYPE WHERE udf_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -1270,10 +1281,14 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM PCATTYPE WHERE proj_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
                     }
                     else if (cboCodes.Text.StartsWith("Resource"))
                     {
                         cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM RCATTYPE WHERE rsrc_catg_type_id in (" + typeIdsToGo + ")";
                         cmd.ExecuteNonQuery();
                     }
                 }

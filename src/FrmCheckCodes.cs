@@ -597,8 +597,8 @@ namespace AlmeVo
                 currentName = tempItemTop.Text.Trim();
                 // This scans the child rows directly under the selected header until the trimmed
                 // name changes. Every child id is collected into sb as ",id1,id2,". The survivor
-                // is the first Global type, which stops the scan. Otherwise it is an EPS type
-                // found after one has already been chosen, or else the first child.
+                // is the first Global type; the scan goes on to collect the other children. Otherwise
+                // it is an EPS type found after one has already been chosen, or else the first child.
                 while (tempItemTop.Index < lstActvCodes.Items.Count - 1 && (tempItemTop = lstActvCodes.Items[tempItemTop.Index + 1]) != null)
                 {
                     if (!currentName.Equals(tempItemTop.Text.Trim()))
@@ -607,10 +607,10 @@ namespace AlmeVo
                     }
                     scope = tempItemTop.SubItems[2].Text.ToString();
                     sb.Append(tempItemTop.Tag).Append(",");
+                    if (currItem != null && currItem.SubItems[2].Text.Equals("Global")) continue;
                     if (scope.Equals("Global"))
                     {
                         currItem = tempItemTop;
-                        break;
                     }
                     else if (currItem != null && scope.Equals("EPS")) currItem = tempItemTop;
                     else if (currItem == null) currItem = tempItemTop;
@@ -852,7 +852,7 @@ namespace AlmeVo
                         {
                             exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
-                            if (exc.Message.Contains("duplicate key"))
+                            if (exc.Message.Contains("ORA-00001"))
                             {
                                 cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item;
                                 cmd.ExecuteNonQuery();
@@ -942,7 +942,7 @@ namespace AlmeVo
                         {
                             exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
-                            if (exc.Message.Contains("duplicate key"))
+                            if (exc.Message.Contains("UNIQUE constraint"))
                             {
                                 cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item;
                                 cmd.ExecuteNonQuery();

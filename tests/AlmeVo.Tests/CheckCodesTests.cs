@@ -1,0 +1,126 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace AlmeVo.Tests
+{
+    public class CheckCodesTests
+    {
+        static string Db(string data)
+        {
+            string db = TestUtil.NewDb("check");
+            TestUtil.Exec(db, data);
+            TestUtil.UseDatabase("sqlite", db);
+            return db;
+        }
+
+        static string Rows(string db, string sql)
+        {
+            return string.Join(",", TestUtil.Rows(db, sql));
+        }
+
+        static void Select(Form f, string name)
+        {
+            ListViewItem item = TestUtil.Field<ListView>(f, "lstActvCodes").Items.Cast<ListViewItem>().First(i => i.Text == name);
+            item.Selected = true;
+            item.Focused = true;
+        }
+
+        /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate, Yes.</summary>
+        static string MergeActvCodes(string name)
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            TestUtil.Click(main, "mnuCheckActvCodes");
+            Form f = Application.OpenForms.OfType<FrmCheckCodes>().Last();
+            Select(f, name);
+            using (Dialogs d = new Dialogs())
+            {
+                d.Answers.Enqueue(DialogResult.Yes);
+                TestUtil.Click(f, "btnMerge");
+            }
+            string result = TestUtil.Field<Label>(f, "lblResult").Text;
+            f.Dispose();
+            main.Dispose();
+            return result;
+        }
+
+        /// <summary>Misc › Check and consolidate Codes: choose the kind, select the name, Consolidate, Yes.</summary>
+        static string MergeCodes(string kind, string name)
+        {
+            string result = null;
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                d.Answers.Enqueue(DialogResult.Yes);
+                d.Handlers.Add(f =>
+                {
+                    if (!(f is FrmCheckAllCodes)) return false;
+                    TestUtil.Field<ComboBox>(f, "cboCodes").SelectedItem = kind;
+                    Select(f, name);
+                    // Later, so the confirmation can be answered while Consolidate runs.
+                    f.BeginInvoke((MethodInvoker)(() =>
+                    {
+                        TestUtil.Click(f, "btnMerge");
+                        result = TestUtil.Field<Label>(f, "lblResult").Text;
+                        f.Close();
+                    }));
+                    return true;
+                });
+                TestUtil.Click(main, "mnuCheckAllCodes");
+            }
+            main.Dispose();
+            return result;
+        }
+
+        [Fact]
+        public void ActivityCodeTypesOfOneNameAreMergedIntoTheGlobalOne()
+        {
+            string db = Db("INSERT INTO PROJECT(proj_id,proj_short_name) VALUES(10,'P10'),(20,'E20');"
+                + "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id) VALUES(1,'Phase','AS_Project',10),(2,'Phase','AS_Global',null),(3,'Phase','AS_EPS',20),(4,'Area','AS_Global',null);"
+                + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name,actv_code_name) VALUES(11,1,'A','Alpha'),(12,1,'B','Beta'),(21,2,'A','Alpha'),(31,3,'C','Gamma'),(32,3,'A','Alpha'),(41,4,'A','Alpha');"
+                + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,32),(103,3,31),(104,4,41);");
+            Assert.Equal("The selected activity code [Phase] has been merged.", MergeActvCodes("Phase"));
+            Assert.Equal("2|Phase|AS_Global|,4|Area|AS_Global|", Rows(db, "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
+            Assert.Equal("12|2|B,21|2|A,31|2|C,41|4|A", Rows(db, "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1"));
+            Assert.Equal("100|2|21,101|2|12,102|2|21,103|2|31,104|4|41", Rows(db, "SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1"));
+        }
+
+        [Theory]
+        [InlineData("Project Codes")]
+        [InlineData("Resource Codes")]
+        public void CodeTypesOfOneNameAreMergedIntoTheLastOne(string kind)
+        {
+            string sql = "INSERT INTO PCATTYPE(proj_catg_type_id,proj_catg_type) VALUES(1,'Region'),(2,'Region'),(3,'Region'),(4,'Other');"
+                + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,proj_catg_short_name,proj_catg_name) VALUES(11,1,'N','North'),(12,1,'S','South'),(21,2,'N','North'),(31,3,'N','North'),(41,4,'N','North');"
+                + "INSERT INTO PROJPCAT(proj_id,proj_catg_type_id,proj_catg_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,31),(103,4,41);";
+            if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
+            string db = Db(sql);
+            Assert.Equal("The selected code [Region] has been merged.", MergeCodes(kind, "Region"));
+            sql = "SELECT proj_catg_type_id,proj_catg_type FROM PCATTYPE ORDER BY 1;SELECT proj_catg_id,proj_catg_type_id,proj_catg_short_name FROM PCATVAL ORDER BY 1;SELECT proj_id,proj_catg_type_id,proj_catg_id FROM PROJPCAT ORDER BY 1";
+            if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
+            string[] q = sql.Split(';');
+            Assert.Equal("3|Region,4|Other", Rows(db, q[0]));
+            Assert.Equal("12|3|S,31|3|N,41|4|N", Rows(db, q[1]));
+            Assert.Equal("100|3|31,101|3|12,102|3|31,103|4|41", Rows(db, q[2]));
+        }
+
+        [Theory]
+        [InlineData("Project UDFs", "PROJECT")]
+        [InlineData("Resource UDFs", "RSRC")]
+        [InlineData("Activity UDFs", "TASK")]
+        [InlineData("WBS UDFs", "PROJWBS")]
+        [InlineData("Resource Assignment UDFs", "TASKRSRC")]
+        public void UdfTypesOfOneLabelAreMergedIntoTheLastOne(string kind, string table)
+        {
+            string db = Db("INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(1,'" + table + "','user_field_1','Region','FT_TEXT'),(2,'" + table + "','user_field_2','Region','FT_TEXT'),(3,'" + table + "','user_field_3','Cost','FT_TEXT'),(4,'PROJISSU','user_field_4','Region','FT_TEXT');"
+                + "INSERT INTO UDFVALUE(udf_type_id,fk_id,udf_text) VALUES(1,100,'N'),(1,101,'S'),(1,103,'S'),(2,100,'N'),(2,102,'W'),(3,100,'x'),(3,101,'y'),(4,100,'N');"
+                + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,proj_catg_short_name) VALUES(100,7,'P');INSERT INTO RCATVAL(rsrc_catg_id,rsrc_catg_type_id,rsrc_catg_short_name) VALUES(100,7,'R');");
+            Assert.Equal("The selected code [Region] has been merged.", MergeCodes(kind, "Region"));
+            Assert.Equal("2,3,4", Rows(db, "SELECT udf_type_id FROM UDFTYPE ORDER BY 1"));
+            Assert.Equal("2|100|N,2|101|S,2|102|W,2|103|S,3|100|x,3|101|y,4|100|N", Rows(db, "SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 1,2"));
+            Assert.Equal("100|P,100|R", Rows(db, "SELECT proj_catg_id,proj_catg_short_name FROM PCATVAL UNION ALL SELECT rsrc_catg_id,rsrc_catg_short_name FROM RCATVAL"));
+        }
+    }
+}
