@@ -5,6 +5,7 @@
 // <dataFolder>/<database>.db, one SQLite file per database. The T-SQL the program sends is carried over
 // plainly; the server statements (BACKUP/RESTORE, USE, ALTER DATABASE, DISABLE/ENABLE TRIGGER, the
 // procedures) do their work on the files. Logins are not checked: there are no server logins here.
+// A key clash comes back as SQL Server's error 2627 ("… Cannot insert duplicate key …").
 // Usage: mono SqlServerStandIn.exe <port> <dataFolder>   (settings: hostname "127.0.0.1,<port>",
 // instance "MSSQLServer").
 using System;
@@ -364,7 +365,8 @@ namespace SqlServerStandIn
                 catch (Exception e)
                 {
                     var se = e as SqlError;
-                    t.Error(se != null ? se.Number : 50000, Regex.Replace(e.Message, @"\r?\n", ": "));
+                    if (se == null && e.Message.Contains("UNIQUE constraint failed")) se = new SqlError(2627, "Violation of PRIMARY KEY constraint. Cannot insert duplicate key (" + e.Message + ").");
+                    t.Error(se != null ? se.Number : 50000, Regex.Replace((se ?? e).Message, @"\r?\n", ": "));
                     t.Done(done, 2, 0, 0);
                     failed = true;
                 }

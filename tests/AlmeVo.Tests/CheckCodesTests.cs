@@ -1,16 +1,53 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
 namespace AlmeVo.Tests
 {
-    public class CheckCodesTests
+    /// <summary>
+    /// Misc › Check and consolidate Actvity Codes / Codes, on SQLite, on the SQL Server stand-in
+    /// and on the Oracle replacement (service CHECK, schema ADMUSER, in the test folder).
+    /// </summary>
+    public class CheckCodesTests : IDisposable
     {
-        static string Db(string data)
+        TcpListener server;
+
+        public void Dispose()
+        {
+            if (server != null) server.Stop();
+        }
+
+        /// <summary>A database of dbType holding data; returns the SQLite file behind it.</summary>
+        string Db(string dbType, string data)
         {
             string db = TestUtil.NewDb("check");
             TestUtil.Exec(db, data);
-            TestUtil.UseDatabase("sqlite", db);
+            Settings_Util settings = new Settings_Util();
+            settings.saveSetting("user", "ADMUSER");
+            settings.saveSetting("password", "admuser");
+            if (dbType == "sqlite") TestUtil.UseDatabase(dbType, db);
+            else if (dbType == "mssql")
+            {
+                server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+                TestUtil.UseDatabase(dbType, Path.GetFileNameWithoutExtension(db));
+                settings.saveSetting("hostname", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port);
+                settings.saveSetting("instance", "MSSQLServer");
+            }
+            else
+            {
+                string folder = AppDomain.CurrentDomain.BaseDirectory;
+                File.WriteAllBytes(Path.Combine(folder, "CHECK.db"), new byte[0]);
+                File.Copy(db, Path.Combine(folder, "CHECK.ADMUSER.db"), true);
+                db = Path.Combine(folder, "CHECK.ADMUSER.db");
+                TestUtil.UseDatabase(dbType, "ADMUSER");
+                settings.saveSetting("hostname", "localhost");
+                settings.saveSetting("port", "1521");
+                settings.saveSetting("instance", "CHECK");
+            }
             return db;
         }
 
@@ -74,10 +111,13 @@ namespace AlmeVo.Tests
             return result;
         }
 
-        [Fact]
-        public void ActivityCodeTypesOfOneNameAreMergedIntoTheGlobalOne()
+        [Theory]
+        [InlineData("sqlite")]
+        [InlineData("mssql")]
+        [InlineData("Oracle")]
+        public void ActivityCodeTypesOfOneNameAreMergedIntoTheGlobalOne(string dbType)
         {
-            string db = Db("INSERT INTO PROJECT(proj_id,proj_short_name) VALUES(10,'P10'),(20,'E20');"
+            string db = Db(dbType, "INSERT INTO PROJECT(proj_id,proj_short_name) VALUES(10,'P10'),(20,'E20');"
                 + "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id) VALUES(1,'Phase','AS_Project',10),(2,'Phase','AS_Global',null),(3,'Phase','AS_EPS',20),(4,'Area','AS_Global',null);"
                 + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name,actv_code_name) VALUES(11,1,'A','Alpha'),(12,1,'B','Beta'),(21,2,'A','Alpha'),(31,3,'C','Gamma'),(32,3,'A','Alpha'),(41,4,'A','Alpha');"
                 + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,32),(103,3,31),(104,4,41);");
@@ -88,15 +128,19 @@ namespace AlmeVo.Tests
         }
 
         [Theory]
-        [InlineData("Project Codes")]
-        [InlineData("Resource Codes")]
-        public void CodeTypesOfOneNameAreMergedIntoTheLastOne(string kind)
+        [InlineData("Project Codes", "sqlite")]
+        [InlineData("Resource Codes", "sqlite")]
+        [InlineData("Project Codes", "mssql")]
+        [InlineData("Resource Codes", "mssql")]
+        [InlineData("Project Codes", "Oracle")]
+        [InlineData("Resource Codes", "Oracle")]
+        public void CodeTypesOfOneNameAreMergedIntoTheLastOne(string kind, string dbType)
         {
             string sql = "INSERT INTO PCATTYPE(proj_catg_type_id,proj_catg_type) VALUES(1,'Region'),(2,'Region'),(3,'Region'),(4,'Other');"
                 + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,proj_catg_short_name,proj_catg_name) VALUES(11,1,'N','North'),(12,1,'S','South'),(21,2,'N','North'),(31,3,'N','North'),(41,4,'N','North');"
                 + "INSERT INTO PROJPCAT(proj_id,proj_catg_type_id,proj_catg_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,31),(103,4,41);";
             if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
-            string db = Db(sql);
+            string db = Db(dbType, sql);
             Assert.Equal("The selected code [Region] has been merged.", MergeCodes(kind, "Region"));
             sql = "SELECT proj_catg_type_id,proj_catg_type FROM PCATTYPE ORDER BY 1;SELECT proj_catg_id,proj_catg_type_id,proj_catg_short_name FROM PCATVAL ORDER BY 1;SELECT proj_id,proj_catg_type_id,proj_catg_id FROM PROJPCAT ORDER BY 1";
             if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
@@ -107,14 +151,16 @@ namespace AlmeVo.Tests
         }
 
         [Theory]
-        [InlineData("Project UDFs", "PROJECT")]
-        [InlineData("Resource UDFs", "RSRC")]
-        [InlineData("Activity UDFs", "TASK")]
-        [InlineData("WBS UDFs", "PROJWBS")]
-        [InlineData("Resource Assignment UDFs", "TASKRSRC")]
-        public void UdfTypesOfOneLabelAreMergedIntoTheLastOne(string kind, string table)
+        [InlineData("Project UDFs", "PROJECT", "sqlite")]
+        [InlineData("Resource UDFs", "RSRC", "sqlite")]
+        [InlineData("Activity UDFs", "TASK", "sqlite")]
+        [InlineData("WBS UDFs", "PROJWBS", "sqlite")]
+        [InlineData("Resource Assignment UDFs", "TASKRSRC", "sqlite")]
+        [InlineData("Project UDFs", "PROJECT", "mssql")]
+        [InlineData("Resource UDFs", "RSRC", "Oracle")]
+        public void UdfTypesOfOneLabelAreMergedIntoTheLastOne(string kind, string table, string dbType)
         {
-            string db = Db("INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(1,'" + table + "','user_field_1','Region','FT_TEXT'),(2,'" + table + "','user_field_2','Region','FT_TEXT'),(3,'" + table + "','user_field_3','Cost','FT_TEXT'),(4,'PROJISSU','user_field_4','Region','FT_TEXT');"
+            string db = Db(dbType, "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(1,'" + table + "','user_field_1','Region','FT_TEXT'),(2,'" + table + "','user_field_2','Region','FT_TEXT'),(3,'" + table + "','user_field_3','Cost','FT_TEXT'),(4,'PROJISSU','user_field_4','Region','FT_TEXT');"
                 + "INSERT INTO UDFVALUE(udf_type_id,fk_id,udf_text) VALUES(1,100,'N'),(1,101,'S'),(1,103,'S'),(2,100,'N'),(2,102,'W'),(3,100,'x'),(3,101,'y'),(4,100,'N');"
                 + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,proj_catg_short_name) VALUES(100,7,'P');INSERT INTO RCATVAL(rsrc_catg_id,rsrc_catg_type_id,rsrc_catg_short_name) VALUES(100,7,'R');");
             Assert.Equal("The selected code [Region] has been merged.", MergeCodes(kind, "Region"));
