@@ -63,19 +63,15 @@ namespace AlmeVo.Tests
             item.Focused = true;
         }
 
-        /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate, Yes.</summary>
-        static string MergeActvCodes(string name)
+        /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate, Yes (d answers).</summary>
+        static string MergeActvCodes(Dialogs d, string name)
         {
             frmMain main = new frmMain();
             main.Show();
             TestUtil.Click(main, "mnuCheckActvCodes");
             Form f = Application.OpenForms.OfType<FrmCheckCodes>().Last();
             Select(f, name);
-            using (Dialogs d = new Dialogs())
-            {
-                d.Answers.Enqueue(DialogResult.Yes);
-                TestUtil.Click(f, "btnMerge");
-            }
+            TestUtil.Click(f, "btnMerge");
             string result = TestUtil.Field<Label>(f, "lblResult").Text;
             f.Dispose();
             main.Dispose();
@@ -121,10 +117,30 @@ namespace AlmeVo.Tests
                 + "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id) VALUES(1,'Phase','AS_Project',10),(2,'Phase','AS_Global',null),(3,'Phase','AS_EPS',20),(4,'Area','AS_Global',null);"
                 + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name,actv_code_name) VALUES(11,1,'A','Alpha'),(12,1,'B','Beta'),(21,2,'A','Alpha'),(31,3,'C','Gamma'),(32,3,'A','Alpha'),(41,4,'A','Alpha');"
                 + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,32),(103,3,31),(104,4,41);");
-            Assert.Equal("The selected activity code [Phase] has been merged.", MergeActvCodes("Phase"));
+            using (Dialogs d = new Dialogs())
+                Assert.Equal("The selected activity code [Phase] has been merged.", MergeActvCodes(d, "Phase"));
             Assert.Equal("2|Phase|AS_Global|,4|Area|AS_Global|", Rows(db, "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
             Assert.Equal("12|2|B,21|2|A,31|2|C,41|4|A", Rows(db, "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1"));
             Assert.Equal("100|2|21,101|2|12,102|2|21,103|2|31,104|4|41", Rows(db, "SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1"));
+        }
+
+        [Fact]
+        public void WithoutAGlobalTypeAnEpsOrElseTheFirstTypeSurvivesAndValuesPairOnExactShortNames()
+        {
+            string db = Db("sqlite", "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id) VALUES(1,'Phase','AS_Project',10),(2,'Phase','AS_Project',20),(3,'Zone','AS_Project',10),(4,'Zone','AS_EPS',20),(5,'Zone','AS_Project',30),(6,'Solo','AS_Global',null);"
+                + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name) VALUES(11,1,'A'),(21,2,'a'),(31,3,'Z'),(41,4,'Z');"
+                + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,2,21),(101,3,31);");
+            using (Dialogs d = new Dialogs())
+            {
+                MergeActvCodes(d, "Solo");
+                MergeActvCodes(d, "    Zone");
+                MergeActvCodes(d, "Phase");
+                MergeActvCodes(d, "Zone");
+                Assert.Equal("Please select a duplciated code to consolidate!\nPlease select a duplciated code to consolidate!\nAre you sure to merge the same codes to one? Project level codes will be migrated to EPS or Global level.\nAre you sure to merge the same codes to one? Project level codes will be migrated to EPS or Global level.", d.All());
+            }
+            Assert.Equal("1|Phase|AS_Global|,4|Zone|AS_EPS|20,6|Solo|AS_Global|", Rows(db, "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
+            Assert.Equal("11|1|A,21|1|a,41|4|Z", Rows(db, "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1"));
+            Assert.Equal("100|1|21,101|4|41", Rows(db, "SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1"));
         }
 
         [Theory]
