@@ -63,8 +63,8 @@ namespace AlmeVo.Tests
             item.Focused = true;
         }
 
-        /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate, Yes (d answers).</summary>
-        static string MergeActvCodes(Dialogs d, string name)
+        /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate (a Dialogs answers).</summary>
+        static string MergeActvCodes(string name)
         {
             frmMain main = new frmMain();
             main.Show();
@@ -118,7 +118,7 @@ namespace AlmeVo.Tests
                 + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name,actv_code_name) VALUES(11,1,'A','Alpha'),(12,1,'B','Beta'),(21,2,'A','Alpha'),(31,3,'C','Gamma'),(32,3,'A','Alpha'),(41,4,'A','Alpha');"
                 + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,1,11),(101,1,12),(102,2,21),(102,3,32),(103,3,31),(104,4,41);");
             using (Dialogs d = new Dialogs())
-                Assert.Equal("The selected activity code [Phase] has been merged.", MergeActvCodes(d, "Phase"));
+                Assert.Equal("The selected activity code [Phase] has been merged.", MergeActvCodes("Phase"));
             Assert.Equal("2|Phase|AS_Global|,4|Area|AS_Global|", Rows(db, "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
             Assert.Equal("12|2|B,21|2|A,31|2|C,41|4|A", Rows(db, "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1"));
             Assert.Equal("100|2|21,101|2|12,102|2|21,103|2|31,104|4|41", Rows(db, "SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1"));
@@ -132,10 +132,10 @@ namespace AlmeVo.Tests
                 + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(100,2,21),(101,3,31);");
             using (Dialogs d = new Dialogs())
             {
-                MergeActvCodes(d, "Solo");
-                MergeActvCodes(d, "    Zone");
-                MergeActvCodes(d, "Phase");
-                MergeActvCodes(d, "Zone");
+                MergeActvCodes("Solo");
+                MergeActvCodes("    Zone");
+                MergeActvCodes("Phase");
+                MergeActvCodes("Zone");
                 Assert.Equal("Please select a duplciated code to consolidate!\nPlease select a duplciated code to consolidate!\nAre you sure to merge the same codes to one? Project level codes will be migrated to EPS or Global level.\nAre you sure to merge the same codes to one? Project level codes will be migrated to EPS or Global level.", d.All());
             }
             Assert.Equal("1|Phase|AS_Global|,4|Zone|AS_EPS|20,6|Solo|AS_Global|", Rows(db, "SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
