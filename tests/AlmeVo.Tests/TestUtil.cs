@@ -119,7 +119,6 @@ namespace AlmeVo.Tests
             while (running)
             {
                 Thread.Sleep(100);
-                if (!running) return;
                 try
                 {
                     foreach (Form f in Application.OpenForms)
@@ -132,7 +131,7 @@ namespace AlmeVo.Tests
                         {
                             foreach (Func<Form, bool> handler in Handlers)
                             {
-                                if ((bool)box.Invoke(handler, box))
+                                if ((bool)box.Invoke((Func<bool>)(() => running && handler(box))))
                                 {
                                     handled.Add(box);
                                     break;
@@ -147,9 +146,11 @@ namespace AlmeVo.Tests
             }
         }
 
+        // The answers run on the window's thread, which is the test's: once Dispose has run there,
+        // they do nothing.
         private void Answer(Form box)
         {
-            if (!box.Visible) return;
+            if (!running || !box.Visible) return;
             FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
             lock (Messages) Messages.Add((string)text.GetValue(box));
             DialogResult answer = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.None;
@@ -165,7 +166,7 @@ namespace AlmeVo.Tests
 
         private void AnswerFile(Form dialog)
         {
-            if (!dialog.Visible) return;
+            if (!running || !dialog.Visible) return;
             List<Control> controls = new List<Control>();
             controls.Add(dialog);
             for (int i = 0; i < controls.Count; i++) foreach (Control c in controls[i].Controls) controls.Add(c);
