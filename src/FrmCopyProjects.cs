@@ -96,6 +96,11 @@ namespace AlmeVo
     private Button btnFinish4;
     private Button btnBack4;
     private Button btnCopyCostAccts;
+    private TabPage tabRsrcCodes;
+    private TextBox txtMesg5;
+    private Button btnFinish5;
+    private Button btnBack5;
+    private Button btnCopyRsrcCodes;
     private Button btnCopyEPS;
     private Panel panelSID;
     private RadioButton rdoService;
@@ -233,6 +238,11 @@ namespace AlmeVo
       this.btnFinish4 = new System.Windows.Forms.Button();
       this.btnBack4 = new System.Windows.Forms.Button();
       this.btnCopyCostAccts = new System.Windows.Forms.Button();
+      this.tabRsrcCodes = new System.Windows.Forms.TabPage();
+      this.txtMesg5 = new System.Windows.Forms.TextBox();
+      this.btnFinish5 = new System.Windows.Forms.Button();
+      this.btnBack5 = new System.Windows.Forms.Button();
+      this.btnCopyRsrcCodes = new System.Windows.Forms.Button();
       this.tabSteps.SuspendLayout();
       this.tabSrcDB.SuspendLayout();
       this.panelSID.SuspendLayout();
@@ -246,6 +256,7 @@ namespace AlmeVo
       this.tabActvCodes.SuspendLayout();
       this.tabUDF.SuspendLayout();
       this.tabCostAccts.SuspendLayout();
+      this.tabRsrcCodes.SuspendLayout();
       this.SuspendLayout();
       // 
       // label2
@@ -428,6 +439,7 @@ namespace AlmeVo
       this.tabSteps.Controls.Add(this.tabActvCodes);
       this.tabSteps.Controls.Add(this.tabUDF);
       this.tabSteps.Controls.Add(this.tabCostAccts);
+      this.tabSteps.Controls.Add(this.tabRsrcCodes);
       this.tabSteps.Location = new System.Drawing.Point(12, 8);
       this.tabSteps.Name = "tabSteps";
       this.tabSteps.SelectedIndex = 0;
@@ -1286,6 +1298,67 @@ namespace AlmeVo
       this.btnCopyCostAccts.UseVisualStyleBackColor = false;
       this.btnCopyCostAccts.Click += new System.EventHandler(this.btnCopyCostAccts_Click);
       // 
+      // tabRsrcCodes
+      // 
+      this.tabRsrcCodes.Controls.Add(this.txtMesg5);
+      this.tabRsrcCodes.Controls.Add(this.btnFinish5);
+      this.tabRsrcCodes.Controls.Add(this.btnBack5);
+      this.tabRsrcCodes.Controls.Add(this.btnCopyRsrcCodes);
+      this.tabRsrcCodes.Location = new System.Drawing.Point(4, 29);
+      this.tabRsrcCodes.Name = "tabRsrcCodes";
+      this.tabRsrcCodes.Size = new System.Drawing.Size(699, 318);
+      this.tabRsrcCodes.TabIndex = 9;
+      this.tabRsrcCodes.Text = "Resource Codes";
+      this.tabRsrcCodes.UseVisualStyleBackColor = true;
+      // 
+      // txtMesg5
+      // 
+      this.txtMesg5.Location = new System.Drawing.Point(30, 15);
+      this.txtMesg5.Multiline = true;
+      this.txtMesg5.Name = "txtMesg5";
+      this.txtMesg5.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+      this.txtMesg5.Size = new System.Drawing.Size(639, 250);
+      this.txtMesg5.TabIndex = 96;
+      // 
+      // btnFinish5
+      // 
+      this.btnFinish5.BackColor = System.Drawing.Color.PaleGoldenrod;
+      this.btnFinish5.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+      this.btnFinish5.ForeColor = System.Drawing.Color.OrangeRed;
+      this.btnFinish5.Location = new System.Drawing.Point(524, 271);
+      this.btnFinish5.Name = "btnFinish5";
+      this.btnFinish5.Size = new System.Drawing.Size(135, 32);
+      this.btnFinish5.TabIndex = 95;
+      this.btnFinish5.Text = "Finish";
+      this.btnFinish5.UseVisualStyleBackColor = false;
+      this.btnFinish5.Click += new System.EventHandler(this.btnFinish1_Click);
+      // 
+      // btnBack5
+      // 
+      this.btnBack5.BackColor = System.Drawing.Color.PaleGoldenrod;
+      this.btnBack5.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+      this.btnBack5.ForeColor = System.Drawing.Color.OrangeRed;
+      this.btnBack5.Location = new System.Drawing.Point(30, 271);
+      this.btnBack5.Name = "btnBack5";
+      this.btnBack5.Size = new System.Drawing.Size(135, 32);
+      this.btnBack5.TabIndex = 94;
+      this.btnBack5.Text = "<- Back";
+      this.btnBack5.UseVisualStyleBackColor = false;
+      this.btnBack5.Click += new System.EventHandler(this.btnBack1_Click);
+      // 
+      // btnCopyRsrcCodes
+      // 
+      this.btnCopyRsrcCodes.BackColor = System.Drawing.Color.PaleGoldenrod;
+      this.btnCopyRsrcCodes.Font = new System.Drawing.Font("Microsoft Sans Serif", 11F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+      this.btnCopyRsrcCodes.ForeColor = System.Drawing.Color.OrangeRed;
+      this.btnCopyRsrcCodes.Location = new System.Drawing.Point(243, 271);
+      this.btnCopyRsrcCodes.Name = "btnCopyRsrcCodes";
+      this.btnCopyRsrcCodes.Size = new System.Drawing.Size(211, 32);
+      this.btnCopyRsrcCodes.TabIndex = 93;
+      this.btnCopyRsrcCodes.Text = "Start Resource Codes Copy";
+      this.btnCopyRsrcCodes.UseVisualStyleBackColor = false;
+      this.btnCopyRsrcCodes.Click += new System.EventHandler(this.btnCopyRsrcCodes_Click);
+      // 
       // FrmCopyProjects
       // 
       this.AutoScaleDimensions = new System.Drawing.SizeF(9F, 20F);
@@ -1322,18 +1395,21 @@ namespace AlmeVo
       this.tabUDF.PerformLayout();
       this.tabCostAccts.ResumeLayout(false);
       this.tabCostAccts.PerformLayout();
+      this.tabRsrcCodes.ResumeLayout(false);
+      this.tabRsrcCodes.PerformLayout();
       this.ResumeLayout(false);
     }
 
     private void hideOrShowTab()
     {
       // Targets other than "project" remove the project copy pages and keep only the code page
-      // that matches the target. An unknown target keeps all four code pages.
+      // that matches the target. An unknown target keeps all five code pages.
       if (!target.Equals("project"))
       {
         tabSteps.TabPages.RemoveByKey("tabProjects");
         tabSteps.TabPages.RemoveByKey("tabEPS");
         tabSteps.TabPages.RemoveByKey("tabTransfer");
+        if (!target.Equals("rsrcCodes")) tabSteps.TabPages.RemoveByKey("tabRsrcCodes");
         if (target.Equals("projCodes"))
         {
           tabSteps.TabPages.RemoveByKey("tabActvCodes");
@@ -1358,6 +1434,13 @@ namespace AlmeVo
           tabSteps.TabPages.RemoveByKey("tabProjCodes");
           tabSteps.TabPages.RemoveByKey("tabUDF");
         }
+        else if (target.Equals("rsrcCodes"))
+        {
+          tabSteps.TabPages.RemoveByKey("tabActvCodes");
+          tabSteps.TabPages.RemoveByKey("tabProjCodes");
+          tabSteps.TabPages.RemoveByKey("tabUDF");
+          tabSteps.TabPages.RemoveByKey("tabCostAccts");
+        }
       }
       else
       {
@@ -1365,6 +1448,7 @@ namespace AlmeVo
         tabSteps.TabPages.RemoveByKey("tabActvCodes");
         tabSteps.TabPages.RemoveByKey("tabUDF");
         tabSteps.TabPages.RemoveByKey("tabCostAccts");
+        tabSteps.TabPages.RemoveByKey("tabRsrcCodes");
       }
     }
 
@@ -1616,6 +1700,9 @@ namespace AlmeVo
           case "CostAccts":
             tabSteps.SelectTab("tabCostAccts");
             break;
+          case "rsrcCodes":
+            tabSteps.SelectTab("tabRsrcCodes");
+            break;
           default:
             tabSteps.SelectTab("tabProjects");
             break;
@@ -1806,14 +1893,15 @@ namespace AlmeVo
           // write log
           Common.writeLog(mesg, "CopyProject", false);
           // Cells[1].Tag holds the source parent_wbs_id set in loadProjects. If that EPS was
-          // copied by the EPS button, it is swapped for the new destination id; a value of 0 makes
+          // copied by the EPS button, it is swapped for the new destination id; otherwise 0 makes
           // copyProject fall back to the EPS checked in the tree.
           int parent_wbs_id = (int)row.Cells[1].Tag;
-          if (parent_wbs_id > 0 && epsIdMap.ContainsKey(parent_wbs_id)) parent_wbs_id = epsIdMap[parent_wbs_id];
+          parent_wbs_id = epsIdMap.ContainsKey(parent_wbs_id) ? epsIdMap[parent_wbs_id] : 0;
           // convert dependent ids to int
           int proj_id = Convert.ToInt32(row.Tag);
+          int new_proj_id = nextProjId;
           // create a task for copying the selected project
-          System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Factory.StartNew<string>(() => copyProject(proj_id, 0, nextProjId, row.Cells[1].Value.ToString(), parent_wbs_id),
+          System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Factory.StartNew<string>(() => copyProject(proj_id, 0, new_proj_id, row.Cells[1].Value.ToString(), parent_wbs_id),
             System.Threading.CancellationToken.None, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
           // The continuation runs when the task finishes and reports its result string against the
           // grid row whose ErrorText holds the task id.
@@ -1822,9 +1910,10 @@ namespace AlmeVo
           // the project's names.
           row.ErrorText = Convert.ToString(task.Id);
           nameList.Add(task);
-          // nextProjId is passed by value, so baselines numbered inside copyProject do not advance
-          // this counter.
+          // The task keeps its own copy of the id. Its baselines take the ids directly after it,
+          // so the counter skips them.
           nextProjId++;
+          if (chkCopyBLs.Checked) nextProjId += getBaseLineIds(proj_id, connSrc).Count;
           // sleep to let the transfer complete
           if (gridProjects.SelectedRows.Count > 20 || cboDestDBType.Text.ToLower().Equals("sqlite")) System.Threading.Thread.Sleep(60000);
           else if (gridProjects.SelectedRows.Count > 10) System.Threading.Thread.Sleep(30000);
@@ -2113,7 +2202,7 @@ namespace AlmeVo
               }
               Common.writeLog(result, "copyProject3");
               // transfer project codes
-              result = transferProjPcat(proj_id, nextProjId, connSrcLocal, srcDBType, connDestLocal, destDBType);
+              result += transferProjPcat(proj_id, nextProjId, connSrcLocal, srcDBType, connDestLocal, destDBType);
               // copy baselines and their related data
               if (string.IsNullOrEmpty(result) && chkCopyBLs.Checked)
               {
@@ -2126,7 +2215,7 @@ namespace AlmeVo
                   // baselines 501, 502 and so on. They are copied recursively with orig_proj_id
                   // set to the parent's new id.
                   nextProjId++;
-                  copyProject(Convert.ToInt32(pair.Substring(0, pair.IndexOf('|'))), base_id, nextProjId,
+                  result += copyProject(Convert.ToInt32(pair.Substring(0, pair.IndexOf('|'))), base_id, nextProjId,
                     pair.Substring(pair.IndexOf('|') + 1), myEPSId);
                   Common.writeLog(result, "copyProject4");
                 }
@@ -3031,7 +3120,7 @@ namespace AlmeVo
           if (pcatMap.Count > 0)
           {
             pcatMap = AlmeVo.Shares.PcatVal.addPcatValsFromSrcToDest(pcatMap, connSrc, cboDBType.Text, connDest, cboDestDBType.Text);
-            txtMesg1.Text = "Total " + pcatMap.Count + " Project Codes are copied.\r\n";
+            txtMesg1.Text += "Total " + pcatMap.Count + " Project Codes are copied.\r\n";
           }
           txtMesg1.Text += "The operation of copying project codes is completed.";
         }
@@ -3217,6 +3306,62 @@ namespace AlmeVo
       catch (Exception ex)
       {
         txtMesg4.Text += ex.Message;
+      }
+    }
+    // copy Resource Codes from source database to target database
+    private void btnCopyRsrcCodes_Click(object sender, EventArgs e)
+    {
+      try
+      {
+        if (sbSrcConn != null && sbSrcConn.Length > 10 && sbDestConn != null && sbDestConn.Length > 10)
+        {
+          if (cboDBType.Text.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
+          {
+            connSrc = new OracleConnection(sbSrcConn.ToString());
+            ((OracleConnection)connSrc).Open();
+          }
+          else if (cboDBType.Text.ToLower().Equals("sqlite"))
+          {
+            connSrc = new SQLiteConnection(sbSrcConn.ToString());
+            ((SQLiteConnection)connSrc).Open();
+          }
+          else
+          {
+            connSrc = new SqlConnection(sbSrcConn.ToString());
+            ((SqlConnection)connSrc).Open();
+          }
+          if (cboDestDBType.Text.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
+          {
+            connDest = new OracleConnection(sbDestConn.ToString());
+            ((OracleConnection)connDest).Open();
+          }
+          else if (cboDestDBType.Text.ToLower().Equals("sqlite"))
+          {
+            connDest = new SQLiteConnection(sbDestConn.ToString());
+            ((SQLiteConnection)connDest).Open();
+          }
+          else
+          {
+            connDest = new SqlConnection(sbDestConn.ToString());
+            ((SqlConnection)connDest).Open();
+          }
+          Dictionary<int, int> rcatMap = AlmeVo.Shares.RcatVal.addRcatTypesFromSrcToDest(connSrc, cboDBType.Text, connDest, cboDestDBType.Text);
+          txtMesg5.Text = "Total " + rcatMap.Count + " Resource Code Types are copied.\r\n";
+          if (rcatMap.Count > 0)
+          {
+            rcatMap = AlmeVo.Shares.RcatVal.addRcatValsFromSrcToDest(rcatMap, connSrc, cboDBType.Text, connDest, cboDestDBType.Text);
+            txtMesg5.Text += "Total " + rcatMap.Count + " Resource Codes are copied.\r\n";
+          }
+          txtMesg5.Text += "The operation of copying resource codes is completed.";
+        }
+        else
+        {
+          txtMesg5.Text = "Please make sure the source database and destination database are connected successfully.";
+        }
+      }
+      catch (Exception ex)
+      {
+        txtMesg5.Text = ex.Message;
       }
     }
     private void btnCopyEPS_Click(object sender, EventArgs e)

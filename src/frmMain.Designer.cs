@@ -354,6 +354,7 @@ namespace AlmeVo
             this.mnuCopyResourceCodes.Name = "mnuCopyResourceCodes";
             this.mnuCopyResourceCodes.Size = new System.Drawing.Size(270, 22);
             this.mnuCopyResourceCodes.Text = "Copy Resource Codes";
+            this.mnuCopyResourceCodes.Click += new System.EventHandler(this.mnuCopyResourceCodes_Click);
             // 
             // mnuCopyUDFs
             // 

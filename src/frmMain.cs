@@ -235,6 +235,12 @@ namespace AlmeVo
             frmCopyProj.Show(this);
         }
 
+        private void mnuCopyResourceCodes_Click(object sender, EventArgs e)
+        {
+            FrmCopyProjects frmCopyProj = new FrmCopyProjects("rsrcCodes");
+            frmCopyProj.Show(this);
+        }
+
         private void mnuCopyUDFs_Click(object sender, EventArgs e)
         {
             FrmCopyProjects frmCopyProj = new FrmCopyProjects("UDFs");

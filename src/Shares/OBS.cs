@@ -744,7 +744,7 @@ namespace AlmeVo.Shares
         private static int getRootObsId(dynamic conn, string dbType)
         {
             int rootObsId = 0;
-            dynamic dbObj;
+            object dbObj;
             dynamic cmd = null;
             try
             {

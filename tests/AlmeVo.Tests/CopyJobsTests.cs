@@ -1,0 +1,162 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace AlmeVo.Tests
+{
+    /// <summary>
+    /// The copy jobs of the Misc menu, each through FrmCopyProjects as the menu opens it.
+    /// </summary>
+    public class CopyJobsTests
+    {
+        // Two EPS levels under the root, two projects (P1 with a baseline) with their WBS,
+        // activities, links, assignments, memos, codes, UDF values and costs, on ids far from the
+        // destination's.
+        const string Source = "INSERT INTO CALENDAR(clndr_id,default_flag,clndr_name,clndr_type,clndr_data,proj_id) VALUES(71,'Y','Standard','CA_Base',X'3C633E',null),(72,'N','P1 Days','CA_Project',X'3C643E',11);"
+            + "INSERT INTO OBS(obs_id,parent_obs_id,seq_num,obs_name) VALUES(61,null,1,'Enterprise'),(62,61,1,'Team');"
+            + "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag,orig_proj_id,clndr_id,acct_id,base_type_id,fy_start_month_num) VALUES"
+            + "(1,'ENT','N',null,null,null,null,1),(2,'OPS','N',null,null,null,null,1),(3,'OPS.N','N',null,null,null,null,4),(11,'P1','Y',null,72,81,null,1),"
+            + "(12,'P2','Y',null,71,null,null,1),(13,'P1-B1','Y',11,72,null,91,1);"
+            + "INSERT INTO PROJWBS(wbs_id,proj_id,obs_id,parent_wbs_id,seq_num,status_code,wbs_short_name,wbs_name,proj_node_flag,guid) VALUES"
+            + "(1,1,61,null,1,'WS_Open','ENT','Enterprise','Y','g1'),(2,2,61,1,1,'WS_Open','OPS','Operations','Y','g2'),(3,3,61,2,1,'WS_Open','OPS.N','North Ops','Y','g3'),"
+            + "(11,11,62,2,1,'WS_Open','P1','Project One','Y','g11'),(111,11,62,11,1,'WS_Open','P1.A','Area A','N','g111'),(12,12,62,2,2,'WS_Open','P2','Project Two','Y','g12'),"
+            + "(121,12,62,12,1,'WS_Open','P2.A','Area A','N','g121'),(13,13,62,2,3,'WS_Open','P1-B1','Project One BL','Y','g13'),(131,13,62,13,1,'WS_Open','P1.A','Area A','N','g131');"
+            + "INSERT INTO TASK(task_id,proj_id,wbs_id,clndr_id,rsrc_id,task_code,task_name) VALUES"
+            + "(1001,11,111,72,41,'A10','Dig'),(1002,11,111,72,null,'A20','Pour'),(1003,12,121,71,null,'B10','Plan'),(1004,13,131,72,null,'A10','Dig');"
+            + "INSERT INTO TASKPRED(task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id,pred_type) VALUES(2001,11,1002,1001,11,'PR_FS');"
+            + "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type) VALUES(51,'ENG','Engineer',1,'Y','QT_Hour');"
+            + "INSERT INTO RSRC(rsrc_id,clndr_id,role_id,rsrc_type,rsrc_short_name,rsrc_name) VALUES(41,71,51,'RT_Labor','DIGGER','Digger');"
+            + "INSERT INTO ACCOUNT(acct_id,acct_short_name,acct_name) VALUES(81,'CA1','Civil');"
+            + "INSERT INTO BASETYPE(base_type_id,seq_num,base_type) VALUES(91,1,'Initial');"
+            + "INSERT INTO TASKRSRC(taskrsrc_id,proj_id,task_id,role_id,acct_id,rsrc_id) VALUES(3001,11,1001,51,81,41),(3002,12,1003,51,81,41);"
+            + "INSERT INTO MEMOTYPE(memo_type_id,seq_num,task_flag,memo_type) VALUES(31,1,'Y','Notes');"
+            + "INSERT INTO TASKMEMO(memo_id,proj_id,task_id,memo_type_id,task_memo) VALUES(4001,11,1001,31,'Mind the pipes');"
+            + "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id,seq_num) VALUES(21,'Phase','AS_Global',null,1),(23,'Area','AS_Project',11,2);"
+            + "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,parent_actv_code_id,seq_num,short_name,actv_code_name) VALUES(22,21,null,1,'CON','Construction'),(24,21,22,2,'CON.1','Earthworks');"
+            + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id,proj_id) VALUES(1001,21,24,11),(1003,21,22,12);"
+            + "INSERT INTO PCATTYPE(proj_catg_type_id,seq_num,proj_catg_short_len,proj_catg_type) VALUES(25,1,10,'Region'),(27,2,10,'Size');"
+            + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,seq_num,proj_catg_short_name,proj_catg_name) VALUES(26,25,1,'N','North'),(28,27,1,'L','Large');"
+            + "INSERT INTO PROJPCAT(proj_id,proj_catg_type_id,proj_catg_id) VALUES(11,25,26),(12,25,26);"
+            + "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(35,'TASK','user_field_1','Weight','FT_FLOAT_2_DECIMALS'),(36,'TASK','user_field_2','Kind','FT_TEXT');"
+            + "INSERT INTO UDFCODE(udf_code_id,udf_type_id,seq_num,short_name,udf_code_name) VALUES(38,36,1,'K1','Kind one');"
+            + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(35,1001,11,2.5),(35,1003,12,4);"
+            + "INSERT INTO COSTTYPE(cost_type_id,seq_num,cost_type) VALUES(37,1,'Material');"
+            + "INSERT INTO PROJCOST(cost_item_id,proj_id,task_id,acct_id,cost_type_id,target_cost,cost_name) VALUES(5001,11,1001,81,37,100,'Sand');"
+            + "INSERT INTO RCATTYPE(rsrc_catg_type_id,seq_num,rsrc_catg_short_len,rsrc_catg_type) VALUES(45,1,10,'Trade');"
+            + "INSERT INTO RCATVAL(rsrc_catg_id,rsrc_catg_type_id,seq_num,rsrc_catg_short_name,parent_rsrc_catg_id,rsrc_catg_name) VALUES(46,45,1,'CIV',null,'Civil'),(47,45,2,'CIV.E',46,'Earth');";
+
+        // The destination has its own EPS root, OBS root, a project code type like the source's
+        // and stale NEXTKEY counters.
+        const string Dest = "INSERT INTO OBS(obs_id,parent_obs_id,seq_num,obs_name) VALUES(1,null,1,'Enterprise');"
+            + "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag) VALUES(1,'ROOT','N');"
+            + "INSERT INTO PROJWBS(wbs_id,proj_id,obs_id,parent_wbs_id,seq_num,wbs_short_name,wbs_name,proj_node_flag) VALUES(1,1,1,null,1,'ROOT','Root EPS','Y');"
+            + "INSERT INTO PCATTYPE(proj_catg_type_id,seq_num,proj_catg_short_len,proj_catg_type) VALUES(1,1,10,'Region');"
+            + "INSERT INTO NEXTKEY(key_name,key_seq_num) VALUES('project_proj_id',2),('projwbs_wbs_id',2),('task_task_id',1);";
+
+        static string src, dest;
+
+        static FrmCopyProjects Open(frmMain main, string menu)
+        {
+            src = TestUtil.NewDb("copysrc");
+            dest = TestUtil.NewDb("copydest");
+            TestUtil.Exec(src, Source);
+            TestUtil.Exec(dest, Dest);
+            TestUtil.Click(main, menu);
+            FrmCopyProjects form = main.OwnedForms.OfType<FrmCopyProjects>().Last();
+            TestUtil.Field<ComboBox>(form, "cboDBType").SelectedItem = "SQLite";
+            TestUtil.Field<TextBox>(form, "txtDatabase").Text = src;
+            TestUtil.Click(form, "btnTestSrc");
+            TestUtil.Click(form, "btnGoDest");
+            TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = "SQLite";
+            TestUtil.Field<TextBox>(form, "txtDestDatabase").Text = dest;
+            TestUtil.Click(form, "btnDestTest");
+            TestUtil.Click(form, "btnProjects");
+            return form;
+        }
+
+        static string Rows(string sql)
+        {
+            return string.Join(",", TestUtil.Rows(dest, sql));
+        }
+
+        [Fact]
+        public void CopyProjectsCopiesTwoProjectsAndABaselineIntoAnEpsWithEveryIdRemapped()
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjects");
+                Assert.Equal(2, TestUtil.Field<DataGridView>(form, "gridProjects").Rows.Count);
+                TestUtil.Click(form, "btnSelectAll");
+                TestUtil.Field<CheckBox>(form, "chkCopyBLs").Checked = true;
+                TestUtil.Click(form, "btnGoTransfer");
+                TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+                TestUtil.Click(form, "btnToTransfer");
+                TestUtil.Click(form, "btnStartCopy");
+                string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
+                Assert.Contains("Copying project:  Project One (P1)...done.", text);
+                Assert.Contains("Copying project:  Project Two (P2)...done.", text);
+                Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+            }
+            main.Dispose();
+            Assert.Equal("2|P1||1|1|,3|P1-B1|2|1||1,4|P2||2||", Rows("SELECT proj_id,proj_short_name,orig_proj_id,clndr_id,acct_id,base_type_id FROM PROJECT WHERE proj_id>1 ORDER BY 1"));
+            Assert.Equal("1|P1 Days|2,2|Standard|", Rows("SELECT clndr_id,clndr_name,proj_id FROM CALENDAR ORDER BY 1"));
+            Assert.Equal("2|2|1|2|P1,3|2|2|2|P1.A,4|3|1|2|P1-B1,5|3|4|2|P1.A,6|4|1|2|P2,7|4|6|2|P2.A", Rows("SELECT wbs_id,proj_id,parent_wbs_id,obs_id,wbs_short_name FROM PROJWBS WHERE wbs_id>1 ORDER BY 1"));
+            Assert.Equal("1|2|3|1|1|A10,2|2|3|1||A20,3|3|5|1||A10,4|4|7|2||B10", Rows("SELECT task_id,proj_id,wbs_id,clndr_id,rsrc_id,task_code FROM TASK ORDER BY 1"));
+            Assert.Equal("1|2|2|1|2", Rows("SELECT task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id FROM TASKPRED"));
+            Assert.Equal("1|2|1|1|1|1,2|4|4|1|1|1", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id,role_id,acct_id FROM TASKRSRC ORDER BY 1"));
+            Assert.Equal("1|2|1|1|Mind the pipes", Rows("SELECT memo_id,proj_id,task_id,memo_type_id,task_memo FROM TASKMEMO"));
+            Assert.Equal("1|Phase|AS_Global|,2|Area|AS_Project|2", Rows("SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
+            Assert.Equal("1|1|2|2,4|1|1|4", Rows("SELECT task_id,actv_code_type_id,actv_code_id,proj_id FROM TASKACTV ORDER BY 1"));
+            Assert.Equal("2|1|1,4|1|1", Rows("SELECT proj_id,proj_catg_type_id,proj_catg_id FROM PROJPCAT ORDER BY 1"));
+            Assert.Equal("1|1|2|2.5,1|4|4|4", Rows("SELECT udf_type_id,fk_id,proj_id,udf_number FROM UDFVALUE ORDER BY 2"));
+            Assert.Equal("1|2|1|1|1|100", Rows("SELECT cost_item_id,proj_id,task_id,acct_id,cost_type_id,target_cost FROM PROJCOST"));
+            Assert.Equal("project_proj_id|5,projwbs_wbs_id|8,task_task_id|5", Rows("SELECT * FROM NEXTKEY ORDER BY 1"));
+        }
+
+        [Fact]
+        public void CopyEpsCopiesTheSourceEpsTreeUnderTheCheckedEps()
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjects");
+                TestUtil.Click(form, "btnSelectAll");
+                TestUtil.Click(form, "btnGoTransfer");
+                TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+                TestUtil.Click(form, "btnCopyEPS");
+                Assert.EndsWith("EPS have been copied to the destination.", d.All());
+            }
+            main.Dispose();
+            Assert.Equal("1|1||ROOT,2|2|1|OPS,3|3|2|OPS.N", Rows("SELECT w.wbs_id,w.proj_id,w.parent_wbs_id,p.proj_short_name FROM PROJWBS w JOIN PROJECT p ON p.proj_id=w.proj_id AND p.project_flag='N' ORDER BY 1"));
+        }
+
+        [Theory]
+        [InlineData("mnuCopyProjectCodes", "btnProjCodes", "txtMesg1", "SELECT proj_catg_type_id,proj_catg_type FROM PCATTYPE UNION ALL SELECT proj_catg_id,proj_catg_type_id||proj_catg_short_name FROM PCATVAL",
+            "1|Region,2|Size,1|1N,2|2L", "Total 2 Project Types are copied.\r\nTotal 2 Project Codes are copied.\r\nThe operation of copying project codes is completed.")]
+        [InlineData("mnuCopyActivityCodes", "btnCopyActvCodes", "txtMesg2", "SELECT actv_code_type_id,actv_code_type||actv_code_type_scope||ifnull(proj_id,'') FROM ACTVTYPE UNION ALL SELECT actv_code_id,actv_code_type_id||short_name||ifnull(parent_actv_code_id,'') FROM ACTVCODE",
+            "1|PhaseAS_Global,2|AreaAS_Global,1|1CON,2|1CON.11", "Total 2 Activity Types are copied from the source database to the destination database.\r\nTotal 2 Activity Codes are copied from the source database to the destination database.\r\nThe operation of copying activity codes is completed.")]
+        [InlineData("mnuCopyResourceCodes", "btnCopyRsrcCodes", "txtMesg5", "SELECT rsrc_catg_type_id,rsrc_catg_type FROM RCATTYPE UNION ALL SELECT rsrc_catg_id,rsrc_catg_type_id||rsrc_catg_short_name||ifnull(parent_rsrc_catg_id,'') FROM RCATVAL",
+            "1|Trade,1|1CIV,2|1CIV.E1", "Total 1 Resource Code Types are copied.\r\nTotal 2 Resource Codes are copied.\r\nThe operation of copying resource codes is completed.")]
+        [InlineData("mnuCopyUDFs", "btnCopyUDFs", "txtMesg3", "SELECT udf_type_id,udf_type_label FROM UDFTYPE UNION ALL SELECT udf_code_id,udf_type_id||short_name FROM UDFCODE",
+            "1|Weight,2|Kind,1|2K1", "Total 2 UDF Types are copied from the source database to the destination database.\r\nTotal 1 UDFs are copied from the source database to the destination database.\r\nThe operation of copying UDFs is completed.\r\nSynchronizing UDFValue table is completed.")]
+        [InlineData("mnuCopyCostAccounts", "btnCopyCostAccts", "txtMesg4", "SELECT acct_id,acct_short_name FROM ACCOUNT",
+            "1|CA1", "Total 1 Cost Accounts are copied from the source database to the destination database.\r\nThe operation of copying Cost Accounts is completed.\r\n")]
+        public void EachCodeCopyCopiesItsCodesAndReportsTheirCount(string menu, string button, string mesg, string sql, string rows, string text)
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, menu);
+                d.Answers.Enqueue(DialogResult.Yes);
+                TestUtil.Click(form, button);
+                Assert.Equal(text, TestUtil.Field<TextBox>(form, mesg).Text);
+            }
+            main.Dispose();
+            Assert.Equal(rows, Rows(sql));
+        }
+    }
+}
