@@ -96,6 +96,11 @@ namespace AlmeVo.Shares
                                         continue;
                                     }
                                 }
+                                else if (parent_id == 0)
+                                {
+                                    if (!rsrcIdMap.ContainsKey(srcReader.GetInt32(0))) rsrcIdMap.Add(srcReader.GetInt32(0), new_id);
+                                    continue;
+                                }
                             }
 
                             ////new id

@@ -1745,10 +1745,10 @@ namespace AlmeVo.Shares
                     nMajorSrc = Common.getDBversion(sbConnSrc, dbType);
                     nMajorDST = Common.getDBversion(sbConnDest, destDBType);
                     if (nMajorSrc >= 700 && nMajorDST >= 700 && !dbType.ToLower().Equals("sqlite") && !destDBType.ToLower().Equals("sqlite"))
-                        cmdInsert = new StringBuilder("SELECT udf_type_id,fk_id,udf_date,udf_number,udf_code_id,table_name from UDFVALUE WHERE delete_date is null AND proj_id=0").Append(proj_id)
+                        cmdInsert = new StringBuilder("SELECT udf_type_id,fk_id,udf_date,udf_number,udf_text,udf_code_id,table_name from UDFVALUE WHERE delete_date is null AND proj_id=0").Append(proj_id)
                             .Append(" ORDER BY udf_type_id ");
                     else
-                        cmdInsert = new StringBuilder("SELECT udf_type_id,fk_id,udf_date,udf_number,udf_code_id from UDFVALUE WHERE delete_date is null AND proj_id=0").Append(proj_id)
+                        cmdInsert = new StringBuilder("SELECT udf_type_id,fk_id,udf_date,udf_number,udf_text,udf_code_id from UDFVALUE WHERE delete_date is null AND proj_id=0").Append(proj_id)
                             .Append(" ORDER BY udf_type_id ");
 
                     if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))

@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,7 +42,7 @@ namespace AlmeVo.Tests
             + "INSERT INTO PROJPCAT(proj_id,proj_catg_type_id,proj_catg_id) VALUES(11,25,26),(12,25,26);"
             + "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(35,'TASK','user_field_1','Weight','FT_FLOAT_2_DECIMALS'),(36,'TASK','user_field_2','Kind','FT_TEXT');"
             + "INSERT INTO UDFCODE(udf_code_id,udf_type_id,seq_num,short_name,udf_code_name) VALUES(38,36,1,'K1','Kind one');"
-            + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(35,1001,11,2.5),(35,1003,12,4);"
+            + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number,udf_text) VALUES(35,1001,11,2.5,null),(36,1002,11,null,'Heavy'),(35,1003,12,4,null);"
             + "INSERT INTO COSTTYPE(cost_type_id,seq_num,cost_type) VALUES(37,1,'Material');"
             + "INSERT INTO PROJCOST(cost_item_id,proj_id,task_id,acct_id,cost_type_id,target_cost,cost_name) VALUES(5001,11,1001,81,37,100,'Sand');"
             + "INSERT INTO RCATTYPE(rsrc_catg_type_id,seq_num,rsrc_catg_short_len,rsrc_catg_type) VALUES(45,1,10,'Trade');"
@@ -55,20 +58,22 @@ namespace AlmeVo.Tests
 
         static string src, dest;
 
-        static FrmCopyProjects Open(frmMain main, string menu)
+        // The destination is a SQLite file, or served by the SQL Server stand-in at host.
+        static FrmCopyProjects Open(frmMain main, string menu, string destType = "SQLite", string host = "", string destSql = "")
         {
             src = TestUtil.NewDb("copysrc");
             dest = TestUtil.NewDb("copydest");
             TestUtil.Exec(src, Source);
-            TestUtil.Exec(dest, Dest);
+            TestUtil.Exec(dest, Dest + destSql);
             TestUtil.Click(main, menu);
             FrmCopyProjects form = main.OwnedForms.OfType<FrmCopyProjects>().Last();
             TestUtil.Field<ComboBox>(form, "cboDBType").SelectedItem = "SQLite";
             TestUtil.Field<TextBox>(form, "txtDatabase").Text = src;
             TestUtil.Click(form, "btnTestSrc");
             TestUtil.Click(form, "btnGoDest");
-            TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = "SQLite";
-            TestUtil.Field<TextBox>(form, "txtDestDatabase").Text = dest;
+            TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = destType;
+            TestUtil.Field<TextBox>(form, "txtDestHostname").Text = host;
+            TestUtil.Field<TextBox>(form, "txtDestDatabase").Text = host == "" ? dest : Path.GetFileNameWithoutExtension(dest);
             TestUtil.Click(form, "btnDestTest");
             TestUtil.Click(form, "btnProjects");
             return form;
@@ -110,9 +115,32 @@ namespace AlmeVo.Tests
             Assert.Equal("1|Phase|AS_Global|,2|Area|AS_Project|2", Rows("SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
             Assert.Equal("1|1|2|2,4|1|1|4", Rows("SELECT task_id,actv_code_type_id,actv_code_id,proj_id FROM TASKACTV ORDER BY 1"));
             Assert.Equal("2|1|1,4|1|1", Rows("SELECT proj_id,proj_catg_type_id,proj_catg_id FROM PROJPCAT ORDER BY 1"));
-            Assert.Equal("1|1|2|2.5,1|4|4|4", Rows("SELECT udf_type_id,fk_id,proj_id,udf_number FROM UDFVALUE ORDER BY 2"));
+            Assert.Equal("1|1|2|2.5|,2|2|2||Heavy,1|4|4|4|", Rows("SELECT udf_type_id,fk_id,proj_id,udf_number,udf_text FROM UDFVALUE ORDER BY 2"));
             Assert.Equal("1|2|1|1|1|100", Rows("SELECT cost_item_id,proj_id,task_id,acct_id,cost_type_id,target_cost FROM PROJCOST"));
             Assert.Equal("project_proj_id|5,projwbs_wbs_id|8,task_task_id|5", Rows("SELECT * FROM NEXTKEY ORDER BY 1"));
+        }
+
+        [Fact]
+        public void CopyProjectsReportsAFailedStepWithItsErrorNotAsDone()
+        {
+            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "MS SQL Server", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DROP TABLE TASKRSRC;");
+                TestUtil.Field<DataGridView>(form, "gridProjects").Rows[1].Cells[0].Value = true;
+                TestUtil.Click(form, "btnGoTransfer");
+                TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+                TestUtil.Click(form, "btnToTransfer");
+                TestUtil.Click(form, "btnStartCopy");
+                string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
+                Assert.StartsWith("Start copying project: Project Two (P2)Copying project:  Project Two (P2)transferTaskRsrc failed: ", text);
+                Assert.DoesNotContain("done", text);
+            }
+            main.Dispose();
+            server.Stop();
+            Assert.Equal("1|2|3|B10", Rows("SELECT task_id,proj_id,wbs_id,task_code FROM TASK"));
         }
 
         [Fact]
