@@ -58,20 +58,25 @@ namespace AlmeVo.Tests
 
         static string src, dest;
 
-        // The destination is a SQLite file, or served by the SQL Server stand-in at host.
-        static FrmCopyProjects Open(frmMain main, string menu, string destType = "SQLite", string host = "", string destSql = "")
+        // The source is a SQLite file or the Oracle service COPYSRC (files beside the tests); the
+        // destination a SQLite file, or one served by the SQL Server stand-in at host.
+        static FrmCopyProjects Open(frmMain main, string menu, string srcType = "SQLite", string host = "", string destSql = "")
         {
             src = TestUtil.NewDb("copysrc");
             dest = TestUtil.NewDb("copydest");
             TestUtil.Exec(src, Source);
             TestUtil.Exec(dest, Dest + destSql);
+            File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "COPYSRC.db"), "");
+            File.Copy(src, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "COPYSRC.ADMUSER.db"), true);
             TestUtil.Click(main, menu);
             FrmCopyProjects form = main.OwnedForms.OfType<FrmCopyProjects>().Last();
-            TestUtil.Field<ComboBox>(form, "cboDBType").SelectedItem = "SQLite";
-            TestUtil.Field<TextBox>(form, "txtDatabase").Text = src;
+            TestUtil.Field<ComboBox>(form, "cboDBType").SelectedItem = srcType;
+            TestUtil.Field<TextBox>(form, "txtHostname").Text = "localhost";
+            TestUtil.Field<ComboBox>(form, "cbInstance").Text = "COPYSRC";
+            if (srcType == "SQLite") TestUtil.Field<TextBox>(form, "txtDatabase").Text = src;
             TestUtil.Click(form, "btnTestSrc");
             TestUtil.Click(form, "btnGoDest");
-            TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = destType;
+            TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = host == "" ? "SQLite" : "MS SQL Server";
             TestUtil.Field<TextBox>(form, "txtDestHostname").Text = host;
             TestUtil.Field<TextBox>(form, "txtDestDatabase").Text = host == "" ? dest : Path.GetFileNameWithoutExtension(dest);
             TestUtil.Click(form, "btnDestTest");
@@ -128,7 +133,7 @@ namespace AlmeVo.Tests
             main.Show();
             using (Dialogs d = new Dialogs())
             {
-                FrmCopyProjects form = Open(main, "mnuCopyProjects", "MS SQL Server", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DROP TABLE TASKRSRC;");
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DROP TABLE TASKRSRC;");
                 TestUtil.Field<DataGridView>(form, "gridProjects").Rows[1].Cells[0].Value = true;
                 TestUtil.Click(form, "btnGoTransfer");
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
@@ -141,6 +146,31 @@ namespace AlmeVo.Tests
             main.Dispose();
             server.Stop();
             Assert.Equal("1|2|3|B10", Rows("SELECT task_id,proj_id,wbs_id,task_code FROM TASK"));
+        }
+
+        [Fact]
+        public void CopyProjectsFromOracleToSqlServerKeepsTheResourceTheDestinationHolds()
+        {
+            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "Oracle", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port,
+                    "INSERT INTO RSRC(rsrc_id,rsrc_type,rsrc_short_name,rsrc_name) VALUES(7,'RT_Labor','DIGGER','Digger');");
+                TestUtil.Field<DataGridView>(form, "gridProjects").Rows[0].Cells[0].Value = true;
+                TestUtil.Field<CheckBox>(form, "chkCopyBLs").Checked = true;
+                TestUtil.Click(form, "btnGoTransfer");
+                TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+                TestUtil.Click(form, "btnToTransfer");
+                TestUtil.Click(form, "btnStartCopy");
+                Assert.EndsWith("Copying project:  Project One (P1)...done.\r\n", TestUtil.Field<TextBox>(form, "txtMesg").Text);
+            }
+            main.Dispose();
+            server.Stop();
+            Assert.Equal("7|DIGGER", Rows("SELECT rsrc_id,rsrc_short_name FROM RSRC"));
+            Assert.Equal("1|2|7,2|2|,3|3|", Rows("SELECT task_id,proj_id,rsrc_id FROM TASK ORDER BY 1"));
+            Assert.Equal("1|2|1|7", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id FROM TASKRSRC"));
         }
 
         [Fact]
