@@ -53,6 +53,7 @@ namespace AlmeVo.Tests
         const string Dest = "INSERT INTO OBS(obs_id,parent_obs_id,seq_num,obs_name) VALUES(1,null,1,'Enterprise');"
             + "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag) VALUES(1,'ROOT','N');"
             + "INSERT INTO PROJWBS(wbs_id,proj_id,obs_id,parent_wbs_id,seq_num,wbs_short_name,wbs_name,proj_node_flag) VALUES(1,1,1,null,1,'ROOT','Root EPS','Y');"
+            + "INSERT INTO OBSPROJ(obs_id,proj_id,wbs_id) VALUES(1,1,1);"
             + "INSERT INTO PCATTYPE(proj_catg_type_id,seq_num,proj_catg_short_len,proj_catg_type) VALUES(1,1,10,'Region');"
             + "INSERT INTO NEXTKEY(key_name,key_seq_num) VALUES('project_proj_id',2),('projwbs_wbs_id',2),('task_task_id',1);";
 
@@ -149,7 +150,7 @@ namespace AlmeVo.Tests
         }
 
         [Fact]
-        public void CopyProjectsFromOracleToSqlServerKeepsTheResourceTheDestinationHolds()
+        public void CopyProjectsFromOracleIntoTheirCopiedEpsOnSqlServerKeepsTheResourceTheDestinationHolds()
         {
             TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
             frmMain main = new frmMain();
@@ -162,15 +163,17 @@ namespace AlmeVo.Tests
                 TestUtil.Field<CheckBox>(form, "chkCopyBLs").Checked = true;
                 TestUtil.Click(form, "btnGoTransfer");
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+                TestUtil.Click(form, "btnCopyEPS");
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
                 Assert.EndsWith("Copying project:  Project One (P1)...done.\r\n", TestUtil.Field<TextBox>(form, "txtMesg").Text);
             }
             main.Dispose();
             server.Stop();
+            Assert.Equal("2|2|1|OPS,3|3|2|OPS.N,4|4|2|P1,5|4|4|P1.A,6|5|2|P1-B1,7|5|6|P1.A", Rows("SELECT wbs_id,proj_id,parent_wbs_id,wbs_short_name FROM PROJWBS WHERE wbs_id>1 ORDER BY 1"));
             Assert.Equal("7|DIGGER", Rows("SELECT rsrc_id,rsrc_short_name FROM RSRC"));
-            Assert.Equal("1|2|7,2|2|,3|3|", Rows("SELECT task_id,proj_id,rsrc_id FROM TASK ORDER BY 1"));
-            Assert.Equal("1|2|1|7", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id FROM TASKRSRC"));
+            Assert.Equal("1|4|7,2|4|,3|5|", Rows("SELECT task_id,proj_id,rsrc_id FROM TASK ORDER BY 1"));
+            Assert.Equal("1|4|1|7", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id FROM TASKRSRC"));
         }
 
         [Fact]
