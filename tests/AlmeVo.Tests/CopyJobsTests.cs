@@ -48,8 +48,8 @@ namespace AlmeVo.Tests
             + "INSERT INTO RCATTYPE(rsrc_catg_type_id,seq_num,rsrc_catg_short_len,rsrc_catg_type) VALUES(45,1,10,'Trade');"
             + "INSERT INTO RCATVAL(rsrc_catg_id,rsrc_catg_type_id,seq_num,rsrc_catg_short_name,parent_rsrc_catg_id,rsrc_catg_name) VALUES(46,45,1,'CIV',null,'Civil'),(47,45,2,'CIV.E',46,'Earth');";
 
-        // The destination has its own EPS root, OBS root, a project code type like the source's
-        // and stale NEXTKEY counters.
+        // The destination has its own OBS root, EPS root (with its OBS link), a project code type
+        // like the source's and stale NEXTKEY counters.
         const string Dest = "INSERT INTO OBS(obs_id,parent_obs_id,seq_num,obs_name) VALUES(1,null,1,'Enterprise');"
             + "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag) VALUES(1,'ROOT','N');"
             + "INSERT INTO PROJWBS(wbs_id,proj_id,obs_id,parent_wbs_id,seq_num,wbs_short_name,wbs_name,proj_node_flag) VALUES(1,1,1,null,1,'ROOT','Root EPS','Y');"
