@@ -1743,7 +1743,7 @@ namespace AlmeVo
               // Row layout: row.Tag is the source proj_id, Cells[0].Tag is the project node's
               // wbs_id, and Cells[1].Tag is its parent (the EPS).
               row.Cells[0].Tag = ((OracleDataReader)dr).GetInt32(3);
-              row.Cells[1].Tag = (((OracleDataReader)dr).GetValue(4) == null ? 0 : ((OracleDataReader)dr).GetInt32(4));
+              row.Cells[1].Tag = (((OracleDataReader)dr).GetValue(4) == DBNull.Value ? 0 : ((OracleDataReader)dr).GetInt32(4));
               row.Tag = ((OracleDataReader)dr).GetInt32(0);
               gridProjects.Rows.Add(row);
             }
@@ -1763,7 +1763,7 @@ namespace AlmeVo
               row.Cells[1].Value = ((SQLiteDataReader)dr).GetString(1);
               row.Cells[2].Value = ((SQLiteDataReader)dr).GetString(2);
               row.Cells[0].Tag = ((SQLiteDataReader)dr).GetInt32(3);
-              row.Cells[1].Tag = (((SQLiteDataReader)dr).GetValue(4) == null ? 0 : ((SQLiteDataReader)dr).GetInt32(4));
+              row.Cells[1].Tag = (((SQLiteDataReader)dr).GetValue(4) == DBNull.Value ? 0 : ((SQLiteDataReader)dr).GetInt32(4));
               row.Tag = ((SQLiteDataReader)dr).GetInt32(0);
               gridProjects.Rows.Add(row);
             }
@@ -1785,7 +1785,7 @@ namespace AlmeVo
               row.Cells[1].Value = ((SqlDataReader)dr).GetString(1);
               row.Cells[2].Value = ((SqlDataReader)dr).GetString(2);
               row.Cells[0].Tag = ((SqlDataReader)dr).GetInt32(3);
-              row.Cells[1].Tag = (((SqlDataReader)dr).GetValue(4) == null ? 0 : ((SqlDataReader)dr).GetInt32(4));
+              row.Cells[1].Tag = (((SqlDataReader)dr).GetValue(4) == DBNull.Value ? 0 : ((SqlDataReader)dr).GetInt32(4));
               row.Tag = ((SqlDataReader)dr).GetInt32(0);
             }
           }
@@ -2495,9 +2495,9 @@ namespace AlmeVo
             OracleDataReader dr = ((OracleCommand)cmd).ExecuteReader();
             while (dr.Read())
             {
-              if (wbsCodes.ContainsKey(dr.GetString(5)))
+              if (wbsCodes.ContainsKey(dr.GetString(6)))
               {
-                wbsMap.Add(dr.GetValue(0), wbsCodes[dr.GetString(5)]);
+                wbsMap.Add(dr.GetValue(0), wbsCodes[dr.GetString(6)]);
                 continue;
               }
               // A fresh id is fetched for every row, so ids from rows inserted earlier are not
@@ -2560,9 +2560,9 @@ namespace AlmeVo
             SQLiteDataReader reader = ((SQLiteCommand)cmd).ExecuteReader();
             while (reader.Read())
             {
-              if (wbsCodes.ContainsKey(reader.GetString(5)))
+              if (wbsCodes.ContainsKey(reader.GetString(6)))
               {
-                wbsMap.Add(reader.GetValue(0), wbsCodes[reader.GetString(5)]);
+                wbsMap.Add(reader.GetValue(0), wbsCodes[reader.GetString(6)]);
                 continue;
               }
               key = AlmeVo.Shares.Common.getNextId("wbs_id", "PROJWBS", sbDestConn.ToString(), destDBType);
@@ -2620,9 +2620,9 @@ namespace AlmeVo
             SqlDataReader reader = ((SqlCommand)cmd).ExecuteReader();
             while (reader.Read())
             {
-              if (wbsCodes.ContainsKey(reader.GetString(5)))
+              if (wbsCodes.ContainsKey(reader.GetString(6)))
               {
-                wbsMap.Add(reader.GetValue(0), wbsCodes[reader.GetString(5)]);
+                wbsMap.Add(reader.GetValue(0), wbsCodes[reader.GetString(6)]);
                 continue;
               }
               key = AlmeVo.Shares.Common.getNextId("wbs_id", "PROJWBS", sbDestConn.ToString(), destDBType);
