@@ -3,9 +3,12 @@ using System.Windows.Forms;
 
 namespace AlmeVo
 {
-    public class FrmOracleConnection : Form
+    /// <summary>
+    /// Oracle › Database Setup: the connection settings window preset to Oracle.
+    /// </summary>
+    public class FrmOracleConnection : FrmConnection
     {
-        public FrmOracleConnection()
+        public FrmOracleConnection() : base(true)
         {
         }
     }

@@ -39,14 +39,16 @@ namespace AlmeVo
         {
             // The button and every SQL Server menu item share this instance. The button shows it
             // modally, and the menu items call click_broker on it directly.
-            if(frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if(frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
+            frmMSSQL.Visible = false; // a menu item may have shown it modeless
             frmMSSQL.ShowDialog(this);
         }
 
         private void btnOracle_Click(object sender, EventArgs e)
         {
                         
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
+            frmOracle.Visible = false;
             frmOracle.ShowDialog(this);
 
         }
@@ -58,7 +60,7 @@ namespace AlmeVo
         private void mnuFixDrarotroDB_Click(object sender, EventArgs e)
         {
             
-            if (fixOra == null) fixOra = new FrmFixOracle();
+            if (fixOra == null || fixOra.IsDisposed) fixOra = new FrmFixOracle();
             // Opened modeless with this form as owner, so the main window stays usable while it is
             // open.
             fixOra.Show(this);
@@ -79,7 +81,7 @@ namespace AlmeVo
         private void mnuOracleTestConnection_Click(object sender, EventArgs e)
         {
             
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
             // The string tells the shared form which action to run. The form may never have been
             // shown when this is called.
             frmOracle.click_broker(sender, e, "TEST");
@@ -89,13 +91,13 @@ namespace AlmeVo
         private void mnuOracleBackup_Click(object sender, EventArgs e)
         {
 
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
             frmOracle.click_broker(sender, e, "BACKUP");
         }
 
         private void mnuOracleRestore_Click(object sender, EventArgs e)
         {
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
             frmOracle.click_broker(sender, e, "RESTORE");
         }
 
@@ -128,25 +130,25 @@ namespace AlmeVo
 
         private void mnuMSSQLTest_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             frmMSSQL.click_broker(sender, e, "TEST");
         }
 
         private void mnuMSSQLBackup_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             frmMSSQL.click_broker(sender, e, "BACKUP");
         }
 
         private void mnuMSSQLRestore_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             frmMSSQL.click_broker(sender, e, "RESTORE");
         }
 
         private void mnuRunP6BGJobs_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             // Background jobs, event-code fixes and login fixes all go through the same FrmMSSQL
             // instance as test, backup and restore.
             frmMSSQL.click_broker(sender, e, "BGJobs");
@@ -174,25 +176,25 @@ namespace AlmeVo
 
         private void mnuFixEventCodeErrors_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             frmMSSQL.click_broker(sender, e, "EventCode");
         }
 
         private void mnuFixUserLoginError_Click(object sender, EventArgs e)
         {
-            if (frmMSSQL == null) frmMSSQL = new FrmMSSQL();
+            if (frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
             frmMSSQL.click_broker(sender, e, "UserLogin");
         }
 
         private void mnuFixEventCodeErrorsOra_Click(object sender, EventArgs e)
         {
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
             frmOracle.click_broker(sender, e, "EventCode");
         }
 
         private void mnuFixUserLoginFailureOra_Click(object sender, EventArgs e)
         {
-            if (frmOracle == null) frmOracle = new FrmOracle();
+            if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
             frmOracle.click_broker(sender, e, "UserLogin");
         }
 
