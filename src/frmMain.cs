@@ -40,16 +40,16 @@ namespace AlmeVo
             // The button and every SQL Server menu item share this instance. The button shows it
             // modally, and the menu items call click_broker on it directly.
             if(frmMSSQL == null || frmMSSQL.IsDisposed) frmMSSQL = new FrmMSSQL();
-            frmMSSQL.Visible = false; // a menu item may have shown it modeless
-            frmMSSQL.ShowDialog(this);
+            if (frmMSSQL.Visible) frmMSSQL.Activate(); // a menu item has shown it modeless
+            else frmMSSQL.ShowDialog(this);
         }
 
         private void btnOracle_Click(object sender, EventArgs e)
         {
                         
             if (frmOracle == null || frmOracle.IsDisposed) frmOracle = new FrmOracle();
-            frmOracle.Visible = false;
-            frmOracle.ShowDialog(this);
+            if (frmOracle.Visible) frmOracle.Activate();
+            else frmOracle.ShowDialog(this);
 
         }
         /// <summary>
