@@ -54,7 +54,7 @@ namespace AlmeVo
 
         private void btnExit_Click(object sender, EventArgs e) {
             this.settings = null;
-            this.Visible = false;
+            this.Close();
         }
 
         private void btnBackup_Click(object sender, EventArgs e) {

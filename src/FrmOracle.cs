@@ -350,9 +350,9 @@ namespace AlmeVo
 
         private void btnExit_Click(object sender, EventArgs e)
         {
-            //hide the form
+            //close the form
             settings = null;
-            this.Visible = false;
+            this.Close();
         }
 
         private void btnBackup_Click(object sender, EventArgs e)

@@ -164,6 +164,13 @@ namespace AlmeVo.Tests
             TestUtil.UseDatabase("sqlite", TestUtil.NewDb("reopen"));
             frmMain main = new frmMain();
             main.Show();
+            // the window's own Close button ends the modal window and leaves the main window usable
+            using (Dialogs d = new Dialogs())
+            {
+                d.Handlers.Add(f => { if (!(f is FrmOracle)) return false; TestUtil.Click(f, "btnExit"); return true; });
+                TestUtil.Click(main, "btnOracle");
+            }
+            Assert.True(main.Enabled);
             foreach (string[] item in new string[][] { new string[] { "mnuMSSQLTest", "frmMSSQL" },
                 new string[] { "mnuOracleTestConnection", "frmOracle" }, new string[] { "mnuFixDrarotroDB", "fixOra" } })
             {
