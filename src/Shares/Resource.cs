@@ -48,7 +48,7 @@ namespace AlmeVo.Shares
             int unit_id = 0;
             Dictionary<int, string> rsrcMap = loadRsrcChildren(root_rsrc_id, connDest, destDBType, false);  //new_id-- id+name+type
             Dictionary<int, string> rsrcMap_notmap = new Dictionary<int, string>();  //源rsrc_id --short_name+name+type
-            string typefileds = "timesheet_flag,ts_approve_user_id,xfer_complete_day_cnt,xfer_notstart_day_cnt, xfer_notstart_day_cnt";
+            List<string> typefileds = new List<string> { "timesheet_flag", "ts_approve_user_id", "xfer_complete_day_cnt", "xfer_notstart_day_cnt" };
             byte[] blobBytes = new byte[1];
             try
             {
@@ -1388,7 +1388,7 @@ namespace AlmeVo.Shares
             Dictionary<int, int> rolesMap, userMap;
             Dictionary<string, int> existsRsrc;
             int defaultRole, defaultUser;
-            string typefileds = "timesheet_flag,ts_approve_user_id,xfer_complete_day_cnt,xfer_notstart_day_cnt, xfer_notstart_day_cnt";
+            List<string> typefileds = new List<string> { "timesheet_flag", "ts_approve_user_id", "xfer_complete_day_cnt", "xfer_notstart_day_cnt" };
             try
             {
                 res = transferUmeasure(unitMap, connSrc, dbType, connDest, destDBType);

@@ -28,7 +28,8 @@ namespace AlmeVo.Tests
             + "(1001,11,111,72,41,'A10','Dig'),(1002,11,111,72,null,'A20','Pour'),(1003,12,121,71,null,'B10','Plan'),(1004,13,131,72,null,'A10','Dig');"
             + "INSERT INTO TASKPRED(task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id,pred_type) VALUES(2001,11,1002,1001,11,'PR_FS');"
             + "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type) VALUES(51,'ENG','Engineer',1,'Y','QT_Hour');"
-            + "INSERT INTO RSRC(rsrc_id,clndr_id,role_id,rsrc_type,rsrc_short_name,rsrc_name) VALUES(41,71,51,'RT_Labor','DIGGER','Digger');"
+            + "INSERT INTO USERS(user_id,user_name) VALUES(61,'digger');"
+            + "INSERT INTO RSRC(rsrc_id,clndr_id,role_id,user_id,rsrc_type,rsrc_short_name,rsrc_name) VALUES(41,71,51,61,'RT_Labor','DIGGER','Digger');"
             + "INSERT INTO ACCOUNT(acct_id,acct_short_name,acct_name) VALUES(81,'CA1','Civil');"
             + "INSERT INTO BASETYPE(base_type_id,seq_num,base_type) VALUES(91,1,'Initial');"
             + "INSERT INTO TASKRSRC(taskrsrc_id,proj_id,task_id,role_id,acct_id,rsrc_id) VALUES(3001,11,1001,51,81,41),(3002,12,1003,51,81,41);"
@@ -117,6 +118,7 @@ namespace AlmeVo.Tests
             Assert.Equal("1|2|3|1|1|A10,2|2|3|1||A20,3|3|5|1||A10,4|4|7|2||B10", Rows("SELECT task_id,proj_id,wbs_id,clndr_id,rsrc_id,task_code FROM TASK ORDER BY 1"));
             Assert.Equal("1|2|2|1|2", Rows("SELECT task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id FROM TASKPRED"));
             Assert.Equal("1|2|1|1|1|1,2|4|4|1|1|1", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id,role_id,acct_id FROM TASKRSRC ORDER BY 1"));
+            Assert.Equal("DIGGER|digger", Rows("SELECT rsrc_short_name,user_name FROM RSRC JOIN USERS ON RSRC.user_id=USERS.user_id"));
             Assert.Equal("1|2|1|1|Mind the pipes", Rows("SELECT memo_id,proj_id,task_id,memo_type_id,task_memo FROM TASKMEMO"));
             Assert.Equal("1|Phase|AS_Global|,2|Area|AS_Project|2", Rows("SELECT actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id FROM ACTVTYPE ORDER BY 1"));
             Assert.Equal("1|1|2|2,4|1|1|4", Rows("SELECT task_id,actv_code_type_id,actv_code_id,proj_id FROM TASKACTV ORDER BY 1"));
