@@ -575,7 +575,7 @@ namespace AlmeVo.Shares
         {
             int fieldValue, maxId, colIndex, rsrcId;
             string udfName, libName, sql, projId, fkId;
-            string udfId = "";
+            string udfId = "", result = "";
             List<string> idList;
             DateTime now;
             Dictionary<int, string> udfTypes = loadUDFTypes("", conn, dbType);
@@ -617,7 +617,7 @@ namespace AlmeVo.Shares
                             else if (table.Equals("TASKRSRC"))
                             {
                                 udfId = System.Convert.ToString(row[fields["task_id"]]) + "^" + System.Convert.ToString(row[fields["rsrc_id"]]);
-                                idList = Task.getProjTaskId(udfId, conn, dbType);
+                                idList = Task.getProjTaskRsrcId(udfId, conn, dbType);
                             }
                             else
                             {
@@ -647,7 +647,7 @@ namespace AlmeVo.Shares
                                     {
                                         sql = "UPDATE UDFVALUE SET udf_text='" + udfId + "' WHERE fk_id=0" + fkId + " AND udf_type_id=0" + fieldValue;
                                     }
-                                    udfId = Common.createObject(sql, conn, dbType);
+                                    result = Common.createObject(sql, conn, dbType);
                                     break;
                                 }
                             }
@@ -655,7 +655,7 @@ namespace AlmeVo.Shares
                     }
                 }
             }
-            return udfId;
+            return result;
         }
 
         /// <summary>

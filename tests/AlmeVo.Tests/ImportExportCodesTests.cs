@@ -136,5 +136,18 @@ namespace AlmeVo.Tests
             Assert.Equal("RSRC|user_field_1|Skill|3|Welding", string.Join(",", TestUtil.Rows(db,
                 "SELECT t.table_name,t.udf_type_name,t.udf_type_label,v.fk_id,v.udf_text FROM UDFVALUE v JOIN UDFTYPE t ON t.udf_type_id=v.udf_type_id")));
         }
+
+        [Fact]
+        public void UdfValuesOfAnAssignmentAreAddedToTheAssignmentOfThatResource()
+        {
+            string db = DbWithRoots();
+            TestUtil.Exec(db, "INSERT INTO RSRC(rsrc_id,rsrc_short_name,rsrc_name) VALUES(3,'ENG','Engineer'),(4,'CRN','Crane');"
+                + "INSERT INTO TASK(task_id,proj_id,wbs_id,task_code,task_name) VALUES(7,1,1,'A200','Lift');"
+                + "INSERT INTO TASKRSRC(taskrsrc_id,proj_id,task_id,rsrc_id) VALUES(8,1,7,3),(9,1,7,4);");
+            Assert.Equal("The UDF Values have been imported.", Run("mnuImportCodes", "UDF Values", Sheet(new[] { "task_id", "rsrc_id", "user_field_2^Load" },
+                new[] { "A200", "CRN", "Heavy" })));
+            Assert.Equal("TASKRSRC|Load|1|9|Heavy", string.Join(",", TestUtil.Rows(db,
+                "SELECT t.table_name,t.udf_type_label,v.proj_id,v.fk_id,v.udf_text FROM UDFVALUE v JOIN UDFTYPE t ON t.udf_type_id=v.udf_type_id")));
+        }
     }
 }
