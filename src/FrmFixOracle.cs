@@ -36,7 +36,8 @@ namespace AlmeVo
             .Append("(HOST= ").Append(settings.getSetting("hostname")).Append(")")
             .Append("(PORT = ").Append(settings.getSetting("port")).Append(")))")
             .Append("(CONNECT_DATA =")
-            .Append("(SERVICE_NAME = ").Append(settings.getSetting("instance")).Append(")));")
+            .Append("(").Append(settings.getSetting("instance").EndsWith("|SID") ? "SID" : "SERVICE_NAME").Append(" = ")
+            .Append(settings.getSetting("instance").EndsWith("|SID") ? settings.getSetting("instance").Substring(0, settings.getSetting("instance").IndexOf('|')) : settings.getSetting("instance")).Append(")));")
             .Append("User Id=").Append(txtUser.Text).Append(";")
             .Append("Password=").Append(txtPassword.Text).Append(";");
 

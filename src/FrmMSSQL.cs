@@ -46,8 +46,9 @@ namespace AlmeVo
         }
 
         private void btnTestConn_Click(object sender, EventArgs e) {
-            if (this.settings == null)
-                this.settings = new Settings_Util();
+            if (this.settings != null)
+                this.settings.closeConnection();
+            this.settings = new Settings_Util();
             this.txtMesg.Text = settings.getConnectionString();
             this.txtMesg.Text = settings.testConnection();
         }
@@ -66,8 +67,9 @@ namespace AlmeVo
                 this.btnBackup.Enabled = false;
                 this.txtMesg.Text = "The backup is on going, please wait.";
                 this.Refresh();
-                if (this.settings == null)
-                    this.settings = new Settings_Util();
+                if (this.settings != null)
+                    this.settings.closeConnection();
+                this.settings = new Settings_Util();
                 SqlConnection conn = settings.getConnection(true);
                 SqlCommand cmd = null;
                 if (conn != null) {
@@ -122,8 +124,9 @@ namespace AlmeVo
                 MessageBoxButtons.YesNo);
             if (result == DialogResult.Yes) {
                 this.btnRestore.Enabled = false;
-                if (this.settings == null)
-                    this.settings = new Settings_Util();
+                if (this.settings != null)
+                    this.settings.closeConnection();
+                this.settings = new Settings_Util();
                 string str;
                 string ver;
                 SqlConnection conn = settings.getConnection(false);
@@ -247,8 +250,9 @@ namespace AlmeVo
             try {
                 this.txtMesg.Text = "Please wait...";
                 this.Refresh();
-                if (this.settings == null)
-                    this.settings = new Settings_Util();                
+                if (this.settings != null)
+                    this.settings.closeConnection();
+                this.settings = new Settings_Util();
                 conn = settings.getConnection(false);
                 cmd = new SqlCommand("disable trigger TR_PROJWBS_OBSPROJ on PROJWBS", conn);
                 cmd.CommandTimeout = 7200;
@@ -376,8 +380,9 @@ namespace AlmeVo
                 {
                     this.txtMesg.Text = "I am trying to fix " + inputUser + " user, please wait...";
                     this.Refresh();
-                    if (this.settings == null)
-                        this.settings = new Settings_Util();
+                    if (this.settings != null)
+                        this.settings.closeConnection();
+                    this.settings = new Settings_Util();
                     conn = settings.getConnection(false);
                     cmd = new SqlCommand("Select user_id FROM users where user_name=@userName", conn);
                     cmd.Parameters.AddWithValue("@userName", inputUser);
@@ -465,8 +470,9 @@ namespace AlmeVo
             this.Refresh();
             try
             {
-                if (this.settings == null)
-                    this.settings = new Settings_Util();
+                if (this.settings != null)
+                    this.settings.closeConnection();
+                this.settings = new Settings_Util();
                 SqlConnection conn = settings.getConnection(false);
                 SqlCommand cmd = null;
                 if (conn != null)

@@ -339,8 +339,9 @@ namespace AlmeVo
         private void btnTestConn_Click(object sender, EventArgs e)
         {
             //test the connection
-            if (settings == null)
-                settings = new Settings_Util();
+            if (settings != null)
+                settings.closeConnection();
+            settings = new Settings_Util();
             txtMesg.Text = settings.getConnectionString();
             txtMesg.Text =  settings.testConnection();
             
@@ -369,8 +370,9 @@ namespace AlmeVo
                 btnBackup.Enabled = false;
                 txtMesg.Text = "Backup is on going, please wait.";
                 this.Refresh();
-                if (settings == null)
-                    settings = new Settings_Util();
+                if (settings != null)
+                    settings.closeConnection();
+                settings = new Settings_Util();
                 OracleConnection oconn = settings.getOracleConnection();
                 OracleCommand ocom = null;
                 if (oconn != null)
@@ -489,8 +491,9 @@ namespace AlmeVo
             if (result == DialogResult.Yes)
             {
 
-                if (settings == null)
-                    settings = new Settings_Util();
+                if (settings != null)
+                    settings.closeConnection();
+                settings = new Settings_Util();
                 //restore database
                 btnRestore.Enabled = false;
 
@@ -664,8 +667,9 @@ namespace AlmeVo
                 OracleDataReader myReader;
                 txtMesg.Text = "Please wait...";
                 Refresh();
-                if (settings == null)
-                    settings = new Settings_Util();
+                if (settings != null)
+                    settings.closeConnection();
+                settings = new Settings_Util();
                 mySchema = getSchema(settings.getDatabase());
 
                 // The operation is refused unless the configured user name contains "adm" in any
@@ -850,8 +854,9 @@ namespace AlmeVo
                 {
                     txtMesg.Text = "I am trying to fix " + userName + " user, please wait...";
                     Refresh();
-                    if (settings == null)
-                        settings = new Settings_Util();
+                    if (settings != null)
+                        settings.closeConnection();
+                    settings = new Settings_Util();
                     oconn = settings.getOracleConnection();
                     String mySchema = getSchema(settings.getDatabase());
                     ocom = new OracleCommand("Select user_id FROM " + (String.IsNullOrEmpty(mySchema) ? "" : mySchema) + "users where user_name=:userName", oconn);

@@ -127,7 +127,7 @@ namespace AlmeVo
                     res = arg.Substring("-databases:".Length);
                     res = res.StartsWith("\"") ? res.Substring(1) : res;
                     res = res.EndsWith("\"") ? res.Substring(0, res.Length-1) : res;
-                    if (res.Length > 1 && !res.ToLower().Contains(db_from_settings.ToLower())){
+                    if (res.Length > 1 && !Array.Exists(res.Split(','), db => db.Trim().ToLower().Equals(db_from_settings.ToLower()))){
                         res =  db_from_settings +"," + res;
                     }
                     else if (res.Length < 2) {

@@ -179,6 +179,13 @@ namespace AlmeVo
             }
             return msg;
         }
+        // close the current database connections
+        public void closeConnection()
+        {
+            if (conn != null) conn.Close();
+            if (conn_ora != null) conn_ora.Close();
+            if (conn_sqlite != null) conn_sqlite.Close();
+        }
         // get current database connection
         // isMaster= TRUE is master database connection, otherwise non-master database connection
         public SqlConnection getConnection(bool isMaster)

@@ -127,6 +127,41 @@ namespace AlmeVo.Tests
         }
 
         [Fact]
+        public void CommandLineBackupWritesTheSettingsDatabaseWhenANamedOneContainsItsName()
+        {
+            string name = NewDb(null);
+            File.Copy(Db(name), Db(name + "_old"));
+            Use(name);
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "AlmeVo.exe -backup -databases:\"" + name + "_old\"");
+            psi.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            psi.UseShellExecute = false;
+            Process.Start(psi).WaitForExit();
+            Assert.True(File.Exists(Path.Combine(folder, name + ".bak")));
+            Assert.True(File.Exists(Path.Combine(folder, name + "_old.bak")));
+        }
+
+        [Fact]
+        public void AnOpenWindowUsesTheSettingsAsLastSaved()
+        {
+            string first = NewDb(null), second = NewDb(null);
+            Use(first);
+            frmMain main = new frmMain();
+            main.Show();
+            TestUtil.Click(main, "mnuMSSQLTest");
+            TestUtil.UseDatabase("mssql", second);
+            using (Dialogs d = new Dialogs())
+            {
+                d.Files.Enqueue(folder);
+                TestUtil.Click(main, "mnuMSSQLBackup");
+            }
+            Assert.True(File.Exists(Path.Combine(folder, second + ".bak")));
+            TestUtil.UseDatabase("mssql", "missing");
+            TestUtil.Click(main, "mnuMSSQLTest");
+            Assert.NotEqual("The connection is successful.", TestUtil.Field<TextBox>(TestUtil.Field<FrmMSSQL>(main, "frmMSSQL"), "txtMesg").Text);
+            main.Dispose();
+        }
+
+        [Fact]
         public void RestoreBringsAChangedDatabaseBackToTheBackup()
         {
             string name = NewDb("INSERT INTO PROJECT(proj_id) VALUES(1),(2)");

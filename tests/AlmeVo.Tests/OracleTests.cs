@@ -134,6 +134,49 @@ namespace AlmeVo.Tests
         }
 
         [Fact]
+        public void FixDrarotroDatabaseConnectsByASavedSid()
+        {
+            NewOracle("OPEN");
+            new Settings_Util().saveSetting("instance", "ORCL|SID");
+            frmMain main = new frmMain();
+            main.Show();
+            TestUtil.Click(main, "mnuFixDrarotroDB");
+            Form fix = TestUtil.Field<Form>(main, "fixOra");
+            TestUtil.Field<TextBox>(fix, "txtUser").Text = "system";
+            TestUtil.Field<TextBox>(fix, "txtPassword").Text = "manager";
+            TestUtil.Click(fix, "btnFix");
+            Assert.EndsWith("The process is done.", Message(fix));
+            main.Dispose();
+        }
+
+        [Fact]
+        public void AnOpenWindowUsesTheSettingsAsLastSaved()
+        {
+            NewOracle("OPEN");
+            frmMain main = new frmMain();
+            main.Show();
+            TestUtil.Click(main, "mnuOracleTestConnection");
+            Form oracle = TestUtil.Field<Form>(main, "frmOracle");
+            new Settings_Util().saveSetting("password", "wrong");
+            TestUtil.Click(main, "mnuOracleTestConnection");
+            Assert.StartsWith("ORA-01017", Message(oracle));
+            using (Dialogs d = new Dialogs())
+            {
+                d.Handlers.Add(f =>
+                {
+                    if (!(f is FrmOracleConnection)) return false;
+                    new Settings_Util().saveSetting("password", "admuser");
+                    f.DialogResult = DialogResult.OK;
+                    return true;
+                });
+                TestUtil.Click(oracle, "btnSetConn");
+            }
+            TestUtil.Click(oracle, "btnTestConn");
+            Assert.Equal("The connection is successful.", Message(oracle));
+            main.Dispose();
+        }
+
+        [Fact]
         public void FixEventCodeErrorsRemovesProjectsWithoutWbs()
         {
             NewOracle("OPEN");
