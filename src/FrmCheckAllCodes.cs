@@ -767,6 +767,8 @@ namespace AlmeVo
                     removeIdMap.Add(id, tmpcodes);
                     codesRemove.Add(id);
                 }
+                // A code value that moves in counts as a survivor value for the next dropped type.
+                else if (!cboCodes.Text.EndsWith("UDFs")) codesNew.Add(id, codesOld[id]);
             }
             string rid;
             // The dispatch uses the same database_type setting as the load step. Oracle is
@@ -840,16 +842,20 @@ namespace AlmeVo
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
                         {
-                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Resource"))
                         {
-                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                     }
@@ -876,13 +882,17 @@ namespace AlmeVo
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
                             {
-                                // Moves each assignment of the old value onto the matching
-                                // survivor value and the surviving type in a single statement.
+                                // Drops the old assignment of a project that already holds a
+                                // survivor value, then moves the others onto the matching one.
+                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
+                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
@@ -898,16 +908,6 @@ namespace AlmeVo
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
                                     cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Project"))
-                                {
-                                    cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId;
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Resource"))
-                                {
-                                    cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId;
                                     cmd.ExecuteNonQuery();
                                 }
                             }
@@ -1012,16 +1012,20 @@ namespace AlmeVo
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
                         {
-                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Resource"))
                         {
-                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                     }
@@ -1045,11 +1049,15 @@ namespace AlmeVo
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
                             {
+                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
+                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
@@ -1063,16 +1071,6 @@ namespace AlmeVo
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
                                     cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Project"))
-                                {
-                                    cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId;
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Resource"))
-                                {
-                                    cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId;
                                     cmd.ExecuteNonQuery();
                                 }
                             }
@@ -1173,16 +1171,20 @@ namespace AlmeVo
                         }
                         else if (cboCodes.Text.StartsWith("Project"))
                         {
-                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                         else if (cboCodes.Text.StartsWith("Resource"))
                         {
-                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
-                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
+                            cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
                     }
@@ -1206,11 +1208,15 @@ namespace AlmeVo
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
                             {
+                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
+                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
+                                cmd.ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
@@ -1224,16 +1230,6 @@ namespace AlmeVo
                                 if (cboCodes.Text.EndsWith("UDFs"))
                                 {
                                     cmd.CommandText = "DELETE FROM UDFVALUE WHERE fk_id = " + oldId + " AND udf_type_id in (" + typeIdsToGo.Trim(',') + ")";
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Project"))
-                                {
-                                    cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId;
-                                    cmd.ExecuteNonQuery();
-                                }
-                                else if (cboCodes.Text.StartsWith("Resource"))
-                                {
-                                    cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId;
                                     cmd.ExecuteNonQuery();
                                 }
                             }

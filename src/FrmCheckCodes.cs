@@ -652,6 +652,8 @@ namespace AlmeVo
                         removeIdMap.Add(key, currentName);
                         needToRemove.Add(key);
                     }
+                    // A value that moves in counts as a survivor value for the next dropped type.
+                    else topCodes.Add(key, otherCodes[key]);
                 }
 
                 if (settings.getSetting("database_type").Equals("Oracle")) currentName = consolidateOracleActvCode((int)currItem.Tag, currItem.SubItems[2].Text, sb.ToString(), otherCodes, needToRemove, removeIdMap);
@@ -686,9 +688,9 @@ namespace AlmeVo
         /// typeIdsToGo: ,id1,id2, - the type ids to be removed
         /// codesNew: key is code id, value is code short name
         /// TASKACTV.actv_code_type_id, TASKACTV.actv_code_id, ACTVCODE.actv_code_id, ACTVTYPE.actv_code_type_id
-        /// 1) update TASKACTV set actv_code_type_id = typeId where actv_code_id in (keys of codesNew not in codesRemove)
-        /// 2) update ACTVCODE set actv_code_type_id = typeId where actv_code_id in (keys of codesNew not in codesRemove)
-        /// 3) update TASKACTV set actv_code_type_id = typeId, actv_code_id = removeIdMap[actv_code_id] where actv_code_id = keys in removeIdMap
+        /// 1) update ACTVCODE set actv_code_type_id = typeId where actv_code_id in (keys of codesNew not in codesRemove)
+        /// 2) update TASKACTV set actv_code_type_id = typeId where actv_code_id in (the same keys), once the assignments of activities already holding typeId are deleted
+        /// 3) update TASKACTV set actv_code_type_id = typeId, actv_code_id = removeIdMap[actv_code_id] where actv_code_id = keys in removeIdMap, likewise
         /// 4) delete from actvcode where actv_code_id = keys in removeIdMap
         /// 5) delete from actvcode where actv_code_id in (codesRemove)
         /// 6) delete from ACTVTYPE where actv_code_type_id in (typeIdsToGo)
@@ -725,9 +727,11 @@ namespace AlmeVo
                     // A failure here is only logged, and the merge carries on to the deletes.
                     try
                     {
-                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
-                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
                     catch (Exception exc2)
@@ -744,21 +748,17 @@ namespace AlmeVo
                         item = s;
                         try
                         {
-                            // An assignment is repointed to the matching survivor value. If the
-                            // activity already holds that value, the update fails on a duplicate
-                            // key. The check for this is a text match on the message. The old
-                            // assignment is then deleted, and this id is not added to sb.
+                            // An assignment is repointed to the matching survivor value. Where the
+                            // activity already holds a survivor value, the old assignment is deleted
+                            // first, so the update meets no duplicate key.
+                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
                         }catch(Exception exc2){
                             exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
-                            if (exc.Message.Contains("duplicate key"))
-                            {
-                                cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item;
-                                cmd.ExecuteNonQuery();
-                            }
                         }                        
                     }
                     // Only ids whose update succeeded are in sb. If none succeeded, sb is empty
@@ -825,9 +825,11 @@ namespace AlmeVo
                 {
                     try
                     {
-                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
-                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
                     catch (Exception exc2)
@@ -844,6 +846,8 @@ namespace AlmeVo
                         item = s;
                         try
                         {
+                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
@@ -852,11 +856,6 @@ namespace AlmeVo
                         {
                             exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
-                            if (exc.Message.Contains("ORA-00001"))
-                            {
-                                cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item;
-                                cmd.ExecuteNonQuery();
-                            }
                         }
                     }
                     cmd.CommandText = "DELETE FROM ACTVCODE WHERE actv_code_id in (" + sb.ToString() + ")";
@@ -915,9 +914,11 @@ namespace AlmeVo
                 {
                     try
                     {
-                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
-                        cmd.ExecuteNonQuery();
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
                     catch (Exception exc2)
@@ -934,6 +935,8 @@ namespace AlmeVo
                         item = s;
                         try
                         {
+                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
+                            cmd.ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
@@ -942,11 +945,6 @@ namespace AlmeVo
                         {
                             exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
-                            if (exc.Message.Contains("UNIQUE constraint"))
-                            {
-                                cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item;
-                                cmd.ExecuteNonQuery();
-                            }
                         }
                     }
                     cmd.CommandText = "DELETE FROM ACTVCODE WHERE actv_code_id in (" + sb.ToString() + ")";

@@ -167,6 +167,27 @@ namespace AlmeVo.Tests
         }
 
         [Theory]
+        [InlineData("Activity Codes")]
+        [InlineData("Project Codes")]
+        [InlineData("Resource Codes")]
+        public void EveryRecordKeepsOneValueOfTheSurvivorAndNoShortNameIsDoubled(string kind)
+        {
+            // Survivor 3 holds CON, DES; type 1 DES, COM; type 2 COM. Records 1001, 1004 and 1006 hold two types.
+            string sql = "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name) VALUES(11,1,'DES'),(12,1,'COM'),(21,2,'COM'),(31,3,'CON'),(32,3,'DES');"
+                + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(1001,3,32),(1001,1,12),(1002,1,11),(1003,1,12),(1004,3,31),(1004,1,11),(1005,2,21),(1006,1,12),(1006,2,21);"
+                + "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1;SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1";
+            if (!kind.StartsWith("Activity")) sql = sql.Replace("ACTVCODE", "PCATVAL").Replace("TASKACTV", "PROJPCAT").Replace("actv_code_id", "proj_catg_id").Replace("actv_code_type_id", "proj_catg_type_id").Replace("short_name", "proj_catg_short_name").Replace("task_id", "proj_id");
+            if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
+            string[] q = sql.Split(';');
+            string db = Db("sqlite", "INSERT INTO ACTVTYPE(actv_code_type_id,actv_code_type,actv_code_type_scope,proj_id) VALUES(1,'Phase','AS_Project',10),(2,'Phase','AS_Project',20),(3,'Phase','AS_Global',null);"
+                + "INSERT INTO PCATTYPE(proj_catg_type_id,proj_catg_type) VALUES(1,'Phase'),(2,'Phase'),(3,'Phase');INSERT INTO RCATTYPE(rsrc_catg_type_id,rsrc_catg_type) VALUES(1,'Phase'),(2,'Phase'),(3,'Phase');" + q[0] + ";" + q[1]);
+            if (kind.StartsWith("Activity")) using (Dialogs d = new Dialogs()) MergeActvCodes("Phase");
+            else MergeCodes(kind, "Phase");
+            Assert.Equal("12|3|COM,31|3|CON,32|3|DES", Rows(db, q[2]));
+            Assert.Equal("1001|3|32,1002|3|32,1003|3|12,1004|3|31,1005|3|12,1006|3|12", Rows(db, q[3]));
+        }
+
+        [Theory]
         [InlineData("Project UDFs", "PROJECT", "sqlite")]
         [InlineData("Resource UDFs", "RSRC", "sqlite")]
         [InlineData("Activity UDFs", "TASK", "sqlite")]
