@@ -844,8 +844,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -853,8 +852,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -884,15 +882,13 @@ namespace AlmeVo
                             {
                                 // Drops the old assignment of a project that already holds a
                                 // survivor value, then moves the others onto the matching one.
-                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_id = @oldId AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
-                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = @oldId AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
@@ -1014,8 +1010,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1023,8 +1018,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1049,15 +1043,13 @@ namespace AlmeVo
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
                             {
-                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_id = @oldId AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
-                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = @oldId AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
@@ -1173,8 +1165,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id in (" + sb.ToString() + ") AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1182,8 +1173,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id in (" + sb.ToString() + ") AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1208,15 +1198,13 @@ namespace AlmeVo
                             }
                             else if (cboCodes.Text.StartsWith("Project"))
                             {
-                                cmd.CommandText = "DELETE FROM PROJPCAT WHERE proj_catg_id = " + oldId + " AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_id = @oldId AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + ", proj_catg_id = " + removeIdMap[oldId] + " WHERE proj_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }
                             else if (cboCodes.Text.StartsWith("Resource"))
                             {
-                                cmd.CommandText = "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = " + oldId + " AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = " + typeId + ")";
-                                cmd.ExecuteNonQuery();
+                                SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_id = @oldId AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@oldId", oldId, "@typeId", typeId).ExecuteNonQuery();
                                 cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + ", rsrc_catg_id = " + removeIdMap[oldId] + " WHERE rsrc_catg_id = " + oldId;
                                 cmd.ExecuteNonQuery();
                             }

@@ -729,8 +729,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                        cmd.ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -751,8 +750,7 @@ namespace AlmeVo
                             // An assignment is repointed to the matching survivor value. Where the
                             // activity already holds a survivor value, the old assignment is deleted
                             // first, so the update meets no duplicate key.
-                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_id = @oldId AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@oldId", item, "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
@@ -827,8 +825,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                        cmd.ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -846,8 +843,7 @@ namespace AlmeVo
                         item = s;
                         try
                         {
-                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_id = @oldId AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@oldId", item, "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
@@ -916,8 +912,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id in (" + sb.ToString() + ") AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                        cmd.ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -935,8 +930,7 @@ namespace AlmeVo
                         item = s;
                         try
                         {
-                            cmd.CommandText = "DELETE FROM TASKACTV WHERE actv_code_id = " + item + " AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = " + typeId + ")";
-                            cmd.ExecuteNonQuery();
+                            Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_id = @oldId AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@oldId", item, "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
