@@ -2744,7 +2744,7 @@ namespace AlmeVo
                 else if (dr.GetValue(i) is double || dr.GetValue(i) is decimal)
                   sb.Append(",").Append(Math.Round(dr.GetDecimal(i), 2));
                 else
-                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i).Replace("'", "''"), destDBType));
+                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i), destDBType));
               }
               sb.Append(")");
               // Only the result of the last insert is kept and returned.
@@ -2775,7 +2775,7 @@ namespace AlmeVo
                 else if (dr.GetValue(i) is double || dr.GetValue(i) is decimal)
                   sb.Append(",").Append(Math.Round(dr.GetDecimal(i), 2));
                 else
-                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i).Replace("'", "''"), destDBType));
+                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i), destDBType));
               }
               sb.Append(")");
               result = AlmeVo.Shares.Common.createObject(sb.ToString(), connDest, destDBType);
@@ -2805,7 +2805,7 @@ namespace AlmeVo
                 else if (dr.GetValue(i) is double || dr.GetValue(i) is decimal)
                   sb.Append(",").Append(Math.Round(dr.GetDecimal(i), 2));
                 else
-                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i).Replace("'", "''"), destDBType));
+                  sb.Append(",").Append(AlmeVo.Shares.Common.addEscape(dr.GetString(i), destDBType));
               }
               sb.Append(")");
               result = AlmeVo.Shares.Common.createObject(sb.ToString(), connDest, destDBType);

@@ -372,7 +372,7 @@ namespace AlmeVo.Shares
                                                 sbSql.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                         }
                                         else if (reader.GetName(i).Equals("clndr_name"))
-                                            sbSql.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                            sbSql.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                         else if (reader.GetName(i).ToLower().Equals("clndr_data"))
                                         {
                                             ASCIIEncoding asciiEncoding = new ASCIIEncoding();

@@ -330,7 +330,7 @@ namespace AlmeVo.Shares
                     strData = pcatTreesRef[pcatRefId].Split('|');
                     hb_proj_short = strData[0];
                     proj_name = strData[4];
-                    pcatTypeId = Convert.ToInt32(strData[2]);
+                    pcatTypeId = Convert.ToInt32(strData[1]);
                     if (pcatTypes.ContainsKey(pcatTypeId))
                         pcatTypeId = pcatTypes[pcatTypeId];
                     else
@@ -339,10 +339,9 @@ namespace AlmeVo.Shares
                     {
                         pcatDestId = val;
                         strData = pcatTreesDest[pcatDestId].Split('|');
-                        strData[1] = Convert.ToString(pcatTypeId);
                         // Only target entries whose last field is "5000" can match here. Every
                         // value inserted below is recorded with that marker, so a later source
-                        // value with the same short name is not inserted a second time.
+                        // value with the same short name and type is not inserted a second time.
                         if (strData[0].Equals(hb_proj_short) && Convert.ToInt32(strData[1]) == pcatTypeId && strData[5].Equals("5000"))
                         {
                             isFound = true;

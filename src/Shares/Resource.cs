@@ -725,7 +725,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("unit_name,guid,tmpl_guid".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             }
@@ -778,7 +778,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("unit_name,guid,tmpl_guid".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             }
@@ -831,7 +831,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("unit_name,guid,tmpl_guid".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             }
@@ -916,7 +916,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("shift_name,guid,create_user".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             } //if (reader.GetValue(i) != DBNull.Value)
@@ -969,7 +969,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("shift_name,guid,create_user".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             } //if (reader.GetValue(i) != DBNull.Value)
@@ -1022,7 +1022,7 @@ namespace AlmeVo.Shares
                                             strBuilder.Append(",'").Append(reader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("shift_name,guid,create_user".Contains(reader.GetName(i).ToLower()))
-                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i).Replace("'", "''"), destDBType));
+                                        strBuilder.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                     else
                                         strBuilder.Append(",'").Append(reader.GetValue(i)).Append("'");
                             } //if (reader.GetValue(i) != DBNull.Value)
@@ -1595,7 +1595,7 @@ namespace AlmeVo.Shares
                                                 strBuilder.Append(",'").Append(srcReader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                         }
                                         else if ("rsrc_short_name,rsrc_name,rsrc_title_name,rsrc_notes,guid,tmpl_guid".Contains(srcReader.GetName(i)))
-                                            strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i).Replace("'", "''"), destDBType));
+                                            strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i), destDBType));
                                         else
                                             strBuilder.Append(",'").Append(srcReader.GetValue(i)).Append("'");
                                     }
@@ -1689,7 +1689,7 @@ namespace AlmeVo.Shares
                                                 strBuilder.Append(",'").Append(srcReader.GetDateTime(i).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                         }
                                         else if ("rsrc_short_name,rsrc_name,rsrc_title_name,rsrc_notes,guid,tmpl_guid".Contains(srcReader.GetName(i)))
-                                            strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i).Replace("'", "''"), destDBType));
+                                            strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i), destDBType));
                                         else
                                             strBuilder.Append(",'").Append(srcReader.GetValue(i)).Append("'");
                                     }

@@ -140,7 +140,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(oraReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("task_name,guid,tmpl_guid".Contains(oraReader.GetName(col).ToLower()))
-                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col), destDBType));
                                     else
                                         cmdInsert.Append(",'").Append(oraReader.GetValue(col).ToString().Replace("'", "''")).Append("'");
                                 }
@@ -223,7 +223,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(sqlReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("task_name,guid,tmpl_guid".Contains(sqlReader.GetName(col).ToLower()))
-                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col), destDBType));
                                     else
                                         cmdInsert.Append(",'").Append(sqlReader.GetValue(col).ToString().Replace("'", "''")).Append("'");
                                 }
@@ -301,7 +301,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(sqlReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else if ("task_name,guid,tmpl_guid".Contains(sqlReader.GetName(col)))
-                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col), destDBType));
                                     else
                                         cmdInsert.Append(",'").Append(sqlReader.GetValue(col).ToString().Replace("'", "''")).Append("'");
                                 }
@@ -1243,7 +1243,7 @@ namespace AlmeVo.Shares
                                     }
                                     else
                                     {
-                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col), destDBType));
                                     }
                                 }
                             }
@@ -1418,7 +1418,7 @@ namespace AlmeVo.Shares
                                     }
                                     else
                                     {
-                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col), destDBType));
                                     }
                                 }
                             }
@@ -1827,7 +1827,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(oraReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else
-                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(oraReader.GetString(col), destDBType));
                             }
                             // The key uses the destination type id and fk id. For example, type 12
                             // on task 340 becomes "12-340".
@@ -1913,7 +1913,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(sqlReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else
-                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col), destDBType));
                             }
                             uniqueKey = nUdf_type_id_dest + "-" + nFk_id_dest;
                             if (nFk_id_dest > 0 && !udfValueSet.Contains(uniqueKey))
@@ -1991,7 +1991,7 @@ namespace AlmeVo.Shares
                                             cmdInsert.Append(",'").Append(sqlReader.GetDateTime(col).ToString("yyyy-MM-dd HH:mm:ss")).Append("'");
                                     }
                                     else
-                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col).Replace("'", "''"), destDBType));
+                                        cmdInsert.Append(",").Append(Common.addEscape(sqlReader.GetString(col), destDBType));
                             }
                             uniqueKey = nUdf_type_id_dest + "-" + nFk_id_dest;
                             if (nFk_id_dest > 0 && !udfValueSet.Contains(uniqueKey))

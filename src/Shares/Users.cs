@@ -97,7 +97,7 @@ namespace AlmeVo.Shares {
                                         // list, so any column name that appears inside the list
                                         // text is routed through addEscape.
                                         if ("user_name,guid,email_srv_user_name,actual_name,email_addr,email_srv_passwd,passwd".Contains(myReader.GetName(i).ToLower())) {
-                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i).Replace("'", "''"), destDBType));
+                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i), destDBType));
                                             continue;
                                         }
                                         sb.Append(",'").Append(myReader.GetValue(i).ToString().Replace("'", "''")).Append("'");
@@ -169,7 +169,7 @@ namespace AlmeVo.Shares {
                                             continue;
                                         }
                                         if ("user_name,guid,email_srv_user_name,actual_name,email_addr,email_srv_passwd,passwd".Contains(myReader.GetName(i).ToLower())) {
-                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i).Replace("'", "''"), destDBType));
+                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i), destDBType));
                                             continue;
                                         }
                                         sb.Append(",'").Append(myReader.GetValue(i).ToString().Replace("'", "''")).Append("'");
@@ -237,7 +237,7 @@ namespace AlmeVo.Shares {
                                             continue;
                                         }
                                         if ("user_name,guid,email_srv_user_name,actual_name,email_addr,email_srv_passwd,passwd".Contains(myReader.GetName(i))) {
-                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i).Replace("'", "''"), destDBType));
+                                            sb.Append(",").Append(Common.addEscape(myReader.GetString(i), destDBType));
                                             continue;
                                         }
                                         sb.Append(",'").Append(myReader.GetValue(i).ToString().Replace("'", "''")).Append("'");
@@ -709,7 +709,7 @@ namespace AlmeVo.Shares {
             string result;
             string[] args = profData.Split(new char[] { '\t' });
             StringBuilder sb = new StringBuilder("INSERT INTO PROFILE(prof_id,default_flag,superuser_flag,scope_type,prof_name) VALUES(");
-            sb.Append(prof_id).Append(",'").Append(args[0].Replace("'", "''")).Append("','").Append(args[1].Replace("'", "''")).Append("','").Append(args[2].Replace("'", "''")).Append("',").Append(Common.addEscape(args[3].Replace("'", "''"), dbType)).Append(")");
+            sb.Append(prof_id).Append(",'").Append(args[0].Replace("'", "''")).Append("','").Append(args[1].Replace("'", "''")).Append("','").Append(args[2].Replace("'", "''")).Append("',").Append(Common.addEscape(args[3], dbType)).Append(")");
             result = Common.createObject(sb.ToString(), conn, dbType);
             // Any result longer than one character is treated as an error and logged.
             if (result.Length > 1) {

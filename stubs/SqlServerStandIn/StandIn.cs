@@ -573,7 +573,9 @@ namespace SqlServerStandIn
                                 case TypeAffinity.Null: break;
                                 case TypeAffinity.Int64: row[i] = r.GetInt64(i); break;
                                 case TypeAffinity.Double: row[i] = r.GetDouble(i); break;
-                                case TypeAffinity.Blob: var b = new byte[r.GetBytes(i, 0, null, 0, 0)]; r.GetBytes(i, 0, b, 0, b.Length); row[i] = b; break;
+                                // CALENDAR.clndr_data is text on SQL Server: the program reads it with GetString.
+                                case TypeAffinity.Blob: var b = new byte[r.GetBytes(i, 0, null, 0, 0)]; r.GetBytes(i, 0, b, 0, b.Length);
+                                    row[i] = names[i].Equals("clndr_data", StringComparison.OrdinalIgnoreCase) ? Encoding.UTF8.GetString(b) : (object)b; break;
                                 default:
                                     string s = r.GetString(i);
                                     DateTime d;

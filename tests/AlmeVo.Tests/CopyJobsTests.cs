@@ -60,22 +60,23 @@ namespace AlmeVo.Tests
 
         static string src, dest;
 
-        // The source is a SQLite file or the Oracle service COPYSRC (files beside the tests); the
-        // destination a SQLite file, or one served by the SQL Server stand-in at host.
-        static FrmCopyProjects Open(frmMain main, string menu, string srcType = "SQLite", string host = "", string destSql = "")
+        // The source is a SQLite file, the Oracle service COPYSRC (files beside the tests) or one
+        // served by the SQL Server stand-in at host; the destination a SQLite file, or one served by
+        // the stand-in at host.
+        static FrmCopyProjects Open(frmMain main, string menu, string srcType = "SQLite", string host = "", string destSql = "", string srcSql = "")
         {
             src = TestUtil.NewDb("copysrc");
             dest = TestUtil.NewDb("copydest");
-            TestUtil.Exec(src, Source);
+            TestUtil.Exec(src, Source + srcSql);
             TestUtil.Exec(dest, Dest + destSql);
             File.WriteAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "COPYSRC.db"), "");
             File.Copy(src, Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "COPYSRC.ADMUSER.db"), true);
             TestUtil.Click(main, menu);
             FrmCopyProjects form = main.OwnedForms.OfType<FrmCopyProjects>().Last();
             TestUtil.Field<ComboBox>(form, "cboDBType").SelectedItem = srcType;
-            TestUtil.Field<TextBox>(form, "txtHostname").Text = "localhost";
+            TestUtil.Field<TextBox>(form, "txtHostname").Text = srcType == "MS SQL Server" ? host : "localhost";
             TestUtil.Field<ComboBox>(form, "cbInstance").Text = "COPYSRC";
-            if (srcType == "SQLite") TestUtil.Field<TextBox>(form, "txtDatabase").Text = src;
+            if (srcType != "Oracle") TestUtil.Field<TextBox>(form, "txtDatabase").Text = srcType == "SQLite" ? src : Path.GetFileNameWithoutExtension(src);
             TestUtil.Click(form, "btnTestSrc");
             TestUtil.Click(form, "btnGoDest");
             TestUtil.Field<ComboBox>(form, "cboDestDBType").SelectedItem = host == "" ? "SQLite" : "MS SQL Server";
@@ -84,6 +85,17 @@ namespace AlmeVo.Tests
             TestUtil.Click(form, "btnDestTest");
             TestUtil.Click(form, "btnProjects");
             return form;
+        }
+
+        // Copies the project of the given grid row into the checked root EPS; returns the messages.
+        static string Copy(FrmCopyProjects form, int row)
+        {
+            TestUtil.Field<DataGridView>(form, "gridProjects").Rows[row].Cells[0].Value = true;
+            TestUtil.Click(form, "btnGoTransfer");
+            TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
+            TestUtil.Click(form, "btnToTransfer");
+            TestUtil.Click(form, "btnStartCopy");
+            return TestUtil.Field<TextBox>(form, "txtMesg").Text;
         }
 
         static string Rows(string sql)
@@ -220,6 +232,56 @@ namespace AlmeVo.Tests
             }
             main.Dispose();
             Assert.Equal(rows, Rows(sql));
+        }
+
+        [Fact]
+        public void CopyProjectsStoresAnApostropheOnce()
+        {
+            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "",
+                    "UPDATE TASK SET task_name='Owner''s design review';");
+                Assert.EndsWith("...done.\r\n", Copy(form, 1));
+            }
+            main.Dispose();
+            server.Stop();
+            Assert.Equal("Owner's design review", Rows("SELECT task_name FROM TASK"));
+        }
+
+        [Fact]
+        public void CopyProjectsFromSqlServerCopiesTheCalendars()
+        {
+            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
+                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host), 1));
+                Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+            }
+            main.Dispose();
+            server.Stop();
+            Assert.Equal("1|Standard|<c>,2|P1 Days|<d>", Rows("SELECT clndr_id,clndr_name,CAST(clndr_data AS TEXT) FROM CALENDAR"));
+            Assert.Equal("2|1,1|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
+        }
+
+        [Fact]
+        public void CopyProjectCodesAddsACodeWhoseShortNameAnotherTypeHas()
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyProjectCodes", srcSql: "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,seq_num,proj_catg_short_name,proj_catg_name) VALUES(29,27,2,'N','Northern');");
+                d.Answers.Enqueue(DialogResult.Yes);
+                TestUtil.Click(form, "btnProjCodes");
+            }
+            main.Dispose();
+            Assert.Equal("1|1N,2|2L,3|2N", Rows("SELECT proj_catg_id,proj_catg_type_id||proj_catg_short_name FROM PCATVAL ORDER BY 1"));
         }
     }
 }
