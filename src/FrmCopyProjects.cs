@@ -3244,6 +3244,7 @@ namespace AlmeVo
           }
           txtMesg3.Text += "The operation of copying UDFs is completed.\r\n";
 
+          AlmeVo.Shares.UDF.checkUDFValues(connDest, cboDestDBType.Text);
           txtMesg3.Text += "Synchronizing UDFValue table is completed.";
         }
         else

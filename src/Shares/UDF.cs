@@ -450,7 +450,7 @@ namespace AlmeVo.Shares
                 }
                 dr.Close();
                 sb = new StringBuilder("SELECT a.udf_type_id,b.table_name, b.udf_type_name, a.fk_id FROM UDFVALUE a");
-                sb.Append(" left join UDFTYPE b on a.udf_type_id=b.udf_type_id where a.udf_type_id>21 order by udf_type_id");
+                sb.Append(" left join UDFTYPE b on a.udf_type_id=b.udf_type_id where a.udf_type_id>21 order by a.udf_type_id");
                 ((SQLiteCommand)comm).CommandText = sb.ToString();
                 dr = ((SQLiteCommand)comm).ExecuteReader();
                 while (dr.Read())

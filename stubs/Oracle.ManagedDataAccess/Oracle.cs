@@ -217,6 +217,9 @@ namespace Oracle.ManagedDataAccess.Client
                     ? "'" + d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'" : "'" + m.Groups[1].Value + "'";
             }, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bnvl2\s*\(([^,()]+),([^,()]+),([^,()]+)\)", "(CASE WHEN $1 IS NOT NULL THEN $2 ELSE $3 END)", RegexOptions.IgnoreCase);
+            // ORDER BY a bare name takes the select list's column of that name, as the server does.
+            if (Regex.IsMatch(sql, @"\bORDER\s+BY\s+\w+\s*$", RegexOptions.IgnoreCase))
+                sql = Regex.Replace(sql, @"^(\s*SELECT\b(?:(?!\bFROM\b).)*?\b(\w+\.)(\w+)\b.*\bORDER\s+BY\s+)\3\s*$", "$1$2$3", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             return Regex.Replace(sql, @"^\s*DELETE\s+(?!FROM\b)", "DELETE FROM ", RegexOptions.IgnoreCase);
         }
 

@@ -618,6 +618,9 @@ namespace SqlServerStandIn
             }
             string s = Regex.Replace(sb.ToString(), @"\bOPTION\s*\(\s*MAXRECURSION\s+\d+\s*\)", "", I);
             s = Regex.Replace(s, @"@@version\b", "'" + Server.Version + SQLiteConnection.SQLiteVersion + "'", I);
+            // ORDER BY a bare name takes the select list's column of that name, as the server does.
+            if (Regex.IsMatch(s, @"\bORDER\s+BY\s+\w+\s*$", I))
+                s = Regex.Replace(s, @"^(\s*SELECT\b(?:(?!\bFROM\b).)*?\b(\w+\.)(\w+)\b.*\bORDER\s+BY\s+)\3\s*$", "$1$2$3", I);
             return Regex.Replace(s, @"^\s*DELETE\s+(?!FROM\b)", "DELETE FROM ", I);
         }
     }

@@ -283,5 +283,21 @@ namespace AlmeVo.Tests
             main.Dispose();
             Assert.Equal("1|1N,2|2L,3|2N", Rows("SELECT proj_catg_id,proj_catg_type_id||proj_catg_short_name FROM PCATVAL ORDER BY 1"));
         }
+
+        [Fact]
+        public void CopyUdfsMovesTheValuesOfASecondTypeOntoTheBuiltInTypeOfItsName()
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                FrmCopyProjects form = Open(main, "mnuCopyUDFs", destSql: "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(3,'TASK','user_text_2','Note','FT_TEXT'),(31,'TASK','user_text_2','Note','FT_TEXT');"
+                    + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_text) VALUES(31,1,1,'a'),(31,2,1,'b');");
+                d.Answers.Enqueue(DialogResult.Yes);
+                TestUtil.Click(form, "btnCopyUDFs");
+            }
+            main.Dispose();
+            Assert.Equal("3|1|a,3|2|b", Rows("SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 2"));
+        }
     }
 }
