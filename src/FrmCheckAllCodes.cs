@@ -723,8 +723,8 @@ namespace AlmeVo
             tmpcodes = codes.ToString();
             // Sorts the cached values into those of the survivor (codesNew) and those of the types
             // being dropped (codesOld). Both map value id to the text that decides whether two
-            // values are the same. Dictionary.Add throws if one value id turns up twice in the
-            // same map.
+            // values are the same. A UDF record holding values of two dropped types is kept once,
+            // with the first one found.
             foreach (string codevalue in codeValues)
             {
                 arr = Regex.Split(codevalue, @"\^\^");
@@ -737,7 +737,7 @@ namespace AlmeVo
                     else if (flag.Contains("DATE")) typeName = arr[3];
                     else typeName = arr[5];
                     if (arr[0].Equals(topcode.Tag.ToString())) codesNew.Add(arr[1], typeName);
-                    else if (tmpcodes.Contains("," + arr[0] + ",")) codesOld.Add(arr[1], typeName);
+                    else if (tmpcodes.Contains("," + arr[0] + ",") && !codesOld.ContainsKey(arr[1])) codesOld.Add(arr[1], typeName);
                 }
                 else
                 {
@@ -829,6 +829,10 @@ namespace AlmeVo
                 }
                 conn = settings.getConnection(false);
                 cmd = new SqlCommand("", conn);
+                // A record holding values of two dropped UDF types keeps the first type's only.
+                string[] dropIds = typeIdsToGo.Trim(',').Split(',');
+                for (int i = 1; cboCodes.Text.EndsWith("UDFs") && i < dropIds.Length; i++)
+                    for (int j = 0; j < i; j++) SettingsCommand.create(settings, "DELETE FROM UDFVALUE WHERE udf_type_id = @dropId AND fk_id in (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = @keptId)", "@dropId", dropIds[i], "@keptId", dropIds[j]).ExecuteNonQuery();
                 if (sb.Length > 0)
                 {
                     // A failure here is only logged, and the merge goes on to the repointing and
@@ -844,7 +848,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT t.proj_id FROM PROJPCAT t WHERE t.proj_catg_type_id = @typeId OR (t.proj_catg_type_id < PROJPCAT.proj_catg_type_id AND t.proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -852,7 +856,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT t.rsrc_id FROM RSRCRCAT t WHERE t.rsrc_catg_type_id = @typeId OR (t.rsrc_catg_type_id < RSRCRCAT.rsrc_catg_type_id AND t.rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -997,6 +1001,10 @@ namespace AlmeVo
                 }
                 conn = settings.getOracleConnection();
                 cmd = new OracleCommand("", conn);
+                // A record holding values of two dropped UDF types keeps the first type's only.
+                string[] dropIds = typeIdsToGo.Trim(',').Split(',');
+                for (int i = 1; cboCodes.Text.EndsWith("UDFs") && i < dropIds.Length; i++)
+                    for (int j = 0; j < i; j++) SettingsCommand.create(settings, "DELETE FROM UDFVALUE WHERE udf_type_id = @dropId AND fk_id in (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = @keptId)", "@dropId", dropIds[i], "@keptId", dropIds[j]).ExecuteNonQuery();
                 if (sb.Length > 0)
                 {
                     try
@@ -1010,7 +1018,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT t.proj_id FROM PROJPCAT t WHERE t.proj_catg_type_id = @typeId OR (t.proj_catg_type_id < PROJPCAT.proj_catg_type_id AND t.proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1018,7 +1026,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT t.rsrc_id FROM RSRCRCAT t WHERE t.rsrc_catg_type_id = @typeId OR (t.rsrc_catg_type_id < RSRCRCAT.rsrc_catg_type_id AND t.rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1152,6 +1160,10 @@ namespace AlmeVo
                 }
                 conn = settings.getSQLiteConnection();
                 cmd = new SQLiteCommand("", conn);
+                // A record holding values of two dropped UDF types keeps the first type's only.
+                string[] dropIds = typeIdsToGo.Trim(',').Split(',');
+                for (int i = 1; cboCodes.Text.EndsWith("UDFs") && i < dropIds.Length; i++)
+                    for (int j = 0; j < i; j++) SettingsCommand.create(settings, "DELETE FROM UDFVALUE WHERE udf_type_id = @dropId AND fk_id in (SELECT fk_id FROM UDFVALUE WHERE udf_type_id = @keptId)", "@dropId", dropIds[i], "@keptId", dropIds[j]).ExecuteNonQuery();
                 if (sb.Length > 0)
                 {
                     try
@@ -1165,7 +1177,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE PCATVAL SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT proj_id FROM PROJPCAT WHERE proj_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM PROJPCAT WHERE proj_catg_type_id <> @typeId AND proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId) AND proj_id in (SELECT t.proj_id FROM PROJPCAT t WHERE t.proj_catg_type_id = @typeId OR (t.proj_catg_type_id < PROJPCAT.proj_catg_type_id AND t.proj_catg_id in (SELECT proj_catg_id FROM PCATVAL WHERE proj_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE PROJPCAT SET proj_catg_type_id = " + typeId + " WHERE proj_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }
@@ -1173,7 +1185,7 @@ namespace AlmeVo
                         {
                             cmd.CommandText = "UPDATE RCATVAL SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
-                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT rsrc_id FROM RSRCRCAT WHERE rsrc_catg_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                            SettingsCommand.create(settings, "DELETE FROM RSRCRCAT WHERE rsrc_catg_type_id <> @typeId AND rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId) AND rsrc_id in (SELECT t.rsrc_id FROM RSRCRCAT t WHERE t.rsrc_catg_type_id = @typeId OR (t.rsrc_catg_type_id < RSRCRCAT.rsrc_catg_type_id AND t.rsrc_catg_id in (SELECT rsrc_catg_id FROM RCATVAL WHERE rsrc_catg_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                             cmd.CommandText = "UPDATE RSRCRCAT SET rsrc_catg_type_id = " + typeId + " WHERE rsrc_catg_id in (" + sb.ToString() + ")";
                             cmd.ExecuteNonQuery();
                         }

@@ -689,7 +689,7 @@ namespace AlmeVo
         /// codesNew: key is code id, value is code short name
         /// TASKACTV.actv_code_type_id, TASKACTV.actv_code_id, ACTVCODE.actv_code_id, ACTVTYPE.actv_code_type_id
         /// 1) update ACTVCODE set actv_code_type_id = typeId where actv_code_id in (keys of codesNew not in codesRemove)
-        /// 2) update TASKACTV set actv_code_type_id = typeId where actv_code_id in (the same keys), once the assignments of activities already holding typeId are deleted
+        /// 2) update TASKACTV set actv_code_type_id = typeId where actv_code_id in (the same keys), once the assignments of activities already holding typeId, or a moved value of a lower type id, are deleted
         /// 3) update TASKACTV set actv_code_type_id = typeId, actv_code_id = removeIdMap[actv_code_id] where actv_code_id = keys in removeIdMap, likewise
         /// 4) delete from actvcode where actv_code_id = keys in removeIdMap
         /// 5) delete from actvcode where actv_code_id in (codesRemove)
@@ -729,7 +729,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT t.task_id FROM TASKACTV t WHERE t.actv_code_type_id = @typeId OR (t.actv_code_type_id < TASKACTV.actv_code_type_id AND t.actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -825,7 +825,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT t.task_id FROM TASKACTV t WHERE t.actv_code_type_id = @typeId OR (t.actv_code_type_id < TASKACTV.actv_code_type_id AND t.actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
@@ -912,7 +912,7 @@ namespace AlmeVo
                     {
                         cmd.CommandText = "UPDATE ACTVCODE SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
-                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT task_id FROM TASKACTV WHERE actv_code_type_id = @typeId)", "@typeId", typeId).ExecuteNonQuery();
+                        Shares.SettingsCommand.create(settings, "DELETE FROM TASKACTV WHERE actv_code_type_id <> @typeId AND actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId) AND task_id in (SELECT t.task_id FROM TASKACTV t WHERE t.actv_code_type_id = @typeId OR (t.actv_code_type_id < TASKACTV.actv_code_type_id AND t.actv_code_id in (SELECT actv_code_id FROM ACTVCODE WHERE actv_code_type_id = @typeId)))", "@typeId", typeId).ExecuteNonQuery();
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }

@@ -95,8 +95,12 @@ namespace AlmeVo.Tests
                     // Later, so the confirmation can be answered while Consolidate runs.
                     f.BeginInvoke((MethodInvoker)(() =>
                     {
-                        TestUtil.Click(f, "btnMerge");
-                        result = TestUtil.Field<Label>(f, "lblResult").Text;
+                        try
+                        {
+                            TestUtil.Click(f, "btnMerge");
+                            result = TestUtil.Field<Label>(f, "lblResult").Text;
+                        }
+                        catch (Exception e) { result = e.ToString(); }
                         f.Close();
                     }));
                     return true;
@@ -172,9 +176,9 @@ namespace AlmeVo.Tests
         [InlineData("Resource Codes")]
         public void EveryRecordKeepsOneValueOfTheSurvivorAndNoShortNameIsDoubled(string kind)
         {
-            // Survivor 3 holds CON, DES; type 1 DES, COM; type 2 COM. Records 1001, 1004 and 1006 hold two types.
-            string sql = "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name) VALUES(11,1,'DES'),(12,1,'COM'),(21,2,'COM'),(31,3,'CON'),(32,3,'DES');"
-                + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(1001,3,32),(1001,1,12),(1002,1,11),(1003,1,12),(1004,3,31),(1004,1,11),(1005,2,21),(1006,1,12),(1006,2,21);"
+            // Survivor 3 holds CON, DES; type 1 DES, COM; type 2 COM, ENG. Records 1001, 1004, 1006 and 1007 hold two types.
+            string sql = "INSERT INTO ACTVCODE(actv_code_id,actv_code_type_id,short_name) VALUES(11,1,'DES'),(12,1,'COM'),(21,2,'COM'),(22,2,'ENG'),(31,3,'CON'),(32,3,'DES');"
+                + "INSERT INTO TASKACTV(task_id,actv_code_type_id,actv_code_id) VALUES(1001,3,32),(1001,1,12),(1002,1,11),(1003,1,12),(1004,3,31),(1004,1,11),(1005,2,21),(1006,1,12),(1006,2,21),(1007,1,12),(1007,2,22),(1008,2,22);"
                 + "SELECT actv_code_id,actv_code_type_id,short_name FROM ACTVCODE ORDER BY 1;SELECT task_id,actv_code_type_id,actv_code_id FROM TASKACTV ORDER BY 1";
             if (!kind.StartsWith("Activity")) sql = sql.Replace("ACTVCODE", "PCATVAL").Replace("TASKACTV", "PROJPCAT").Replace("actv_code_id", "proj_catg_id").Replace("actv_code_type_id", "proj_catg_type_id").Replace("short_name", "proj_catg_short_name").Replace("task_id", "proj_id");
             if (kind.StartsWith("Resource")) sql = sql.Replace("PROJPCAT", "RSRCRCAT").Replace("PCAT", "RCAT").Replace("proj_", "rsrc_");
@@ -183,8 +187,8 @@ namespace AlmeVo.Tests
                 + "INSERT INTO PCATTYPE(proj_catg_type_id,proj_catg_type) VALUES(1,'Phase'),(2,'Phase'),(3,'Phase');INSERT INTO RCATTYPE(rsrc_catg_type_id,rsrc_catg_type) VALUES(1,'Phase'),(2,'Phase'),(3,'Phase');" + q[0] + ";" + q[1]);
             if (kind.StartsWith("Activity")) using (Dialogs d = new Dialogs()) MergeActvCodes("Phase");
             else MergeCodes(kind, "Phase");
-            Assert.Equal("12|3|COM,31|3|CON,32|3|DES", Rows(db, q[2]));
-            Assert.Equal("1001|3|32,1002|3|32,1003|3|12,1004|3|31,1005|3|12,1006|3|12", Rows(db, q[3]));
+            Assert.Equal("12|3|COM,22|3|ENG,31|3|CON,32|3|DES", Rows(db, q[2]));
+            Assert.Equal("1001|3|32,1002|3|32,1003|3|12,1004|3|31,1005|3|12,1006|3|12,1007|3|12,1008|3|22", Rows(db, q[3]));
         }
 
         [Theory]
@@ -197,12 +201,12 @@ namespace AlmeVo.Tests
         [InlineData("Resource UDFs", "RSRC", "Oracle")]
         public void UdfTypesOfOneLabelAreMergedIntoTheLastOne(string kind, string table, string dbType)
         {
-            string db = Db(dbType, "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(1,'" + table + "','user_field_1','Region','FT_TEXT'),(2,'" + table + "','user_field_2','Region','FT_TEXT'),(3,'" + table + "','user_field_3','Cost','FT_TEXT'),(4,'PROJISSU','user_field_4','Region','FT_TEXT');"
-                + "INSERT INTO UDFVALUE(udf_type_id,fk_id,udf_text) VALUES(1,100,'N'),(1,101,'S'),(1,103,'S'),(2,100,'N'),(2,102,'W'),(3,100,'x'),(3,101,'y'),(4,100,'N');"
+            string db = Db(dbType, "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(5,'" + table + "','user_field_0','Region','FT_TEXT'),(1,'" + table + "','user_field_1','Region','FT_TEXT'),(2,'" + table + "','user_field_2','Region','FT_TEXT'),(3,'" + table + "','user_field_3','Cost','FT_TEXT'),(4,'PROJISSU','user_field_4','Region','FT_TEXT');"
+                + "INSERT INTO UDFVALUE(udf_type_id,fk_id,udf_text) VALUES(1,100,'N'),(1,101,'S'),(1,103,'S'),(2,100,'N'),(2,102,'W'),(3,100,'x'),(3,101,'y'),(4,100,'N'),(1,105,'R5'),(5,105,'R6');"
                 + "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,proj_catg_short_name) VALUES(100,7,'P');INSERT INTO RCATVAL(rsrc_catg_id,rsrc_catg_type_id,rsrc_catg_short_name) VALUES(100,7,'R');");
             Assert.Equal("The selected code [Region] has been merged.", MergeCodes(kind, "Region"));
             Assert.Equal("2,3,4", Rows(db, "SELECT udf_type_id FROM UDFTYPE ORDER BY 1"));
-            Assert.Equal("2|100|N,2|101|S,2|102|W,2|103|S,3|100|x,3|101|y,4|100|N", Rows(db, "SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 1,2"));
+            Assert.Equal("2|100|N,2|101|S,2|102|W,2|103|S,2|105|R6,3|100|x,3|101|y,4|100|N", Rows(db, "SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 1,2"));
             Assert.Equal("100|P,100|R", Rows(db, "SELECT proj_catg_id,proj_catg_short_name FROM PCATVAL UNION ALL SELECT rsrc_catg_id,rsrc_catg_short_name FROM RCATVAL"));
         }
     }
