@@ -309,10 +309,11 @@ namespace AlmeVo
                     {
                         udfIds = new StringBuilder();
                         // Appends ^^text^^number, with empty strings for database nulls. UDF rows
-                        // with the same type and the same text and number as a row already cached
-                        // are skipped, so only one copy of each value is kept.
+                        // with the same type and the same date, text and number as a row already
+                        // cached are skipped, so only one copy of each value is kept.
                         udfIds.Append("^^").Append(sdr.GetValue(4) != null && sdr.GetValue(4) != DBNull.Value ? sdr.GetString(4) : "").Append("^^").Append(sdr.GetValue(5) != null && sdr.GetValue(5) != DBNull.Value ? sdr.GetValue(5) : "");
-                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(udfIds.ToString()));
+                        string key = "^^" + sdr.GetValue(3) + udfIds.ToString();
+                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(key));
                         if (string.IsNullOrEmpty(one))
                         {
                             sb.Append(udfIds.ToString());
@@ -403,7 +404,8 @@ namespace AlmeVo
                     {
                         udfIds = new StringBuilder();
                         udfIds.Append("^^").Append(sdr.GetValue(4) != null && sdr.GetValue(4) != DBNull.Value ? sdr.GetString(4) : "").Append("^^").Append(sdr.GetValue(5) != null && sdr.GetValue(5) != DBNull.Value ? sdr.GetValue(5) : "");
-                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(udfIds.ToString()));
+                        string key = "^^" + sdr.GetValue(3) + udfIds.ToString();
+                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(key));
                         if (string.IsNullOrEmpty(one))
                         {
                             sb.Append(udfIds.ToString());
@@ -489,7 +491,8 @@ namespace AlmeVo
                     {
                         udfIds = new StringBuilder();
                         udfIds.Append("^^").Append(sdr.GetValue(4) != null && sdr.GetValue(4) != DBNull.Value ? sdr.GetString(4) : "").Append("^^").Append(sdr.GetValue(5) != null && sdr.GetValue(5) != DBNull.Value ? sdr.GetValue(5) : "");
-                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(udfIds.ToString()));
+                        string key = "^^" + sdr.GetValue(3) + udfIds.ToString();
+                        string one = codeValues.Find(x => x.StartsWith(sdr.GetInt32(1) + "^^") && x.EndsWith(key));
                         if (string.IsNullOrEmpty(one))
                         {
                             sb.Append(udfIds.ToString());

@@ -56,11 +56,12 @@ namespace AlmeVo.Tests
             return string.Join(",", TestUtil.Rows(db, sql));
         }
 
+        /// <summary>Focuses and selects the row of that text, as a click does, so its values show.</summary>
         static void Select(Form f, string name)
         {
             ListViewItem item = TestUtil.Field<ListView>(f, "lstActvCodes").Items.Cast<ListViewItem>().First(i => i.Text == name);
-            item.Selected = true;
             item.Focused = true;
+            item.Selected = true;
         }
 
         /// <summary>Misc › Check and consolidate Actvity Codes: select the name, Consolidate (a Dialogs answers).</summary>
@@ -78,8 +79,8 @@ namespace AlmeVo.Tests
             return result;
         }
 
-        /// <summary>Misc › Check and consolidate Codes: choose the kind, select the name, Consolidate, Yes.</summary>
-        static string MergeCodes(string kind, string name)
+        /// <summary>Misc › Check and consolidate Codes: choose the kind, select the name, Consolidate, Yes; or else read the values shown.</summary>
+        static string MergeCodes(string kind, string name, bool merge = true)
         {
             string result = null;
             frmMain main = new frmMain();
@@ -97,8 +98,8 @@ namespace AlmeVo.Tests
                     {
                         try
                         {
-                            TestUtil.Click(f, "btnMerge");
-                            result = TestUtil.Field<Label>(f, "lblResult").Text;
+                            if (merge) TestUtil.Click(f, "btnMerge");
+                            result = merge ? TestUtil.Field<Label>(f, "lblResult").Text : string.Join(",", TestUtil.Field<ListView>(f, "lstValues").Items.Cast<ListViewItem>().Select(i => i.Text));
                         }
                         catch (Exception e) { result = e.ToString(); }
                         f.Close();
@@ -208,6 +209,17 @@ namespace AlmeVo.Tests
             Assert.Equal("2,3,4", Rows(db, "SELECT udf_type_id FROM UDFTYPE ORDER BY 1"));
             Assert.Equal("2|100|N,2|101|S,2|102|W,2|103|S,2|105|R6,3|100|x,3|101|y,4|100|N", Rows(db, "SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 1,2"));
             Assert.Equal("100|P,100|R", Rows(db, "SELECT proj_catg_id,proj_catg_short_name FROM PCATVAL UNION ALL SELECT rsrc_catg_id,rsrc_catg_short_name FROM RCATVAL"));
+        }
+
+        [Theory]
+        [InlineData("sqlite")]
+        [InlineData("mssql")]
+        [InlineData("Oracle")]
+        public void EveryDateOfADateUdfIsShown(string dbType)
+        {
+            Db(dbType, "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(1,'PROJECT','user_field_1','Due','FT_END_DATE');"
+                + "INSERT INTO UDFVALUE(udf_type_id,fk_id,udf_date) VALUES(1,100,'2024-01-02'),(1,101,'2024-03-04');");
+            Assert.Equal(2, MergeCodes("Project UDFs", "Due", false).Split(',').Count(v => v.Contains("2024")));
         }
     }
 }
