@@ -158,12 +158,12 @@ namespace AlmeVo
                 {
                     // enumerate database argument
                     string sysSchemas = "SYS,SYSTEM,DBSNMP,DIP,EXFSYS,OUTLN,TSMSYS";
-                    if (!sysSchemas.Contains(arg.Trim().ToUpper()) && !arg.Contains("'"))
+                    if (Array.IndexOf(sysSchemas.Split(','), arg.Trim().ToUpper()) < 0 && !arg.Contains("'"))
                     {
                         if (string.IsNullOrEmpty(name))
                         {
                             DateTime d = DateTime.Now;
-                            name = "ORACLE_" + arg.Trim().ToUpper() + "_" + d.Year + d.Month + d.Day;
+                            name = "ORACLE_" + arg.Trim().ToUpper() + "_" + d.ToString("yyyyMMddHHmmss");
                             schemas = "''" + arg.Trim().ToUpper() + "''";
                         }
                         else
@@ -222,6 +222,7 @@ namespace AlmeVo
                 }
                 catch (Exception ex){
                     Console.WriteLine(DateTime.Now.ToLongTimeString() + ": Backup failed. \n" + ex.Message);
+                    Environment.ExitCode = 1;
                 }finally{
                     if(cmd !=null) cmd.Dispose();
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -74,16 +75,39 @@ namespace AlmeVo.Tests
             main.Dispose();
         }
 
+        // Runs AlmeVo.exe -backup; returns its exit code and what it printed.
+        static int CommandLineBackup(out string output)
+        {
+            Process p = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Folder, "AlmeVo.exe") + "\" -backup") { UseShellExecute = false, RedirectStandardOutput = true });
+            output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return p.ExitCode;
+        }
+
         [Fact]
         public void CommandLineBackupWritesTheDumpAndRecordsIt()
         {
             NewOracle("OPEN");
-            Process p = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Folder, "AlmeVo.exe") + "\" -backup") { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            Assert.Contains("Backup is complete", output);
-            Assert.True(File.Exists(Path.Combine(Backups, BackupFile())));
-            Assert.Equal(Backups + "\\" + BackupFile(), new Settings_Util().getSetting("lastBackupFile"));
+            // SNMP is a schema of its own, though the system schema DBSNMP holds its name
+            File.Copy(Adm, Path.Combine(Folder, "ORCL.SNMP.db"));
+            new Settings_Util().saveSetting("database", "ADMUSER,SNMP");
+            string output;
+            // a second backup on the same day writes a dump of its own
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(0, CommandLineBackup(out output));
+                Assert.Contains("Backup is complete", output);
+                Thread.Sleep(1000);
+            }
+            string[] dumps = Directory.GetFiles(Backups, "ORACLE_ADMUSER_" + DateTime.Now.ToString("yyyyMMdd") + "*.DMP");
+            Assert.Equal(2, dumps.Length);
+            string last = new Settings_Util().getSetting("lastBackupFile").Replace("\\", "/");
+            Assert.Contains(last, dumps);
+            Assert.Contains(". . exported schema SNMP", File.ReadAllText(Path.ChangeExtension(last, ".LOG")));
+            // a failed export ends the process with an error
+            new Settings_Util().saveSetting("backupLocation", Path.Combine(Backups, "missing"));
+            Assert.NotEqual(0, CommandLineBackup(out output));
+            Assert.Contains("Backup failed", output);
         }
 
         [Fact]
