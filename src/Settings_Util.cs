@@ -64,7 +64,7 @@ namespace AlmeVo
                 String pwd = settings.Settings.password.Substring(ivLen);
                 settings.Settings.password = DesCrypto.Decrypt(Convert.FromBase64String(pwd), sa);
             }
-            password = settings.Settings.password;
+            if (settings.Settings.password.Length > 0) password = settings.Settings.password;
             conn_str = buildConnectionString();
         }
 

@@ -88,10 +88,13 @@ namespace AlmeVo.Tests
         public void TheConnectionWindowSavesWhatSettingsUtilReadsAndTestsTheDatabase()
         {
             string db = TestUtil.NewDb("connection");
+            File.Delete(SettingsFile);
             frmMain main = new frmMain();
             main.Show();
             TestUtil.Click(main, "mnuMSSQLSettings");
             FrmConnection conn = (FrmConnection)main.OwnedForms[0];
+            // no password saved yet: the default one is offered
+            Assert.Equal("Prima123Vera", TestUtil.Field<TextBox>(conn, "txtPassword").Text);
             TestUtil.Field<ComboBox>(conn, "cboDBType").SelectedIndex = 1;
             TestUtil.Field<TextBox>(conn, "txtHostname").Text = "dbhost";
             TestUtil.Field<ComboBox>(conn, "cbInstance").Text = "SQLExpress";
