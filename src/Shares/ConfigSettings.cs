@@ -13,7 +13,7 @@ namespace AlmeVo.Shares
     {
         /// <summary>
         /// Holds the settings in memory; WriteSetting changes only this copy and never saves it,
-        /// while RemoveSetting reloads and saves the file on its own.
+        /// while RemoveSetting removes the key from this copy and saves it to the file.
         /// </summary>
         private XmlDocument doc;
         private string xmlFullPath;
@@ -192,10 +192,9 @@ namespace AlmeVo.Shares
         /// <param name="key">The setting's key name.</param>
         public void RemoveSetting(string key)
         {
-            // Works on a fresh copy loaded from disk, not on doc, so unsaved WriteSetting changes
-            // are neither seen nor kept, and the in-memory doc still holds the removed key
-            // afterwards.
-            XmlDocument doc = loadConfigDocument();
+            // Works on the in-memory doc, so earlier WriteSetting changes are saved with it and
+            // the removed key is gone from it too.
+            XmlDocument doc = this.doc;
 
             XmlNode xnode = doc.SelectSingleNode("//applicationSettings//cyber.Properties.Settings");
             try

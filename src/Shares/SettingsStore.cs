@@ -165,7 +165,7 @@ namespace AlmeVo.Shares
         public void Save()
         {
             if (FileName.Trim() == string.Empty) throw new Exception("No FileName has been specified");
-            Directory.CreateDirectory(Path.GetDirectoryName(_FileName));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_FileName)));
 
             using (StreamWriter sr = new StreamWriter(_FileName))
             {

@@ -61,7 +61,7 @@ namespace AlmeVo.Shares
                 msEncrypt, key.CreateEncryptor(), CryptoStreamMode.Write);
             StreamWriter msEncryptWriter = new StreamWriter(encStream);
             //Write all data to the stream.
-            msEncryptWriter.WriteLine(data);
+            msEncryptWriter.Write(data);
             //Release the handles to the streams
             msEncryptWriter.Close();
             encStream.Close();
@@ -79,8 +79,8 @@ namespace AlmeVo.Shares
             CryptoStream decStream = new CryptoStream(
                 msDecrypt, key.CreateDecryptor(), CryptoStreamMode.Read);
             StreamReader msDecryptWriter = new StreamReader(decStream);
-            //Read a line from the stream.
-            string outString = msDecryptWriter.ReadLine();
+            //Read all data from the stream.
+            string outString = msDecryptWriter.ReadToEnd();
 
             //Release the handles to the streams
             msDecryptWriter.Close();
@@ -106,7 +106,7 @@ namespace AlmeVo.Shares
                 case SymmetricAlgorimthType.TripleDES:
                     return new TripleDESCryptoServiceProvider();
                 default:
-                    return new DESCryptoServiceProvider();
+                    return new RijndaelManaged();
             }
         }
         #endregion
