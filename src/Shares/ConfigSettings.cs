@@ -12,8 +12,8 @@ namespace AlmeVo.Shares
     public class ConfigSettings
     {
         /// <summary>
-        /// Holds the settings in memory; WriteSetting changes only this copy and never saves it,
-        /// while RemoveSetting removes the key from this copy and saves it to the file.
+        /// Holds the settings in memory; WriteSetting and RemoveSetting change this copy and save
+        /// it to the file.
         /// </summary>
         private XmlDocument doc;
         private string xmlFullPath;
@@ -179,6 +179,7 @@ namespace AlmeVo.Shares
 
                     xnode.AppendChild(xelem);
                 }
+                doc.Save(xmlFullPath);
             }
             catch
             {
@@ -192,8 +193,7 @@ namespace AlmeVo.Shares
         /// <param name="key">The setting's key name.</param>
         public void RemoveSetting(string key)
         {
-            // Works on the in-memory doc, so earlier WriteSetting changes are saved with it and
-            // the removed key is gone from it too.
+            // Works on the in-memory doc, so the removed key is gone from it too.
             XmlDocument doc = this.doc;
 
             XmlNode xnode = doc.SelectSingleNode("//applicationSettings//cyber.Properties.Settings");
