@@ -12,8 +12,8 @@ namespace AlmeVo.Shares
     public class ConfigSettings
     {
         /// <summary>
-        /// Holds the settings in memory; WriteSetting changes only this copy and never saves it,
-        /// while RemoveSetting reloads and saves the file on its own.
+        /// Holds the settings in memory; WriteSetting and RemoveSetting change this copy and save
+        /// it to the file.
         /// </summary>
         private XmlDocument doc;
         private string xmlFullPath;
@@ -179,6 +179,7 @@ namespace AlmeVo.Shares
 
                     xnode.AppendChild(xelem);
                 }
+                doc.Save(xmlFullPath);
             }
             catch
             {
@@ -192,10 +193,8 @@ namespace AlmeVo.Shares
         /// <param name="key">The setting's key name.</param>
         public void RemoveSetting(string key)
         {
-            // Works on a fresh copy loaded from disk, not on doc, so unsaved WriteSetting changes
-            // are neither seen nor kept, and the in-memory doc still holds the removed key
-            // afterwards.
-            XmlDocument doc = loadConfigDocument();
+            // Works on the in-memory doc, so the removed key is gone from it too.
+            XmlDocument doc = this.doc;
 
             XmlNode xnode = doc.SelectSingleNode("//applicationSettings//cyber.Properties.Settings");
             try
