@@ -398,10 +398,10 @@ namespace AlmeVo
                             {
                                 DateTime now = DateTime.Now;
                                 // The first schema not excluded names the dump and log files, and
-                                // the date has no zero padding, so 2 March gives a suffix like
-                                // 202432 and a backup on the same day overwrites the previous file
-                                // of that name.
-                                backupFile = "ORACLE_" + schema.Trim().ToUpper() + "_" + now.Year + now.Month + now.Day;
+                                // the date is zero padded, so 2 March gives a suffix like 20240302
+                                // and a backup on the same day overwrites the previous file of that
+                                // name.
+                                backupFile = "ORACLE_" + schema.Trim().ToUpper() + "_" + now.Year + now.Month.ToString("00") + now.Day.ToString("00");
                                 // Quotes are doubled because this list is spliced into a PL/SQL
                                 // string literal below; with two schemas APP and ADM the filter
                                 // text becomes IN (''APP'',''ADM'') inside the literal, which
@@ -433,14 +433,14 @@ namespace AlmeVo
                         ocom.ExecuteNonQuery();
                         sqlStr = new StringBuilder(" DECLARE \n");
                         // The block waits for the job and detaches, so ExecuteNonQuery returns
-                        // only when the export finishes; errors are written with dbms_output and
-                        // swallowed by WHEN OTHERS, so the success message below is shown even if
-                        // the job failed inside PL/SQL.
+                        // only when the export finishes; WHEN OTHERS writes errors with dbms_output,
+                        // stops the job and raises the error again, so a failed job lands in the
+                        // catch below.
                         sqlStr.Append(" h1 NUMBER;\n")
                         .Append(" job_state VARCHAR2(30);\n")
                         .Append(" BEGIN\n")
                         .Append("  h1 := DBMS_DATAPUMP.OPEN('EXPORT','SCHEMA',NULL,'Drarotro_Export','LATEST');\n")
-                        .Append("  DBMS_DATAPUMP.ADD_FILE(h1,'").Append(backupFile).Append(".DMP','MY_DIR');\n")
+                        .Append("  DBMS_DATAPUMP.ADD_FILE(h1,'").Append(backupFile).Append(".DMP','MY_DIR',reusefile=>1);\n")
                         .Append("  DBMS_DATAPUMP.add_file (handle=>h1,")
                             .Append("     filename=>'").Append(backupFile).Append(".LOG',")
                             .Append("     DIRECTORY=>'MY_DIR',filetype=>DBMS_DATAPUMP.ku$_file_type_log_file );\n")
@@ -454,6 +454,7 @@ namespace AlmeVo
                     .Append("    dbms_output.put_line(dbms_utility.format_error_backtrace());\n")
                     .Append("    dbms_output.put_line(dbms_utility.format_call_stack());\n")
                     .Append("    dbms_datapump.stop_job(h1);\n")
+                    .Append("    RAISE;\n")
                     .Append(" END;");
 
                         ocom.CommandText = sqlStr.ToString();
@@ -536,10 +537,9 @@ namespace AlmeVo
             {
                 OracleConnection oconn = null;
                 OracleCommand ocom = null;
-                // The directory and file name are split from the server-side path typed here;
-                // Directory.GetParent only parses the string and the path need not exist on this
-                // machine.
-                backupDirectory = Directory.GetParent(txtBackupFile.Text).ToString();
+                // The directory and file name are split from the server-side path typed here, at
+                // its last backslash or slash, so the path need not exist on this machine.
+                backupDirectory = txtBackupFile.Text.Substring(0, Math.Max(0, Math.Max(txtBackupFile.Text.LastIndexOf("\\"), txtBackupFile.Text.LastIndexOf("/"))));
                 int fileIndex = txtBackupFile.Text.LastIndexOf("\\");
                 // Backslash is tried first, then forward slash, so both Windows and Unix server
                 // paths work; a bare name with neither becomes the whole file name.
@@ -619,6 +619,7 @@ namespace AlmeVo
                     .Append("    dbms_output.put_line(dbms_utility.format_error_backtrace());\n")
                     .Append("    dbms_output.put_line(dbms_utility.format_call_stack());\n")
                     .Append("    dbms_datapump.stop_job(h1);\n")
+                    .Append("    RAISE;\n")
                     .Append(" END;");
                     ocom.CommandText = strSql.ToString();
                     ocom.CommandTimeout = 7200;
@@ -632,12 +633,9 @@ namespace AlmeVo
                 finally
                 {
                     if (ocom != null)
-                    {
                         ocom.Dispose();
-                        // The connection is closed only when a command was created; if opening or
-                        // creating the command failed, nothing is closed here.
+                    if (oconn != null)
                         oconn.Close();
-                    }
                 }
             }
             else

@@ -16,8 +16,8 @@
 // Oracle syntax the program sends is rewritten: TO_DATE('text','mask') -> the text as
 // 'yyyy-MM-dd HH:mm:ss', nvl2(a,b,c), DELETE without FROM, START WITH … CONNECT BY PRIOR … (walked
 // here), :name binds. DBMS_DATAPUMP blocks: EXPORT writes each filtered schema (an image of its
-// file) into the dump file of the directory, plus a log; IMPORT reads it back into the remapped
-// schema with TABLE_EXISTS_ACTION. Errors come back as OracleException "ORA-nnnnn: … (SQLite text)".
+// file) into the dump file of the directory (an existing one only with reusefile=>1), plus a log;
+// IMPORT reads it back into the remapped schema with TABLE_EXISTS_ACTION. Errors come back as OracleException "ORA-nnnnn: … (SQLite text)".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -327,7 +327,9 @@ namespace Oracle.ManagedDataAccess.Client
                 }
                 if (Regex.IsMatch(s, @"^(DECLARE|BEGIN)\b.*\bDBMS_DATAPUMP\.", RegexOptions.IgnoreCase | RegexOptions.Singleline))
                 {
-                    DataPump.Run(c, s);
+                    // A WHEN OTHERS handler without RAISE ends the block quietly, as on the server.
+                    try { DataPump.Run(c, s); }
+                    catch (Exception) when (Regex.IsMatch(s, @"\bWHEN\s+OTHERS\b(?!.*\bRAISE\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline)) { }
                     return -1;
                 }
                 using (var q = Sq(s)) return q.ExecuteNonQuery();
@@ -426,6 +428,8 @@ namespace Oracle.ManagedDataAccess.Client
                     case "ADD_FILE":
                         string f = Path.Combine(Dir(c, a[1]), a[0]);
                         if (m.Groups[2].Value.ToLower().Contains("log_file")) log = f; else dump = f;
+                        if (mode == "EXPORT" && dump == f && File.Exists(f) && !Regex.IsMatch(m.Groups[2].Value, @"reusefile\s*=>\s*1", RegexOptions.IgnoreCase))
+                            throw new OracleException("ORA-39001: invalid argument value\nORA-39000: bad dump file specification\nORA-31641: unable to create dump file \"" + f + "\"\nORA-27038: created file already exists");
                         break;
                     case "METADATA_FILTER": schemas.AddRange(Regex.Matches(a[1], "'([^']*)'").Cast<Match>().Select(x => x.Groups[1].Value.ToUpper())); break;
                     case "METADATA_REMAP": remap[a[1]] = a[2].ToUpper(); break;

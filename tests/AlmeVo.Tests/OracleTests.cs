@@ -46,7 +46,7 @@ namespace AlmeVo.Tests
         static string BackupFile()
         {
             DateTime d = DateTime.Now;
-            return "ORACLE_ADMUSER_" + d.Year + d.Month + d.Day + ".DMP";
+            return "ORACLE_ADMUSER_" + d.ToString("yyyyMMdd") + ".DMP";
         }
 
         [Fact]
@@ -66,10 +66,18 @@ namespace AlmeVo.Tests
             NewOracle("OPEN");
             frmMain main = new frmMain();
             main.Show();
-            using (Dialogs d = new Dialogs())
-                TestUtil.Click(main, "mnuOracleBackup");
+            // A second backup the same day replaces the first.
+            for (int i = 0; i < 2; i++)
+                using (Dialogs d = new Dialogs())
+                    TestUtil.Click(main, "mnuOracleBackup");
             Assert.StartsWith("Backup is complete", Message(TestUtil.Field<Form>(main, "frmOracle")));
             Assert.True(File.Exists(Path.Combine(Backups, BackupFile())));
+            Assert.Equal(Backups + "\\" + BackupFile(), new Settings_Util().getSetting("lastBackupFile"));
+            // A backup folder the server lacks fails the export; the last backup stays recorded.
+            new Settings_Util().saveSetting("backupLocation", Path.Combine(Backups, "missing"));
+            using (Dialogs d = new Dialogs())
+                TestUtil.Click(main, "mnuOracleBackup");
+            Assert.StartsWith("Backup failed", Message(TestUtil.Field<Form>(main, "frmOracle")));
             Assert.Equal(Backups + "\\" + BackupFile(), new Settings_Util().getSetting("lastBackupFile"));
             main.Dispose();
         }
@@ -110,6 +118,19 @@ namespace AlmeVo.Tests
             string newUser = Path.Combine(Folder, "ORCL.NEWUSER.db");
             Assert.Equal("8.3.0", TestUtil.Scalar(newUser, "SELECT database_version FROM PREFER"));
             Assert.Equal("1,2,3", string.Join(",", TestUtil.Rows(newUser, "SELECT proj_id FROM PROJECT ORDER BY 1")));
+            // A dump missing on the server, then the settings of a SQLite database: each restore fails and says so.
+            for (int i = 0; i < 2; i++)
+            {
+                using (Dialogs d = new Dialogs())
+                {
+                    d.Answers.Enqueue(DialogResult.Yes);
+                    TestUtil.Click(main, "mnuOracleRestore");
+                }
+                TestUtil.Field<TextBox>(oracle, "txtBackupFile").Text = Backups + "\\missing.DMP";
+                TestUtil.Click(oracle, "btnOK");
+                Assert.StartsWith("Restore failure with error", Message(oracle));
+                TestUtil.UseDatabase("sqlite", TestUtil.NewDb("other"));
+            }
             main.Dispose();
         }
 
