@@ -129,7 +129,7 @@ namespace AlmeVo
                 this.settings = new Settings_Util();
                 string str;
                 string ver;
-                SqlConnection conn = settings.getConnection(false);
+                SqlConnection conn = settings.getConnection(true);
                 SqlCommand cmd = null;
                 OpenFileDialog ofd = new OpenFileDialog();
                 ofd.Title = "Please select a backup file to restore.";
@@ -140,56 +140,58 @@ namespace AlmeVo
                 if (!string.IsNullOrEmpty(settings.getSetting("backupLocation"))) {
                     destDir = settings.getSetting("backupLocation");
                 } else {
-                    destDir = System.IO.Directory.GetCurrentDirectory() + "\\"
-                            + settings.getDatabase() + ".bak";
+                    destDir = System.IO.Directory.GetCurrentDirectory();
                 }
                 ofd.InitialDirectory = destDir;
                 if (ofd.ShowDialog() == DialogResult.OK && ofd.CheckFileExists) {
                     restoreFile = ofd.FileName;
                     this.txtMesg.Text = "The database is restoring, please wait...";
                     this.Refresh();
-                    sqlBuilder = new StringBuilder(
-                            "Restore filelistonly from disk=@restoreFile");
-                    cmd = new SqlCommand(sqlBuilder.ToString(), conn);
-                    cmd.Parameters.AddWithValue("@restoreFile", restoreFile);
-                    cmd.CommandTimeout = 7200;
-                    SqlDataReader re = cmd.ExecuteReader();
-                    logicalFileName = "";
-                    logicalLogFileName = "";
-                    int i = 0;
-                    while (re.Read()) {
-                        if (i == 0)
-                            logicalFileName = re.GetString(0);
-                        else if (i == 1)
-                            logicalLogFileName = re.GetString(0);
-                        i++;
-                    }
-                    re.Dispose();
-                    sqlBuilder = new StringBuilder();
-                    sqlBuilder.Append("RESTORE DATABASE [")
-                        .Append(settings.getDatabase())
-                        .Append("] FROM DISK=@restoreFile WITH REPLACE");
-                    if (!string.IsNullOrEmpty(logicalFileName)
-                            && !string.IsNullOrEmpty(logicalLogFileName)) {
-                        sqlBuilder.Append(",MOVE @logicalFileName TO @dataFile");
-                        cmd.Parameters.AddWithValue("@logicalFileName", logicalFileName);
-                        cmd.Parameters.AddWithValue("@dataFile", destDir + "\\" + logicalFileName + ".mdf");
-                        sqlBuilder.Append(",MOVE @logicalLogFileName TO @logFile");
-                        cmd.Parameters.AddWithValue("@logicalLogFileName", logicalLogFileName);
-                        cmd.Parameters.AddWithValue("@logFile", destDir + "\\" + logicalLogFileName + ".ldf");
-                    }
                     try {
+                        sqlBuilder = new StringBuilder(
+                                "Restore filelistonly from disk=@restoreFile");
+                        cmd = new SqlCommand(sqlBuilder.ToString(), conn);
+                        cmd.Parameters.AddWithValue("@restoreFile", restoreFile);
+                        cmd.CommandTimeout = 7200;
+                        SqlDataReader re = cmd.ExecuteReader();
+                        logicalFileName = "";
+                        logicalLogFileName = "";
+                        int i = 0;
+                        while (re.Read()) {
+                            if (i == 0)
+                                logicalFileName = re.GetString(0);
+                            else if (i == 1)
+                                logicalLogFileName = re.GetString(0);
+                            i++;
+                        }
+                        re.Dispose();
+                        sqlBuilder = new StringBuilder();
+                        sqlBuilder.Append("RESTORE DATABASE [")
+                            .Append(settings.getDatabase())
+                            .Append("] FROM DISK=@restoreFile WITH REPLACE");
+                        if (!string.IsNullOrEmpty(logicalFileName)
+                                && !string.IsNullOrEmpty(logicalLogFileName)) {
+                            sqlBuilder.Append(",MOVE @logicalFileName TO @dataFile");
+                            cmd.Parameters.AddWithValue("@logicalFileName", logicalFileName);
+                            cmd.Parameters.AddWithValue("@dataFile", destDir + "\\" + logicalFileName + ".mdf");
+                            sqlBuilder.Append(",MOVE @logicalLogFileName TO @logFile");
+                            cmd.Parameters.AddWithValue("@logicalLogFileName", logicalLogFileName);
+                            cmd.Parameters.AddWithValue("@logFile", destDir + "\\" + logicalLogFileName + ".ldf");
+                        }
                         cmd.CommandText = "Alter Database "
                                 + settings.getDatabase()
                                 + " SET SINGLE_USER WITH ROLLBACK IMMEDIATE ";
                         cmd.ExecuteNonQuery();
                         cmd.CommandText = sqlBuilder.ToString();
-                        cmd.ExecuteNonQuery();
-                        cmd.CommandText = "ALTER DATABASE "
-                                + settings.getDatabase() + " SET MULTI_USER";
-                        cmd.ExecuteNonQuery();
+                        try {
+                            cmd.ExecuteNonQuery();
+                        } finally {
+                            cmd.CommandText = "ALTER DATABASE "
+                                    + settings.getDatabase() + " SET MULTI_USER";
+                            cmd.ExecuteNonQuery();
+                        }
                         this.txtMesg.Text = "Restore is completed.";
-                        cmd.CommandText = "SELECT substring(@@version,charindex('-',@@VERSION)+1,charindex('.',@@version)-charindex('-',@@VERSION)-1 )";
+                        cmd.CommandText = "SELECT substring(@@version,charindex(' - ',@@VERSION)+3,charindex('.',@@version)-charindex(' - ',@@VERSION)-3 )";
                         ver = (String)cmd.ExecuteScalar();
 									cmd.CommandText = "Begin USE " + settings.getDatabase() 
 										+ ";exec sp_change_users_login @Action='Report';end;";
@@ -199,7 +201,7 @@ namespace AlmeVo
                             SqlConnection conn2 = settings.getConnection(false);
                             SqlCommand cmd2 = new SqlCommand();                            
                             cmd2.Parameters.AddWithValue("@login", str);
-                            if (ver.CompareTo("8") > 0) {
+                            if (Convert.ToInt32(ver) > 8) {
                                 sqlBuilder = new StringBuilder("IF NOT EXISTS(" +
 									"SELECT name FROM sys.sql_logins WHERE name = @login) "
                                     + " BEGIN CREATE LOGIN [").Append(str.Replace("]", "]]")).Append(
@@ -257,31 +259,34 @@ namespace AlmeVo
                 cmd = new SqlCommand("disable trigger TR_PROJWBS_OBSPROJ on PROJWBS", conn);
                 cmd.CommandTimeout = 7200;
                 cmd.ExecuteNonQuery();
-                              
-                cmd.CommandText = "SELECT wbs_id from projwbs where delete_session_id is not null";
-                SqlDataReader dr = cmd.ExecuteReader();
-                while (dr.Read())
-                    if (dr.GetValue(0) != DBNull.Value )
-                        list.Add(dr.GetInt32(0));
-                dr.Close();
+                SqlDataReader dr;
+                try {
+                    cmd.CommandText = "SELECT wbs_id from projwbs where delete_session_id is not null";
+                    dr = cmd.ExecuteReader();
+                    while (dr.Read())
+                        if (dr.GetValue(0) != DBNull.Value )
+                            list.Add(dr.GetInt32(0));
+                    dr.Close();
 
-                foreach (int wbsId in list)
-                {
-                    try
+                    foreach (int wbsId in list)
                     {
-                        cmd.CommandText ="delete from projwbs where delete_session_id is not null and wbs_id = 0" + wbsId;
-                        cmd.ExecuteNonQuery();
+                        try
+                        {
+                            cmd.CommandText ="delete from projwbs where delete_session_id is not null and wbs_id = 0" + wbsId;
+                            cmd.ExecuteNonQuery();
+                        }
+                        catch (Exception ex)
+                        {
+                            this.txtMesg.Text = ex.Message;
+                            this.Refresh();
+                            cmd.CommandText = "update projwbs set delete_session_id=null, delete_date=null where wbs_id=0" + wbsId;
+                            cmd.ExecuteNonQuery();
+                        }
                     }
-                    catch (Exception ex)
-                    {
-                        this.txtMesg.Text = ex.Message;
-                        this.Refresh();
-                        cmd.CommandText = "update projwbs set delete_session_id=null, delete_date=null where wbs_id=0" + wbsId;
-                        cmd.ExecuteNonQuery();
-                    }
+                } finally {
+                    cmd.CommandText = "enable trigger TR_PROJWBS_OBSPROJ on PROJWBS";
+                    cmd.ExecuteNonQuery();
                 }
-                cmd.CommandText = "enable trigger TR_PROJWBS_OBSPROJ on PROJWBS";
-                cmd.ExecuteNonQuery();
                 cmd.CommandText = "exec system_monitor";
                 cmd.ExecuteNonQuery();
                 cmd.CommandText = "exec data_monitor";

@@ -29,6 +29,7 @@ namespace SqlServerStandIn
         internal static readonly object Gate = new object(); // all statements run one at a time
         static readonly Dictionary<string, SQLiteConnection> open = new Dictionary<string, SQLiteConnection>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<string, string> DisabledTriggers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public static readonly HashSet<string> SingleUser = new HashSet<string>(StringComparer.OrdinalIgnoreCase); // databases set SINGLE_USER
         internal const string Version = "SqlServerStandIn - 15.0 on SQLite ";
 
         public static void Main(string[] a)
@@ -60,7 +61,8 @@ namespace SqlServerStandIn
             SQLiteConnection c;
             if (!open.TryGetValue(db, out c))
             {
-                c = new SQLiteConnection("Data Source=" + File(db) + ";FailIfMissing=True");
+                // master holds no tables here, but runs plain queries such as SELECT @@version.
+                c = new SQLiteConnection(db.Equals("master", StringComparison.OrdinalIgnoreCase) ? "Data Source=:memory:" : "Data Source=" + File(db) + ";FailIfMissing=True");
                 c.Open();
                 open[db] = c;
             }
@@ -456,6 +458,9 @@ namespace SqlServerStandIn
         {
             string p = Path(v, ps);
             if (!File.Exists(p)) throw new SqlError(3201, "Cannot open backup device '" + p + "'. Operating system error 2(The system cannot find the file specified.).");
+            var head = new byte[16];
+            using (var f = File.OpenRead(p)) f.Read(head, 0, 16);
+            if (Encoding.ASCII.GetString(head) != "SQLite format 3\0") throw new SqlError(3241, "The media family on device '" + p + "' is incorrectly formed. SQL Server cannot process this media family.");
             return p;
         }
 
@@ -527,7 +532,11 @@ namespace SqlServerStandIn
                 }
             }
             else if ((m = Regex.Match(st, @"^alter\s+database\s+" + Name + @"\s+set\s+(single_user|multi_user)\b", I)).Success)
-                Existing(m.Groups[1].Value); // statements run one at a time here: single/multi user changes nothing
+            {
+                // Statements run one at a time here: single/multi user is only recorded.
+                string name = Existing(m.Groups[1].Value);
+                if (m.Groups[2].Value.ToLowerInvariant() == "single_user") Server.SingleUser.Add(name); else Server.SingleUser.Remove(name);
+            }
             else if ((m = Regex.Match(st, @"^backup\s+database\s+" + Name + @"\s+to\s+" + Disk, I)).Success)
             {
                 string name = Existing(m.Groups[1].Value), p = Path(m.Groups[2].Value, ps);
@@ -544,8 +553,13 @@ namespace SqlServerStandIn
             }
             else if ((m = Regex.Match(st, @"^restore\s+database\s+" + Name + @"\s+from\s+" + Disk, I)).Success)
             {
-                // Database X always lives in <dataFolder>/X.db, so MOVE clauses change nothing.
+                // Database X always lives in <dataFolder>/X.db, so MOVE clauses only need their folder to exist.
                 string name = Unquote(m.Groups[1].Value), p = Backup(m.Groups[2].Value, ps);
+                if (name.Equals(c.Database, StringComparison.OrdinalIgnoreCase))
+                    throw new SqlError(3102, "RESTORE cannot process database '" + name + "' because it is in use by this session. It is recommended that the master database be used when performing this operation.");
+                foreach (Match mv in Regex.Matches(st, @"\bmove\s+\S+\s+to\s+(N?'(?:[^']|'')*'|@\w+)", I))
+                    if (!Directory.Exists(System.IO.Path.GetDirectoryName(Path(mv.Groups[1].Value, ps))))
+                        throw new SqlError(5133, "Directory lookup for the file \"" + Path(mv.Groups[1].Value, ps) + "\" failed with the operating system error 3(The system cannot find the path specified.).");
                 Server.Close(name);
                 File.Copy(p, Server.File(name), true);
             }

@@ -166,16 +166,32 @@ namespace AlmeVo.Tests
         {
             string name = NewDb("INSERT INTO PROJECT(proj_id) VALUES(1),(2)");
             Use(name);
-            string bak = Path.Combine(folder, name + ".bak");
+            string bak = Path.Combine(folder, name + ".bak"), bad = Path.Combine(folder, "bad.bak");
             File.Copy(Db(name), bak);
-            TestUtil.Exec(Db(name), "DELETE FROM PROJECT WHERE proj_id=1; INSERT INTO PROJECT(proj_id) VALUES(3)");
-            using (Dialogs d = new Dialogs())
+            // Once with the backup folder saved, once with none saved.
+            foreach (string location in new[] { folder, "" })
             {
-                d.Files.Enqueue(bak);
-                Assert.Equal("Restore is completed.", RunMenu("mnuMSSQLRestore"));
-                Assert.Equal("Are you sure to restore database?", d.All());
+                new Settings_Util().saveSetting("backupLocation", location);
+                TestUtil.Exec(Db(name), "DELETE FROM PROJECT WHERE proj_id=1; INSERT INTO PROJECT(proj_id) VALUES(3)");
+                using (Dialogs d = new Dialogs())
+                {
+                    d.Files.Enqueue(bak);
+                    Assert.Equal("Restore is completed.", RunMenu("mnuMSSQLRestore"));
+                    Assert.Equal("Are you sure to restore database?", d.All());
+                }
+                Assert.Equal("1,2", string.Join(",", TestUtil.Rows(Db(name), "SELECT proj_id FROM PROJECT ORDER BY 1")));
             }
-            Assert.Equal("1,2", string.Join(",", TestUtil.Rows(Db(name), "SELECT proj_id FROM PROJECT ORDER BY 1")));
+            // A file that is no backup, then a saved backup folder since removed: the restore fails,
+            // says so, can be tried again, and leaves the database to all users.
+            File.WriteAllText(bad, "no backup");
+            new Settings_Util().saveSetting("backupLocation", Path.Combine(folder, "removed"));
+            foreach (string file in new[] { bad, bak })
+                using (Dialogs d = new Dialogs())
+                {
+                    d.Files.Enqueue(file);
+                    Assert.StartsWith("Restore failure with error", RunMenu("mnuMSSQLRestore", frm => Assert.True(TestUtil.Field<Button>(frm, "btnRestore").Enabled)));
+                }
+            Assert.DoesNotContain(name, SqlServerStandIn.Server.SingleUser);
         }
 
         [Fact]
