@@ -17,7 +17,8 @@
 // 'yyyy-MM-dd HH:mm:ss', nvl2(a,b,c), DELETE without FROM, START WITH … CONNECT BY PRIOR … (walked
 // here), :name binds. DBMS_DATAPUMP blocks: EXPORT writes each filtered schema (an image of its
 // file) into the dump file of the directory (an existing one only with reusefile=>1), plus a log;
-// IMPORT reads it back into the remapped schema with TABLE_EXISTS_ACTION. Errors come back as OracleException "ORA-nnnnn: … (SQLite text)".
+// IMPORT reads it back into the remapped schema with TABLE_EXISTS_ACTION. Errors come back as
+// OracleException "ORA-nnnnn: … (SQLite text)".
 using System;
 using System.Collections;
 using System.Collections.Generic;
