@@ -381,14 +381,11 @@ namespace AlmeVo
                     if (String.IsNullOrEmpty(backupDirectoryLocation))
                         backupDirectoryLocation = "c:\\temp";
                     String[] dbSchemas = settings.getDatabase().Split(',');
-                    // The exclusion test is a substring match on this joined list, so any schema
-                    // whose upper-cased name appears inside it (for example "SYS", "DIP" or "OUT")
-                    // is skipped, not only exact names; an empty entry from a trailing comma is
-                    // also skipped because the empty string is contained in every string.
+                    // A schema is skipped when its upper-cased name is one of this list's names.
                     String noBackupSchemas = "SYS,SYSTEM,DBSNMP,DIP,EXFSYS,OUTLN,TSMSYS";
                     foreach (String schema in dbSchemas)
                     {
-                        if (!noBackupSchemas.Contains(schema.Trim().ToUpper()))
+                        if (Array.IndexOf(noBackupSchemas.Split(','), schema.Trim().ToUpper()) < 0)
                         {
 
                             // backupFile doubles as the "first schema seen" flag; if every schema

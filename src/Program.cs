@@ -163,7 +163,7 @@ namespace AlmeVo
                         if (string.IsNullOrEmpty(name))
                         {
                             DateTime d = DateTime.Now;
-                            name = "ORACLE_" + arg.Trim().ToUpper() + "_" + d.ToString("yyyyMMddHHmmss");
+                            name = "ORACLE_" + arg.Trim().ToUpper() + "_" + d.Year + d.Month.ToString("00") + d.Day.ToString("00");
                             schemas = "''" + arg.Trim().ToUpper() + "''";
                         }
                         else
@@ -194,7 +194,7 @@ namespace AlmeVo
                         .Append("  h1 := DBMS_DATAPUMP.OPEN('EXPORT','SCHEMA',NULL,'Drarotro_Export','LATEST');")
                         .Append("  DBMS_DATAPUMP.ADD_FILE(h1,'")
                         .Append(name)
-                        .Append(".DMP','MY_DIR');")
+                        .Append(".DMP','MY_DIR',reusefile=>1);")
                         .Append("  DBMS_DATAPUMP.add_file (handle=>h1,")
                         .Append("     filename=>'")
                         .Append(name)

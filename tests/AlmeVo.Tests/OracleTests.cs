@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -65,6 +64,9 @@ namespace AlmeVo.Tests
         public void BackupWritesTheDumpAndRecordsIt()
         {
             NewOracle("OPEN");
+            // SNMP is a schema of its own, though the system schema DBSNMP holds its name
+            File.Copy(Adm, Path.Combine(Folder, "ORCL.SNMP.db"));
+            new Settings_Util().saveSetting("database", "ADMUSER,SNMP");
             frmMain main = new frmMain();
             main.Show();
             // A second backup the same day replaces the first.
@@ -74,6 +76,7 @@ namespace AlmeVo.Tests
             Assert.StartsWith("Backup is complete", Message(TestUtil.Field<Form>(main, "frmOracle")));
             Assert.True(File.Exists(Path.Combine(Backups, BackupFile())));
             Assert.Equal(Backups + "\\" + BackupFile(), new Settings_Util().getSetting("lastBackupFile"));
+            Assert.Contains(". . exported schema SNMP", File.ReadAllText(Path.Combine(Backups, Path.ChangeExtension(BackupFile(), ".LOG"))));
             // A backup folder the server lacks fails the export; the last backup stays recorded.
             new Settings_Util().saveSetting("backupLocation", Path.Combine(Backups, "missing"));
             using (Dialogs d = new Dialogs())
@@ -100,18 +103,14 @@ namespace AlmeVo.Tests
             File.Copy(Adm, Path.Combine(Folder, "ORCL.SNMP.db"));
             new Settings_Util().saveSetting("database", "ADMUSER,SNMP");
             string output;
-            // a second backup on the same day writes a dump of its own
+            // a second backup on the same day replaces the first
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(0, CommandLineBackup(out output));
                 Assert.Contains("Backup is complete", output);
-                Thread.Sleep(1000);
             }
-            string[] dumps = Directory.GetFiles(Backups, "ORACLE_ADMUSER_" + DateTime.Now.ToString("yyyyMMdd") + "*.DMP");
-            Assert.Equal(2, dumps.Length);
-            string last = new Settings_Util().getSetting("lastBackupFile").Replace("\\", "/");
-            Assert.Contains(last, dumps);
-            Assert.Contains(". . exported schema SNMP", File.ReadAllText(Path.ChangeExtension(last, ".LOG")));
+            Assert.Equal(Backups + "\\" + BackupFile(), new Settings_Util().getSetting("lastBackupFile"));
+            Assert.Contains(". . exported schema SNMP", File.ReadAllText(Path.Combine(Backups, Path.ChangeExtension(BackupFile(), ".LOG"))));
             // a failed export ends the process with an error
             new Settings_Util().saveSetting("backupLocation", Path.Combine(Backups, "missing"));
             Assert.NotEqual(0, CommandLineBackup(out output));
