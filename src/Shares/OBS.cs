@@ -160,12 +160,14 @@ namespace AlmeVo.Shares
                     else if (dbType.ToLower().Equals("sqlite"))
                     {
                         sbSql = new StringBuilder("WITH recursive Hierarchy(obs_id,parent_obs_id, seq_num, obs_name,guid, obs_descr, update_date, update_user,create_date, create_user) AS ( ");
-                        sbSql.Append("SELECT obs_id,parent_obs_id, seq_num, obs_name,[guid], obs_descr, update_date, update_user,create_date, create_user FROM obs AS first WHERE parent_obs_id is null ")
+                        sbSql.Append("SELECT obs_id,parent_obs_id, seq_num, obs_name,[guid], obs_descr, update_date, update_user,create_date, create_user FROM obs AS first WHERE parent_obs_id ")
+                            .Append(obsId == 0 ? "is null" : "= @obs_id")
                             .Append(" UNION ALL ")
                             .Append("SELECT child.obs_id,child.parent_obs_id, child.seq_num, child.obs_name,child.guid, child.obs_descr, child.update_date, child.update_user,child.create_date, child.create_user FROM obs AS child ")
                             .Append("INNER JOIN Hierarchy AS parent ON child.parent_obs_id= parent.obs_id ")
                             .Append(") SELECT * FROM Hierarchy ");
                         cmd = new SQLiteCommand(sbSql.ToString(), conn);
+                        cmd.Parameters.AddWithValue("@obs_id", obsId);
                         SQLiteDataReader reader = cmd.ExecuteReader();
                         while (reader.Read())
                         {
@@ -177,12 +179,14 @@ namespace AlmeVo.Shares
                     else
                     {
                         sbSql = new StringBuilder("WITH Hierarchy(obs_id,parent_obs_id, seq_num, obs_name,[guid], obs_descr, update_date, update_user,create_date, create_user) AS ( ");
-                        sbSql.Append("SELECT obs_id,parent_obs_id, seq_num, obs_name,[guid], obs_descr, update_date, update_user,create_date, create_user FROM obs AS first WHERE parent_obs_id is null ")
+                        sbSql.Append("SELECT obs_id,parent_obs_id, seq_num, obs_name,[guid], obs_descr, update_date, update_user,create_date, create_user FROM obs AS first WHERE parent_obs_id ")
+                            .Append(obsId == 0 ? "is null" : "= @obs_id")
                             .Append(" UNION ALL ")
                             .Append("SELECT child.obs_id,child.parent_obs_id, child.seq_num, child.obs_name,child.[guid], child.obs_descr, child.update_date, child.update_user,child.create_date, child.create_user FROM obs AS child ")
                             .Append("INNER JOIN Hierarchy AS parent ON child.parent_obs_id= parent.obs_id ")
                             .Append(")SELECT * FROM Hierarchy OPTION(MAXRECURSION 32767) ");
                         cmd = new SqlCommand(sbSql.ToString(), conn);
+                        cmd.Parameters.AddWithValue("@obs_id", obsId);
                         SqlDataReader reader = cmd.ExecuteReader();
                         while (reader.Read())
                         {
@@ -271,6 +275,7 @@ namespace AlmeVo.Shares
             }
             catch (Exception ex)
             {
+                errMsg = ex.Message;
                 Common.writeLog(ex.Message, "addOBS");
             }
             return errMsg;

@@ -97,6 +97,8 @@ namespace AlmeVo.Tests
                 new[] { "IT", "Information", null }, new[] { "Dev", "Developers", "IT" })));
             Assert.Equal("Dev|Developers|IT,IT|Information|Company", string.Join(",", TestUtil.Rows(db,
                 "SELECT o.obs_name,o.obs_descr,p.obs_name FROM OBS o JOIN OBS p ON p.obs_id=o.parent_obs_id ORDER BY 1")));
+            // A sheet without the parent column fails, and says so.
+            Assert.Equal("Index was outside the bounds of the array.", Run("mnuImportCodes", "OBS", Sheet(new[] { "OBS Name", "Description" }, new[] { "QA", "Quality" })));
         }
 
         [Fact]
