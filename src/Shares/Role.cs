@@ -62,7 +62,7 @@ namespace AlmeVo.Shares
             else
             {
                 strSql.Append("WITH Hierarchy(role_id,role_short_name,role_name,seq_num,parent_role_id,def_cost_qty_link_flag,cost_qty_type,role_descr) AS (");
-                strSql.Append("SELECT role_id,role_short_name,role_name,seq_num,parent_role_id,def_cost_qty_link_flag,cost_qty_type,role_descr from ROLES AS first WHERE parent_role_id is null ")
+                strSql.Append("SELECT role_id,role_short_name,role_name,seq_num,parent_role_id,def_cost_qty_link_flag,cost_qty_type,role_descr from ROLES AS first WHERE delete_date is null and parent_role_id is null ")
                       .Append("UNION ALL ")
                       .Append("SELECT child.role_id,child.role_short_name,child.role_name,child.seq_num,child.parent_role_id,child.def_cost_qty_link_flag,child.cost_qty_type,child.role_descr from ROLES AS child ")
                       .Append("INNER JOIN Hierarchy AS parent ON child.delete_date is null and child.parent_role_id= parent.role_id ")
@@ -107,7 +107,7 @@ namespace AlmeVo.Shares
                     roles.Add(dr.GetInt32(0),
                         dr.GetInt32(1) + "|"+
                         (dr.GetValue(2) != null && dr.GetValue(2) != DBNull.Value? dr.GetDateTime(2).ToString("yyyy-MM-dd"):System.DateTime.Now.AddDays(-360).ToString("yyyy-MM-dd"))+"|"+
-                        dr.GetValue(3)+"|"+ updateDate +"|"+ dr.GetString(5));
+                        dr.GetValue(3)+"|"+ updateDate +"|"+ dr.GetValue(5));
                 }
                 dr.Close();
             }
@@ -124,7 +124,7 @@ namespace AlmeVo.Shares
                     roles.Add(dr.GetInt32(0),
                         dr.GetInt32(1) + "|" +
                         (dr.GetValue(2) != null && dr.GetValue(2) != DBNull.Value ? dr.GetDateTime(2).ToString("yyyy-MM-dd") : System.DateTime.Now.AddDays(-360).ToString("yyyy-MM-dd")) + "|" +
-                        dr.GetValue(3) + "|" + updateDate+ "|" + dr.GetString(5));
+                        dr.GetValue(3) + "|" + updateDate+ "|" + dr.GetValue(5));
                 }
                 dr.Close();
             }
@@ -141,7 +141,7 @@ namespace AlmeVo.Shares
                     roles.Add(dr.GetInt32(0),
                         dr.GetInt32(1) + "|" +
                         (dr.GetValue(2) != null && dr.GetValue(2) != DBNull.Value ? dr.GetDateTime(2).ToString("yyyy-MM-dd") : System.DateTime.Now.AddDays(-360).ToString("yyyy-MM-dd")) + "|" +
-                        dr.GetValue(3) + "|" + updateDate + "|" + dr.GetString(5));
+                        dr.GetValue(3) + "|" + updateDate + "|" + dr.GetValue(5));
                 }
                 dr.Close();
             }

@@ -108,7 +108,9 @@ namespace AlmeVo.Shares {
                                 // keep their mappings.
                                 errMsg = Common.createObject(sb.ToString(), connDest, destDBType);
                                 if (!string.IsNullOrEmpty(errMsg)) {
-                                    // Users after the failed row are neither inserted nor mapped.
+                                    // The failed user and the users after it are neither inserted
+                                    // nor mapped.
+                                    userIdMaps.Remove(myReader.GetInt32(0));
                                     break;
                                 }
                                 nextUId++;
@@ -178,6 +180,7 @@ namespace AlmeVo.Shares {
                                 sb.Append(")");
                                 errMsg = Common.createObject(sb.ToString(), connDest, destDBType);
                                 if (!string.IsNullOrEmpty(errMsg)) {
+                                    userIdMaps.Remove(myReader.GetInt32(0));
                                     break;
                                 }
                                 nextUId++;
@@ -246,6 +249,7 @@ namespace AlmeVo.Shares {
                                 sb.Append(")");
                                 errMsg = Common.createObject(sb.ToString(), connDest, destDBType);
                                 if (!string.IsNullOrEmpty(errMsg)) {
+                                    userIdMaps.Remove(myReader.GetInt32(0));
                                     break;
                                 }
                                 nextUId++;
@@ -479,8 +483,8 @@ namespace AlmeVo.Shares {
             try {
                 if (connSrc != null) {
                     int nextEgnId = Common.getNextId("user_eng_id", "USERENG", Common.sbDestConn.ToString(), destDBType);
-                    // SecondId is the last mapped user id, used for rows whose user_id has no
-                    // mapping.
+                    // SecondId is the last mapped user id. Rows whose user_id has no mapping
+                    // are skipped, so it is not written.
                     int SecondId = 0;
                     if (users.Count > 0) {
                         foreach (int i in users.Values) {
@@ -501,9 +505,12 @@ namespace AlmeVo.Shares {
                         cmdObj = new Oracle.ManagedDataAccess.Client.OracleCommand(sb.ToString(), (Oracle.ManagedDataAccess.Client.OracleConnection)connSrc);
                         Oracle.ManagedDataAccess.Client.OracleDataReader myReader = ((Oracle.ManagedDataAccess.Client.OracleCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            // Uniqueness is checked on the source user_id (column 1) against the
-                            // target, not on the mapped id.
-                            int existingId = checkUserEngInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            // A link of a user outside the map is skipped. Uniqueness is checked on
+                            // the mapped user id against the target.
+                            if ((myReader.GetValue(1) == System.DBNull.Value) || !users.ContainsKey(myReader.GetInt32(1))) {
+                                continue;
+                            }
+                            int existingId = checkUserEngInTarget(users[myReader.GetInt32(1)], myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }
@@ -557,7 +564,10 @@ namespace AlmeVo.Shares {
                         cmdObj = new System.Data.SQLite.SQLiteCommand(sb.ToString(), (System.Data.SQLite.SQLiteConnection)connSrc);
                         System.Data.SQLite.SQLiteDataReader myReader = ((System.Data.SQLite.SQLiteCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            int existingId = checkUserEngInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            if ((myReader.GetValue(1) == System.DBNull.Value) || !users.ContainsKey(myReader.GetInt32(1))) {
+                                continue;
+                            }
+                            int existingId = checkUserEngInTarget(users[myReader.GetInt32(1)], myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }
@@ -609,7 +619,10 @@ namespace AlmeVo.Shares {
                         cmdObj = new System.Data.SqlClient.SqlCommand(sb.ToString(), (System.Data.SqlClient.SqlConnection)connSrc);
                         System.Data.SqlClient.SqlDataReader myReader = ((System.Data.SqlClient.SqlCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            int existingId = checkUserEngInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            if ((myReader.GetValue(1) == System.DBNull.Value) || !users.ContainsKey(myReader.GetInt32(1))) {
+                                continue;
+                            }
+                            int existingId = checkUserEngInTarget(users[myReader.GetInt32(1)], myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }
@@ -1329,8 +1342,9 @@ namespace AlmeVo.Shares {
                         cmdObj = new Oracle.ManagedDataAccess.Client.OracleCommand(sb.ToString(), (Oracle.ManagedDataAccess.Client.OracleConnection)connSrc);
                         Oracle.ManagedDataAccess.Client.OracleDataReader myReader = ((Oracle.ManagedDataAccess.Client.OracleCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            // The existence check uses the source user id, before it is remapped.
-                            existingId = checkUserDataInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            // The existence check uses the target id the user is mapped to; an
+                            // unmapped user is checked as 0 and skipped below.
+                            existingId = checkUserDataInTarget(users.ContainsKey(myReader.GetInt32(1)) ? users[myReader.GetInt32(1)] : 0, myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }
@@ -1362,7 +1376,7 @@ namespace AlmeVo.Shares {
                         cmdObj = new System.Data.SQLite.SQLiteCommand(sb.ToString(), (System.Data.SQLite.SQLiteConnection)connSrc);
                         System.Data.SQLite.SQLiteDataReader myReader = ((System.Data.SQLite.SQLiteCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            existingId = checkUserDataInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            existingId = checkUserDataInTarget(users.ContainsKey(myReader.GetInt32(1)) ? users[myReader.GetInt32(1)] : 0, myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }
@@ -1386,7 +1400,7 @@ namespace AlmeVo.Shares {
                         cmdObj = new System.Data.SqlClient.SqlCommand(sb.ToString(), (System.Data.SqlClient.SqlConnection)connSrc);
                         System.Data.SqlClient.SqlDataReader myReader = ((System.Data.SqlClient.SqlCommand)cmdObj).ExecuteReader();
                         while (myReader.Read()) {
-                            existingId = checkUserDataInTarget(myReader.GetValue(1), myReader.GetValue(2), connDest, destDBType);
+                            existingId = checkUserDataInTarget(users.ContainsKey(myReader.GetInt32(1)) ? users[myReader.GetInt32(1)] : 0, myReader.GetValue(2), connDest, destDBType);
                             if (existingId > 0) {
                                 continue;
                             }

@@ -148,7 +148,8 @@ namespace AlmeVo.Tests
             main.Show();
             using (Dialogs d = new Dialogs())
             {
-                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DROP TABLE TASKRSRC;");
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port,
+                    "DROP TABLE TASKRSRC;ALTER TABLE USERS DROP COLUMN notify_prefs;", "INSERT INTO USERENG VALUES(71,61,'PM',null);");
                 TestUtil.Field<DataGridView>(form, "gridProjects").Rows[1].Cells[0].Value = true;
                 TestUtil.Click(form, "btnGoTransfer");
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
@@ -161,6 +162,8 @@ namespace AlmeVo.Tests
             main.Dispose();
             server.Stop();
             Assert.Equal("1|2|3|B10", Rows("SELECT task_id,proj_id,wbs_id,task_code FROM TASK"));
+            // digger's insert failed on the missing column, so he has no engine link either.
+            Assert.Equal("", Rows("SELECT user_id FROM USERS UNION ALL SELECT user_id FROM USERENG"));
         }
 
         [Fact]
@@ -251,8 +254,10 @@ namespace AlmeVo.Tests
             Assert.Equal("Owner's design review", Rows("SELECT task_name FROM TASK"));
         }
 
+        // The source also holds a deleted role, a role limit nobody updated, and a deleted user's
+        // engine link; the destination a user of digger's source id with his engine and settings.
         [Fact]
-        public void CopyProjectsFromSqlServerCopiesTheCalendars()
+        public void CopyProjectsFromSqlServerCopiesTheCalendarsRolesAndUsers()
         {
             TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
             frmMain main = new frmMain();
@@ -260,13 +265,19 @@ namespace AlmeVo.Tests
             using (Dialogs d = new Dialogs())
             {
                 string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
-                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host), 1));
+                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host,
+                    "INSERT INTO USERS(user_id,user_name) VALUES(61,'boss');INSERT INTO USERENG VALUES(1,61,'PM',null);INSERT INTO USERDATA VALUES(1,61,'pm_settings','b',null);",
+                    "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type,delete_date) VALUES(52,'OLD','Retired',2,'Y','QT_Hour','2020-01-01');"
+                    + "INSERT INTO ROLELIMIT(rolelimit_id,role_id,start_date,max_qty_per_hr) VALUES(55,51,'2024-01-01',8);INSERT INTO USERS(user_id,user_name,delete_date) VALUES(63,'gone','2020-01-01');"
+                    + "INSERT INTO USERENG VALUES(71,61,'PM',null),(72,63,'MM',null);INSERT INTO USERDATA VALUES(81,61,'pm_settings','d',null);"), 1));
                 Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
             }
             main.Dispose();
             server.Stop();
             Assert.Equal("1|Standard|<c>,2|P1 Days|<d>", Rows("SELECT clndr_id,clndr_name,CAST(clndr_data AS TEXT) FROM CALENDAR"));
             Assert.Equal("2|1,1|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
+            Assert.Equal("1|ENG|,1|2024-01-01|8", Rows("SELECT role_id,role_short_name,'' FROM ROLES UNION ALL SELECT role_id,substr(start_date,1,10),max_qty_per_hr FROM ROLELIMIT"));
+            Assert.Equal("1|61|PM,2|62|PM,1|61|b,2|62|d", Rows("SELECT user_eng_id,user_id,db_engine_type FROM USERENG UNION ALL SELECT user_data_id,user_id,user_data FROM USERDATA"));
         }
 
         [Fact]
