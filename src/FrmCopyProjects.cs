@@ -126,6 +126,9 @@ namespace AlmeVo
     private string lastTabName = "tabSrcDB";
     private string srcDBType = "";
     private string destDBType = "";
+    private int checkedEpsId = 0;
+    private bool copyBLs = false;
+    private string destDatabase = "";
 
     public FrmCopyProjects()
     {
@@ -1854,7 +1857,7 @@ namespace AlmeVo
       tabSteps.SelectTab("tabEPS");
     }
 
-    // this function launch parallel tasks
+    // this function launches a task for each checked project
     private void btnStartCopy_Click(object sender, EventArgs e)
     {
       // The button stays disabled for the whole run, because this handler blocks the UI thread
@@ -1863,6 +1866,10 @@ namespace AlmeVo
       btnStartCopy.Enabled = false;
       srcDBType = cboDBType.Text;
       destDBType = cboDestDBType.Text;
+      // The copy tasks run off the UI thread, so they take these control values from here.
+      checkedEpsId = getCheckedEPS(treeEPS.Nodes[0]);
+      copyBLs = chkCopyBLs.Checked;
+      destDatabase = txtDestDatabase.Text;
       // The OBS map and the calendar type map are built only on the first run of this form. Later
       // clicks reuse them, so OBS nodes are not added to the destination twice.
       if (obsIdMap == null)
@@ -1900,12 +1907,14 @@ namespace AlmeVo
           // convert dependent ids to int
           int proj_id = Convert.ToInt32(row.Tag);
           int new_proj_id = nextProjId;
-          // create a task for copying the selected project
-          System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Factory.StartNew<string>(() => copyProject(proj_id, 0, new_proj_id, row.Cells[1].Value.ToString(), parent_wbs_id),
+          string wbs_short_name = row.Cells[1].Value.ToString();
+          // create a task for copying the selected project. The copies share the maps and take
+          // new ids from the destination's highest ones, so one copy runs at a time.
+          System.Threading.Tasks.Task<string> task = System.Threading.Tasks.Task.Factory.StartNew<string>(() => { lock (projIdMap) return copyProject(proj_id, 0, new_proj_id, wbs_short_name, parent_wbs_id); },
             System.Threading.CancellationToken.None, TaskCreationOptions.AttachedToParent, TaskScheduler.Default);
-          // The continuation runs when the task finishes and reports its result string against the
-          // grid row whose ErrorText holds the task id.
-          task.ContinueWith(myTask => showCopyResult(myTask.Result, myTask.Id));
+          // The continuation runs when the task finishes and, on the UI thread once it is free,
+          // reports its result string against the grid row whose ErrorText holds the task id.
+          task.ContinueWith(myTask => BeginInvoke(new Action<string, int>(showCopyResult), myTask.Result, myTask.Id));
           // ErrorText is used as a lookup key from task id to grid row, so showCopyResult can find
           // the project's names.
           row.ErrorText = Convert.ToString(task.Id);
@@ -2152,9 +2161,9 @@ namespace AlmeVo
       object connSrcLocal = null;
       object cmd = null;
       object connDestLocal = null;
-      // The checked EPS is read from the tree for every call. It is also handed to transferTasks
+      // The EPS checked in the tree when the copy started. It is also handed to transferTasks
       // regardless of myEPSId.
-      int tmpEpsId = getCheckedEPS(treeEPS.Nodes[0]);
+      int tmpEpsId = checkedEpsId;
       // A zero EPS id means no mapped parent came from the grid row, so the project goes under the
       // EPS checked in the tree.
       if (myEPSId == 0) myEPSId = tmpEpsId;
@@ -2162,8 +2171,8 @@ namespace AlmeVo
       {
         if (sbSrcConn != null && sbSrcConn.Length > 10)
         {
-          // Each task opens its own source and destination connections because several copies run
-          // in parallel. The form-level connSrc and connDest are not used here.
+          // Each task opens its own source and destination connections because the copies run off
+          // the UI thread. The form-level connSrc and connDest are not used here.
           connSrcLocal = Common.createDBConnection(sbSrcConn.ToString(), srcDBType);
           connDestLocal = Common.createDBConnection(sbDestConn.ToString(), destDBType);
           Common.writeLog("new proj_id: " + proj_id + "orig_proj_id: " + orig_proj_id + ", wbs: " + wbs_short_name + ", db src: " + srcDBType + ", target db: " + destDBType, "CopyProject", false);
@@ -2204,7 +2213,7 @@ namespace AlmeVo
               // transfer project codes
               result += transferProjPcat(proj_id, nextProjId, connSrcLocal, srcDBType, connDestLocal, destDBType);
               // copy baselines and their related data
-              if (string.IsNullOrEmpty(result) && chkCopyBLs.Checked)
+              if (string.IsNullOrEmpty(result) && copyBLs)
               {
                 //get orig_proj_id list
                 List<string> proj_id_list = getBaseLineIds(proj_id, connSrcLocal);
@@ -2223,7 +2232,7 @@ namespace AlmeVo
               Common.writeLog(result, "transferProjPcat");
             }
           }
-          else result = "  Warning: Project already exists in the " + txtDestDatabase.Text + " database, do nothing.";
+          else result = "  Warning: Project already exists in the " + destDatabase + " database, do nothing.";
         }
         else
         {
@@ -2316,7 +2325,7 @@ namespace AlmeVo
                   sb.Append(",").Append(orig_proj_id);
                 else if (reader.GetValue(i) is int) sb.Append(",").Append(reader.GetValue(i));
                 else if (reader.GetValue(i) is double || reader.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (reader.GetValue(i) is DateTime)
                 {
                   // Oracle needs TO_DATE for literal dates; the other targets accept an ISO
@@ -2377,7 +2386,7 @@ namespace AlmeVo
                   sb.Append(",").Append(orig_proj_id);
                 else if (reader.GetValue(i) is int) sb.Append(",").Append(reader.GetValue(i));
                 else if (reader.GetValue(i) is double || reader.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (reader.GetValue(i) is DateTime)
                 {
                   if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -2437,7 +2446,7 @@ namespace AlmeVo
                   sb.Append(",").Append(orig_proj_id);
                 else if (reader.GetValue(i) is int) sb.Append(",").Append(reader.GetValue(i));
                 else if (reader.GetValue(i) is double || reader.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (reader.GetValue(i) is DateTime)
                 {
                   if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -2526,7 +2535,7 @@ namespace AlmeVo
                 }
                 else if (dr.GetValue(i) is int) sb.Append(",").Append(dr.GetValue(i));
                 else if (dr.GetValue(i) is double || dr.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(dr.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(dr.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (dr.GetValue(i) is DateTime)
                 {
                   if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -2588,7 +2597,7 @@ namespace AlmeVo
                 }
                 else if (reader.GetValue(i) is int) sb.Append(",").Append(reader.GetValue(i));
                 else if (reader.GetValue(i) is double || reader.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (reader.GetValue(i) is DateTime)
                 {
                   if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -2648,7 +2657,7 @@ namespace AlmeVo
                 }
                 else if (reader.GetValue(i) is int) sb.Append(",").Append(reader.GetValue(i));
                 else if (reader.GetValue(i) is double || reader.GetValue(i) is decimal)
-                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                  sb.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 else if (reader.GetValue(i) is DateTime)
                 {
                   if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))

@@ -233,7 +233,7 @@ namespace AlmeVo.Shares
                                         else if (reader.GetValue(i) is Int32)
                                             sbSql.Append(",").Append(reader.GetValue(i));
                                         else if (reader.GetValue(i) is Double || reader.GetValue(i) is Decimal)
-                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(CultureInfo.InvariantCulture));
                                         else if (reader.GetValue(i) is DateTime)
                                         {
                                             if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -300,7 +300,7 @@ namespace AlmeVo.Shares
                                         else if (reader.GetValue(i) is Int32)
                                             sbSql.Append(",").Append(reader.GetValue(i));
                                         else if (reader.GetValue(i) is Double || reader.GetValue(i) is Decimal)
-                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(CultureInfo.InvariantCulture));
                                         else if (reader.GetValue(i) is DateTime)
                                         {
                                             if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -363,7 +363,7 @@ namespace AlmeVo.Shares
                                         else if (reader.GetValue(i) is Int32)
                                             sbSql.Append(",").Append(reader.GetValue(i));
                                         else if (reader.GetValue(i) is Double || reader.GetValue(i) is Decimal)
-                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2));
+                                            sbSql.Append(",").Append(Math.Round(reader.GetDecimal(i), 2).ToString(CultureInfo.InvariantCulture));
                                         else if (reader.GetValue(i) is DateTime)
                                         {
                                             if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
@@ -375,8 +375,7 @@ namespace AlmeVo.Shares
                                             sbSql.Append(",").Append(Common.addEscape(reader.GetString(i), destDBType));
                                         else if (reader.GetName(i).ToLower().Equals("clndr_data"))
                                         {
-                                            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-                                            blob = asciiEncoding.GetBytes(reader.GetString(i));
+                                            blob = Encoding.UTF8.GetBytes(reader.GetString(i));
                                             sbSql.Append(",@clndr_data");
                                         }
                                         else
@@ -413,6 +412,7 @@ namespace AlmeVo.Shares
 
                             if (!String.IsNullOrEmpty(error))
                             {
+                                clndr_id = 0;
                                 Common.writeLog("Create Calendar error:\r\n " + error, "CreateCalendar");
                                 MessageBox.Show("Create Calendar error:\r\n " + error);
                             }
@@ -691,8 +691,7 @@ namespace AlmeVo.Shares
                     comm = new SqlCommand(strSql, conn);
                     comm.CommandText = strSql.ToString();
 
-                    ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-                    String byteString = asciiEncoding.GetString(value,0,value.Length);
+                    String byteString = Encoding.UTF8.GetString(value,0,value.Length);
                     SqlParameter para = new SqlParameter();
                     para.ParameterName = parameterName;
                     para.Value = byteString;

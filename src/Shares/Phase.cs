@@ -102,8 +102,9 @@ namespace AlmeVo.Shares
                             if (!String.IsNullOrEmpty(msgError))
                             {
                                 Common.writeLog(msgError, "transferPhases", true);
-                                // The first failed insert stops the loop, so rows after it are
-                                // neither inserted nor mapped.
+                                // The first failed insert stops the loop, so neither it nor the
+                                // rows after it are mapped.
+                                dhPhases.Remove(rdr.GetInt32(0));
                                 break;
                             }
                             // dst only moves on after a successful insert, which keeps the next id
@@ -166,6 +167,7 @@ namespace AlmeVo.Shares
                             {
                                 // This branch stops on failure like the Oracle one but does not
                                 // log the message.
+                                dhPhases.Remove(rdr.GetInt32(0));
                                 break;
                             }
                             dst++;
@@ -223,6 +225,7 @@ namespace AlmeVo.Shares
                             msgError = Common.createObject(sb.ToString(), connDest, destDBType);
                             if (!String.IsNullOrEmpty(msgError))
                             {
+                                dhPhases.Remove(rdr.GetInt32(0));
                                 break;
                             }
                             dst++;

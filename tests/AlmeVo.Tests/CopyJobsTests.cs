@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -95,6 +96,7 @@ namespace AlmeVo.Tests
             TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
             TestUtil.Click(form, "btnToTransfer");
             TestUtil.Click(form, "btnStartCopy");
+            Application.DoEvents();
             return TestUtil.Field<TextBox>(form, "txtMesg").Text;
         }
 
@@ -118,6 +120,7 @@ namespace AlmeVo.Tests
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
                 Assert.Contains("Copying project:  Project One (P1)...done.", text);
                 Assert.Contains("Copying project:  Project Two (P2)...done.", text);
@@ -154,6 +157,7 @@ namespace AlmeVo.Tests
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
                 Assert.StartsWith("Start copying project: Project Two (P2)Copying project:  Project Two (P2)transferTaskRsrc failed: ", text);
                 Assert.DoesNotContain("done", text);
@@ -180,6 +184,7 @@ namespace AlmeVo.Tests
                 TestUtil.Click(form, "btnCopyEPS");
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 Assert.EndsWith("Copying project:  Project One (P1)...done.\r\n", TestUtil.Field<TextBox>(form, "txtMesg").Text);
             }
             main.Dispose();
@@ -257,15 +262,26 @@ namespace AlmeVo.Tests
             TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
             frmMain main = new frmMain();
             main.Show();
-            using (Dialogs d = new Dialogs())
+            // The copy tasks run under a locale that writes decimals with a comma.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
-                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host), 1));
-                Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+                using (Dialogs d = new Dialogs())
+                {
+                    string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
+                    Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host, "",
+                        "UPDATE CALENDAR SET day_hr_cnt=7.5,clndr_data=X'3CC3A93E' WHERE clndr_id=71;UPDATE PROJECT SET critical_drtn_hr_cnt=0.5;UPDATE PROJWBS SET orig_cost=2.5;"), 1));
+                    Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+                }
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
             main.Dispose();
             server.Stop();
-            Assert.Equal("1|Standard|<c>,2|P1 Days|<d>", Rows("SELECT clndr_id,clndr_name,CAST(clndr_data AS TEXT) FROM CALENDAR"));
+            Assert.Equal("1|Standard|7.5|<\u00e9>,2|P1 Days||<d>", Rows("SELECT clndr_id,clndr_name,day_hr_cnt,CAST(clndr_data AS TEXT) FROM CALENDAR"));
+            Assert.Equal("0.5,2.5,2.5", Rows("SELECT critical_drtn_hr_cnt FROM PROJECT WHERE proj_id>1 UNION ALL SELECT orig_cost FROM PROJWBS WHERE wbs_id>1"));
             Assert.Equal("2|1,1|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
         }
 
