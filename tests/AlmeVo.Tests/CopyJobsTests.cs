@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -95,6 +96,7 @@ namespace AlmeVo.Tests
             TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
             TestUtil.Click(form, "btnToTransfer");
             TestUtil.Click(form, "btnStartCopy");
+            Application.DoEvents();
             return TestUtil.Field<TextBox>(form, "txtMesg").Text;
         }
 
@@ -118,6 +120,7 @@ namespace AlmeVo.Tests
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
                 Assert.Contains("Copying project:  Project One (P1)...done.", text);
                 Assert.Contains("Copying project:  Project Two (P2)...done.", text);
@@ -155,6 +158,7 @@ namespace AlmeVo.Tests
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 string text = TestUtil.Field<TextBox>(form, "txtMesg").Text;
                 Assert.StartsWith("Start copying project: Project Two (P2)Copying project:  Project Two (P2)transferTaskRsrc failed: ", text);
                 Assert.DoesNotContain("done", text);
@@ -183,6 +187,7 @@ namespace AlmeVo.Tests
                 TestUtil.Click(form, "btnCopyEPS");
                 TestUtil.Click(form, "btnToTransfer");
                 TestUtil.Click(form, "btnStartCopy");
+                Application.DoEvents();
                 Assert.EndsWith("Copying project:  Project One (P1)...done.\r\n", TestUtil.Field<TextBox>(form, "txtMesg").Text);
             }
             main.Dispose();
@@ -262,19 +267,30 @@ namespace AlmeVo.Tests
             TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
             frmMain main = new frmMain();
             main.Show();
-            using (Dialogs d = new Dialogs())
+            // The copy tasks run under a locale that writes decimals with a comma.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
             {
-                string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
-                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host,
-                    "INSERT INTO USERS(user_id,user_name) VALUES(61,'boss');INSERT INTO USERENG VALUES(1,61,'PM',null);INSERT INTO USERDATA VALUES(1,61,'pm_settings','b',null);",
-                    "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type,delete_date) VALUES(52,'OLD','Retired',2,'Y','QT_Hour','2020-01-01');"
-                    + "INSERT INTO ROLELIMIT(rolelimit_id,role_id,start_date,max_qty_per_hr) VALUES(55,51,'2024-01-01',8);INSERT INTO USERS(user_id,user_name,delete_date) VALUES(63,'gone','2020-01-01');"
-                    + "INSERT INTO USERENG VALUES(71,61,'PM',null),(72,63,'MM',null);INSERT INTO USERDATA VALUES(81,61,'pm_settings','d',null);"), 1));
-                Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+                using (Dialogs d = new Dialogs())
+                {
+                    string host = "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port;
+                    Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", host,
+                        "INSERT INTO USERS(user_id,user_name) VALUES(61,'boss');INSERT INTO USERENG VALUES(1,61,'PM',null);INSERT INTO USERDATA VALUES(1,61,'pm_settings','b',null);",
+                        "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type,delete_date) VALUES(52,'OLD','Retired',2,'Y','QT_Hour','2020-01-01');"
+                        + "INSERT INTO ROLELIMIT(rolelimit_id,role_id,start_date,max_qty_per_hr) VALUES(55,51,'2024-01-01',8);INSERT INTO USERS(user_id,user_name,delete_date) VALUES(63,'gone','2020-01-01');"
+                        + "INSERT INTO USERENG VALUES(71,61,'PM',null),(72,63,'MM',null);INSERT INTO USERDATA VALUES(81,61,'pm_settings','d',null);"
+                        + "UPDATE CALENDAR SET day_hr_cnt=7.5,clndr_data=X'3CC3A93E' WHERE clndr_id=71;UPDATE PROJECT SET critical_drtn_hr_cnt=0.5;UPDATE PROJWBS SET orig_cost=2.5;"), 1));
+                    Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
+                }
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
             }
             main.Dispose();
             server.Stop();
-            Assert.Equal("1|Standard|<c>,2|P1 Days|<d>", Rows("SELECT clndr_id,clndr_name,CAST(clndr_data AS TEXT) FROM CALENDAR"));
+            Assert.Equal("1|Standard|7.5|<\u00e9>,2|P1 Days||<d>", Rows("SELECT clndr_id,clndr_name,day_hr_cnt,CAST(clndr_data AS TEXT) FROM CALENDAR"));
+            Assert.Equal("0.5,2.5,2.5", Rows("SELECT critical_drtn_hr_cnt FROM PROJECT WHERE proj_id>1 UNION ALL SELECT orig_cost FROM PROJWBS WHERE wbs_id>1"));
             Assert.Equal("2|1,1|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
             Assert.Equal("1|ENG|,1|2024-01-01|8", Rows("SELECT role_id,role_short_name,'' FROM ROLES UNION ALL SELECT role_id,substr(start_date,1,10),max_qty_per_hr FROM ROLELIMIT"));
             Assert.Equal("1|61|PM,2|62|PM,1|61|b,2|62|d", Rows("SELECT user_eng_id,user_id,db_engine_type FROM USERENG UNION ALL SELECT user_data_id,user_id,user_data FROM USERDATA"));
