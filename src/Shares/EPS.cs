@@ -259,6 +259,7 @@ namespace AlmeVo.Shares
             }
             catch (Exception ex)
             {
+                sql = ex.Message;
                 Common.writeLog(ex.Message, "addEPS");
             }
             return sql;
@@ -577,12 +578,11 @@ namespace AlmeVo.Shares
                 if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
                 {
                     // The literal "0" is glued before the id, so an id of 12 gives "wbs_id=012",
-                    // which the database reads as 12. If no row matches, ExecuteScalar returns
-                    // null rather than DBNull, Convert.ToInt32(null) gives 0, and callers read 0
-                    // as "no OBS found".
+                    // which the database reads as 12. If no OBSPROJ row matches, ExecuteScalar
+                    // returns null, and the OBS of the PROJWBS row is taken.
                     obj = new OracleCommand("select obs_id from OBSPROJ where wbs_id=0" + eps_id, (OracleConnection)conn);
                     val = ((OracleCommand)obj).ExecuteScalar();
-                    if (val != DBNull.Value)
+                    if (val != null && val != DBNull.Value)
                         obsId = Convert.ToInt32(val);
                     else
                     {
@@ -604,7 +604,7 @@ namespace AlmeVo.Shares
                 {
                     obj = new SqlCommand("select obs_id from OBSPROJ where wbs_id=0" + eps_id, (SqlConnection)conn);
                     val = ((SqlCommand)obj).ExecuteScalar();
-                    if (val != DBNull.Value)
+                    if (val != null && val != DBNull.Value)
                         obsId = Convert.ToInt32(val);
                     else
                     {

@@ -326,7 +326,7 @@ namespace AlmeVo.Shares
             nextId = Common.getNextId("rsrc_catg_type_id", "RCATTYPE", Common.sbDestConn.ToString(), dbType);
             foreach (string row in rcatData)
             {
-                pcrTypeId = getTypeId(row, pcatTypes);
+                pcrTypeId = getTypeId(row.Split('|')[0], pcatTypes);
                 // Only type names not already present are inserted, and each row is a
                 // "type|seq|len" string.
                 if (pcrTypeId < 1)

@@ -69,7 +69,7 @@ namespace AlmeVo.Shares
                         strBuilder = new System.Text.StringBuilder("select rsrc_id,parent_rsrc_id,clndr_id,role_id,rsrc_type,rsrc_short_name,rsrc_name,rsrc_title_name,shift_id,ts_approve_user_id,user_id,pobs_id,guid,rsrc_seq_num, ");
                         strBuilder.Append("email_addr,employee_code, office_phone,other_phone,def_qty_per_hr,cost_qty_type,ot_factor,active_flag,auto_compute_act_flag, def_cost_qty_link_flag,ot_flag,timesheet_flag,xfer_complete_day_cnt,xfer_notstart_day_cnt,curr_id,unit_id,rsrc_notes ")
                             .Append("FROM rsrc start with delete_date is null and parent_rsrc_id is null")
-                            .Append(" CONNECT BY prior rsrc_id = parent_rsrc_id order by parent_rsrc_id, rsrc_seq_num ");
+                            .Append(" CONNECT BY prior rsrc_id = parent_rsrc_id order siblings by parent_rsrc_id, rsrc_seq_num ");
                         cmd = new OracleCommand(strBuilder.ToString(), (OracleConnection)connSrc);
                         OracleDataReader srcReader = ((OracleCommand)cmd).ExecuteReader();
                         reader = srcReader;
@@ -134,7 +134,7 @@ namespace AlmeVo.Shares
                                     if (srcReader.GetName(i).ToLower().Equals("parent_rsrc_id"))
                                     {
                                         s = srcReader.GetValue(i) == DBNull.Value ? 0 : srcReader.GetInt32(i);
-                                        strBuilder.Append(",").Append(rsrcMap.ContainsKey(s) ? rsrcIdMap[s] : root_rsrc_id); //这里用了 Parent_rsrc_id的对应值
+                                        strBuilder.Append(",").Append(rsrcIdMap.ContainsKey(s) ? rsrcIdMap[s] : root_rsrc_id); //这里用了 Parent_rsrc_id的对应值
                                     }
                                     else if (srcReader.GetName(i).ToLower().Equals("clndr_id"))
                                     {
@@ -276,7 +276,7 @@ namespace AlmeVo.Shares
                                     if (srcReader.GetName(i).ToLower().Equals("parent_rsrc_id"))
                                     {
                                         s = srcReader.GetValue(1) == DBNull.Value ? 0 : srcReader.GetInt32(1);
-                                        strBuilder.Append(",").Append(rsrcMap.ContainsKey(s) ? rsrcIdMap[s] : root_rsrc_id); //这里用了 Parent_rsrc_id的对应值
+                                        strBuilder.Append(",").Append(rsrcIdMap.ContainsKey(s) ? rsrcIdMap[s] : root_rsrc_id); //这里用了 Parent_rsrc_id的对应值
                                     }
                                     else if (srcReader.GetName(i).ToLower().Equals("clndr_id"))
                                     {
@@ -1472,7 +1472,7 @@ namespace AlmeVo.Shares
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
-                                            strBuilder.Append(",").Append(calendars[clndr_id]);
+                                            strBuilder.Append(",").Append(clndr_id == 0 ? "null" : calendars[clndr_id].ToString());
                                         }
                                         else if (srcReader.GetName(i).ToLower().Equals("unit_id"))
                                             strBuilder.Append(",").Append(unitMap.ContainsKey(srcReader.GetInt32(i)) ? unitMap[srcReader.GetInt32(i)] : 0);
@@ -1571,7 +1571,7 @@ namespace AlmeVo.Shares
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
-                                            strBuilder.Append(",").Append(calendars[clndr_id]);
+                                            strBuilder.Append(",").Append(clndr_id == 0 ? "null" : calendars[clndr_id].ToString());
                                         }
                                         else if (srcReader.GetName(i).ToLower().Equals("unit_id"))
                                             strBuilder.Append(",").Append(unitMap.ContainsKey(srcReader.GetInt32(i)) ? unitMap[srcReader.GetInt32(i)] : 0);
@@ -1665,7 +1665,7 @@ namespace AlmeVo.Shares
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
-                                            strBuilder.Append(",").Append(calendars[clndr_id]);
+                                            strBuilder.Append(",").Append(clndr_id == 0 ? "null" : calendars[clndr_id].ToString());
                                         }
                                         else if (srcReader.GetName(i).ToLower().Equals("unit_id"))
                                             strBuilder.Append(",").Append(unitMap.ContainsKey(srcReader.GetInt32(i)) ? unitMap[srcReader.GetInt32(i)] : 0);
@@ -2249,7 +2249,7 @@ namespace AlmeVo.Shares
                             if(rsrcMap.ContainsKey(reader.GetInt32(0))) rsrcId = rsrcMap[reader.GetInt32(0)]; else rsrcId=0;
                             if(rcatTypes.ContainsKey(reader.GetInt32(1))) rcatType = rcatTypes[reader.GetInt32(1)]; else rcatType = 0;
                             rcatKey = rsrcId + "-" + rcatType;
-                            if (rsrcId > 0 && !rsrcRcats.Contains(rcatKey))
+                            if (rsrcId > 0 && rcatType > 0 && rcatVals.ContainsKey(reader.GetInt32(2)) && !rsrcRcats.Contains(rcatKey))
                             {
                                 strBuilder = new StringBuilder("INSERT INTO RSRCRCAT(rsrc_id,rsrc_catg_type_id,rsrc_catg_id) VALUES(");
                                 strBuilder.Append(rsrcMap[reader.GetInt32(0)]).Append(",").Append(rcatTypes[reader.GetInt32(1)]).Append(",").Append(rcatVals[reader.GetInt32(2)]).Append(")"); 
@@ -2273,7 +2273,7 @@ namespace AlmeVo.Shares
                             if (rsrcMap.ContainsKey(reader.GetInt32(0))) rsrcId = rsrcMap[reader.GetInt32(0)]; else rsrcId = 0;
                             if (rcatTypes.ContainsKey(reader.GetInt32(1))) rcatType = rcatTypes[reader.GetInt32(1)]; else rcatType = 0;
                             rcatKey = rsrcId + "-" + rcatType;
-                            if (rsrcId > 0 && !rsrcRcats.Contains(rcatKey))
+                            if (rsrcId > 0 && rcatType > 0 && rcatVals.ContainsKey(reader.GetInt32(2)) && !rsrcRcats.Contains(rcatKey))
                             {
                                 strBuilder = new StringBuilder("INSERT INTO RSRCRCAT(rsrc_id,rsrc_catg_type_id,rsrc_catg_id) VALUES(");
                                 strBuilder.Append(rsrcMap[reader.GetInt32(0)]).Append(",").Append(rcatTypes[reader.GetInt32(1)]).Append(",").Append(rcatVals[reader.GetInt32(2)]).Append(")");
@@ -2297,7 +2297,7 @@ namespace AlmeVo.Shares
                             if (rsrcMap.ContainsKey(reader.GetInt32(0))) rsrcId = rsrcMap[reader.GetInt32(0)]; else rsrcId = 0;
                             if (rcatTypes.ContainsKey(reader.GetInt32(1))) rcatType = rcatTypes[reader.GetInt32(1)]; else rcatType = 0;
                             rcatKey = rsrcId + "-" + rcatType;
-                            if (rsrcId > 0 && !rsrcRcats.Contains(rcatKey))
+                            if (rsrcId > 0 && rcatType > 0 && rcatVals.ContainsKey(reader.GetInt32(2)) && !rsrcRcats.Contains(rcatKey))
                             {
                                 strBuilder = new StringBuilder("INSERT INTO RSRCRCAT(rsrc_id,rsrc_catg_type_id,rsrc_catg_id) VALUES(");
                                 strBuilder.Append(rsrcMap[reader.GetInt32(0)]).Append(",").Append(rcatTypes[reader.GetInt32(1)]).Append(",").Append(rcatVals[reader.GetInt32(2)]).Append(")");
@@ -2553,7 +2553,7 @@ namespace AlmeVo.Shares
         /// <summary>
         /// addResourceAndRole
         /// </summary>
-        /// <param name="rsrcData"></param>
+        /// <param name="rsrcData">rows of [0] resource ID, [1] name, [2] type, [3] parent resource ID, [5] price/unit, [6] max units/time</param>
         /// <param name="conn"></param>
         /// <param name="dbType"></param>
         /// <returns></returns>
@@ -2597,7 +2597,7 @@ namespace AlmeVo.Shares
                         }
                         keyId = System.Guid.NewGuid().ToString().Replace("-", "");
                         if (keyId.Length > 20) keyId = keyId.Substring(0, 20);
-                        rsrcPartentKeyId = data[2] == null ? "NoParent" : data[2].ToString();
+                        rsrcPartentKeyId = data[3] == null ? "NoParent" : data[3].ToString();
                         double defQtyPerHr;
                         if (data[6] == null || !double.TryParse(Convert.ToString(data[6], CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out defQtyPerHr)) defQtyPerHr = 0;
                         //after roles
@@ -2634,6 +2634,7 @@ namespace AlmeVo.Shares
             }
             catch (Exception ex)
             {
+                res = ex.Message;
                 Common.writeLog(ex.Message, "add_RSRC_Role");
             }
             return res;

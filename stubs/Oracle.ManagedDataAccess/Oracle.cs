@@ -233,15 +233,16 @@ namespace Oracle.ManagedDataAccess.Client
         {
             return OracleConnection.Guard(() =>
             {
-                var m = Regex.Match(CommandText, @"^\s*SELECT\s+(?<cols>.*?)\s+FROM\s+(?<from>.*?)\s+START\s+WITH\s+(?<start>.*?)\s+CONNECT\s+BY\s+PRIOR\s+(?<p>[\w.]+)\s*=\s*(?<c>[\w.]+)(?:\s+AND\s+(?<x>.*?))?(?:\s+ORDER\s+BY\s+(?<ord>.*?))?\s*$",
+                var m = Regex.Match(CommandText, @"^\s*SELECT\s+(?<cols>.*?)\s+FROM\s+(?<from>.*?)\s+START\s+WITH\s+(?<start>.*?)\s+CONNECT\s+BY\s+PRIOR\s+(?<p>[\w.]+)\s*=\s*(?<c>[\w.]+)(?:\s+AND\s+(?<x>.*?))?(?:\s+ORDER\s+(?<sib>SIBLINGS\s+)?BY\s+(?<ord>.*?))?\s*$",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 if (!m.Success) using (var c = Sq(CommandText)) return new OracleDataReader(c);
                 return Hierarchy(m);
             });
         }
 
-        // START WITH … CONNECT BY PRIOR p = c [AND x] [ORDER BY …]: the rows of the FROM clause are
-        // read once with the key, root and condition values, then walked depth first as Oracle does.
+        // START WITH … CONNECT BY PRIOR p = c [AND x] [ORDER [SIBLINGS] BY …]: the rows of the FROM
+        // clause are read once with the key, root and condition values, then walked depth first as
+        // Oracle does; ORDER SIBLINGS BY orders the rows under each parent, ORDER BY the whole result.
         OracleDataReader Hierarchy(Match m)
         {
             string x = m.Groups["x"].Success ? m.Groups["x"].Value : "1=1";
@@ -251,20 +252,9 @@ namespace Oracle.ManagedDataAccess.Client
             int n = r.FieldCount - 4;
             Func<object, bool> yes = v => v != DBNull.Value && Convert.ToDouble(v) != 0;
             var kids = r.Rows.Where(row => row[n + 1] != DBNull.Value && yes(row[n + 3])).ToLookup(row => row[n + 1]);
-            var outRows = new List<object[]>();
-            var path = new HashSet<object[]>();
-            Action<object[]> walk = null;
-            walk = row =>
+            Func<IEnumerable<object[]>, IEnumerable<object[]>> order = rows =>
             {
-                if (!path.Add(row)) throw new OracleException("ORA-01436: CONNECT BY loop in user data");
-                outRows.Add(row.Take(n).ToArray());
-                if (row[n] != DBNull.Value) foreach (var k in kids[row[n]]) walk(k);
-                path.Remove(row);
-            };
-            foreach (var row in r.Rows.Where(row => yes(row[n + 2]))) walk(row);
-            IEnumerable<object[]> res = outRows;
-            if (m.Groups["ord"].Success)
-            {
+                if (!m.Groups["ord"].Success) return rows;
                 IOrderedEnumerable<object[]> o = null;
                 foreach (var key in m.Groups["ord"].Value.Split(','))
                 {
@@ -274,11 +264,24 @@ namespace Oracle.ManagedDataAccess.Client
                     bool desc = w.Last().Equals("DESC", StringComparison.OrdinalIgnoreCase);
                     Func<object[], object> sel = row => row[i];
                     var cmp = new OrderComparer(desc);
-                    o = o == null ? outRows.OrderBy(sel, cmp) : o.ThenBy(sel, cmp);
+                    o = o == null ? rows.OrderBy(sel, cmp) : o.ThenBy(sel, cmp);
                 }
-                res = o;
-            }
-            return new OracleDataReader(r.Names.Take(n).ToArray(), res.ToList());
+                return o;
+            };
+            Func<IEnumerable<object[]>, IEnumerable<object[]>> siblings = rows => m.Groups["sib"].Success ? order(rows) : rows;
+            var outRows = new List<object[]>();
+            var path = new HashSet<object[]>();
+            Action<object[]> walk = null;
+            walk = row =>
+            {
+                if (!path.Add(row)) throw new OracleException("ORA-01436: CONNECT BY loop in user data");
+                outRows.Add(row);
+                if (row[n] != DBNull.Value) foreach (var k in siblings(kids[row[n]])) walk(k);
+                path.Remove(row);
+            };
+            foreach (var row in siblings(r.Rows.Where(row => yes(row[n + 2])))) walk(row);
+            IEnumerable<object[]> res = m.Groups["sib"].Success ? outRows : order(outRows);
+            return new OracleDataReader(r.Names.Take(n).ToArray(), res.Select(row => row.Take(n).ToArray()).ToList());
         }
 
         class OrderComparer : IComparer<object>

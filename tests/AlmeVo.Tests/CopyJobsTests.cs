@@ -190,14 +190,18 @@ namespace AlmeVo.Tests
             Assert.Equal("1|4|1|7", Rows("SELECT taskrsrc_id,proj_id,task_id,rsrc_id FROM TASKRSRC"));
         }
 
-        [Fact]
-        public void CopyEpsCopiesTheSourceEpsTreeUnderTheCheckedEps()
+        // On SQL Server a root EPS without an OBSPROJ row has the OBS of its PROJWBS row.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void CopyEpsCopiesTheSourceEpsTreeUnderTheCheckedEps(bool sqlServer)
         {
+            TcpListener server = sqlServer ? SqlServerStandIn.Server.Start(0, TestUtil.Folder) : null;
             frmMain main = new frmMain();
             main.Show();
             using (Dialogs d = new Dialogs())
             {
-                FrmCopyProjects form = Open(main, "mnuCopyProjects");
+                FrmCopyProjects form = sqlServer ? Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DELETE FROM OBSPROJ;") : Open(main, "mnuCopyProjects");
                 TestUtil.Click(form, "btnSelectAll");
                 TestUtil.Click(form, "btnGoTransfer");
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
@@ -205,7 +209,28 @@ namespace AlmeVo.Tests
                 Assert.EndsWith("EPS have been copied to the destination.", d.All());
             }
             main.Dispose();
+            if (server != null) server.Stop();
             Assert.Equal("1|1||ROOT,2|2|1|OPS,3|3|2|OPS.N", Rows("SELECT w.wbs_id,w.proj_id,w.parent_wbs_id,p.proj_short_name FROM PROJWBS w JOIN PROJECT p ON p.proj_id=w.proj_id AND p.project_flag='N' ORDER BY 1"));
+        }
+
+        // A resource under another keeps its parent, from a SQLite or an Oracle source. A resource
+        // under a deleted one is copied with the project, without the calendar and the code value
+        // it names that are gone.
+        const string Crew = "INSERT INTO RSRC(rsrc_id,rsrc_type,rsrc_short_name,rsrc_name) VALUES(40,'RT_Labor','CREW','Crew');UPDATE RSRC SET parent_rsrc_id=40 WHERE rsrc_id=41;";
+
+        [Theory]
+        [InlineData("SQLite", "", "CREW||,DIGGER|CREW|1")]
+        [InlineData("Oracle", "", "CREW||,DIGGER|CREW|1")]
+        [InlineData("SQLite", "UPDATE RSRC SET delete_date='2020-01-01' WHERE rsrc_id=40;UPDATE RSRC SET clndr_id=79 WHERE rsrc_id=41;"
+            + "UPDATE RCATVAL SET delete_date='2020-01-01' WHERE rsrc_catg_id=47;INSERT INTO RSRCRCAT(rsrc_id,rsrc_catg_type_id,rsrc_catg_id) VALUES(41,45,47);", "DIGGER||")]
+        public void CopyProjectsCopiesTheResourcesOfTheProject(string srcType, string srcSql, string rows)
+        {
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", srcType, srcSql: Crew + srcSql), 1));
+            main.Dispose();
+            Assert.Equal(rows, Rows("SELECT r.rsrc_short_name,p.rsrc_short_name,r.clndr_id FROM RSRC r LEFT JOIN RSRC p ON p.rsrc_id=r.parent_rsrc_id ORDER BY 1"));
         }
 
         [Theory]

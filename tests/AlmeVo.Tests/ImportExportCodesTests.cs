@@ -77,6 +77,10 @@ namespace AlmeVo.Tests
                 "SELECT t.rsrc_catg_type,t.seq_num,t.rsrc_catg_short_len,v.rsrc_catg_short_name,v.rsrc_catg_name,p.rsrc_catg_short_name FROM RCATTYPE t LEFT JOIN RCATVAL v ON v.rsrc_catg_type_id=t.rsrc_catg_type_id LEFT JOIN RCATVAL p ON p.rsrc_catg_id=v.parent_rsrc_catg_id ORDER BY 1,4",
                 "SELECT t.table_name,t.udf_type_name,t.udf_type_label,t.logical_data_type,t.super_flag,c.short_name,c.udf_code_name FROM UDFTYPE t LEFT JOIN UDFCODE c ON c.udf_type_id=t.udf_type_id ORDER BY 2" })
                 Assert.Equal(string.Join(",", TestUtil.Rows(src, sql)), string.Join(",", TestUtil.Rows(dest, sql)));
+            // A type the database holds with another sequence is not added again.
+            TestUtil.Exec(dest, "UPDATE RCATTYPE SET seq_num=9");
+            Run("mnuImportCodes", "Resource Codes", file);
+            Assert.Equal("Dept|9", string.Join(",", TestUtil.Rows(dest, "SELECT rsrc_catg_type,seq_num FROM RCATTYPE")));
         }
 
         [Fact]
@@ -87,6 +91,8 @@ namespace AlmeVo.Tests
                 new[] { "E1", "Engineering", null, "Company" }, new[] { "E1.1", "Design", "E1", null })));
             Assert.Equal("E1|Engineering|Root|Company,E1.1|Design|E1|Company", string.Join(",", TestUtil.Rows(db,
                 "SELECT w.wbs_short_name,w.wbs_name,p.wbs_short_name,o.obs_name FROM PROJWBS w JOIN PROJECT j ON j.proj_id=w.proj_id AND j.project_flag='N' JOIN PROJWBS p ON p.wbs_id=w.parent_wbs_id JOIN OBS o ON o.obs_id=w.obs_id ORDER BY 1")));
+            // A sheet without the OBS column is reported, not imported.
+            Assert.Equal("Index was outside the bounds of the array.", Run("mnuImportCodes", "EPS", Sheet(new[] { "EPS ID", "EPS Name", "Parent EPS ID" }, new[] { "E2", "Sales", null })));
         }
 
         [Fact]
@@ -120,10 +126,11 @@ namespace AlmeVo.Tests
         public void ResourcesAreAddedWithTheirRolesAndRates()
         {
             string db = DbWithRoots();
-            Assert.Equal("The Resources and Roles have been imported.", Run("mnuImportCodes", "Resources and Roles", Sheet(new[] { "Resource ID", "Resource Name", "Resource Type", "", "", "Price/Unit", "Max Units/Time" },
-                new[] { "ENG", "Engineer", "Labor", null, null, "80.5", "1" }, new[] { "CRANE", "Crane", "Nonlabor", null, null, null, null })));
-            Assert.Equal("CRANE|Crane|RT_Mat|CRANE|,ENG|Engineer|RT_Labor|ENG|80.5", string.Join(",", TestUtil.Rows(db,
-                "SELECT r.rsrc_short_name,r.rsrc_name,r.rsrc_type,o.role_short_name,t.cost_per_qty FROM RSRC r JOIN ROLES o ON o.role_id=r.role_id LEFT JOIN RSRCRATE t ON t.rsrc_id=r.rsrc_id ORDER BY 1")));
+            Assert.Equal("The Resources and Roles have been imported.", Run("mnuImportCodes", "Resources and Roles", Sheet(new[] { "Resource ID", "Resource Name", "Resource Type", "Parent Resource ID", "", "Price/Unit", "Max Units/Time" },
+                new[] { "ENG", "Engineer", "Labor", null, null, "80.5", "1" }, new[] { "CRANE", "Crane", "Nonlabor", "ENG", null, null, null })));
+            Assert.Equal("CRANE|Crane|RT_Mat|CRANE||ENG,ENG|Engineer|RT_Labor|ENG|80.5|", string.Join(",", TestUtil.Rows(db,
+                "SELECT r.rsrc_short_name,r.rsrc_name,r.rsrc_type,o.role_short_name,t.cost_per_qty,p.rsrc_short_name FROM RSRC r JOIN ROLES o ON o.role_id=r.role_id LEFT JOIN RSRCRATE t ON t.rsrc_id=r.rsrc_id LEFT JOIN RSRC p ON p.rsrc_id=r.parent_rsrc_id ORDER BY 1")));
+            Assert.Equal("Index was outside the bounds of the array.", Run("mnuImportCodes", "Resources and Roles", Sheet(new[] { "Resource ID", "Resource Name", "Resource Type" }, new[] { "PUMP", "Pump", "Nonlabor" })));
         }
 
         [Fact]
