@@ -345,6 +345,7 @@ namespace AlmeVo.Shares
                         if (strData[0].Equals(hb_proj_short) && Convert.ToInt32(strData[1]) == pcatTypeId && strData[5].Equals("5000"))
                         {
                             isFound = true;
+                            treeCache[pcatRefId] = pcatDestId;
                             break;
                         }
                     }

@@ -119,7 +119,7 @@ namespace AlmeVo.Shares
                                 // Null values from GetValue appear as empty text between the
                                 // separators, because DBNull formats as an empty string.
                                 tmpList.Add(((OracleDataReader)dataReader).GetInt32(0) + "^" + ((OracleDataReader)dataReader).GetString(1)
-                                + "^" + ((OracleDataReader)dataReader).GetString(2) + "^" + ((OracleDataReader)dataReader).GetValue(3)
+                                + "^" + ((OracleDataReader)dataReader).GetValue(2) + "^" + ((OracleDataReader)dataReader).GetValue(3)
                                 + "^" + ((OracleDataReader)dataReader).GetValue(4) + "^" + ((OracleDataReader)dataReader).GetValue(5)
                                 + "^" + ((OracleDataReader)dataReader).GetValue(6) + "^" + ((OracleDataReader)dataReader).GetValue(7)
                                 + "^" + ((OracleDataReader)dataReader).GetValue(8));
@@ -127,7 +127,7 @@ namespace AlmeVo.Shares
                             else
                             {
                                 tmpList.Add(((OracleDataReader)dataReader).GetInt32(0) + "^" + ((OracleDataReader)dataReader).GetString(1)
-                                    + "^" + ((OracleDataReader)dataReader).GetString(2));
+                                    + "^" + ((OracleDataReader)dataReader).GetValue(2));
                             }
                         }
                         ((OracleDataReader)dataReader).Close();
@@ -141,7 +141,7 @@ namespace AlmeVo.Shares
                             if (loadAll)
                             {
                                 tmpList.Add(((SQLiteDataReader)dataReader).GetInt32(0) + "^" + ((SQLiteDataReader)dataReader).GetString(1)
-                                + "^" + ((SQLiteDataReader)dataReader).GetString(2) + "^" + ((SQLiteDataReader)dataReader).GetValue(3)
+                                + "^" + ((SQLiteDataReader)dataReader).GetValue(2) + "^" + ((SQLiteDataReader)dataReader).GetValue(3)
                                 + "^" + ((SQLiteDataReader)dataReader).GetValue(4) + "^" + ((SQLiteDataReader)dataReader).GetValue(5)
                                 + "^" + ((SQLiteDataReader)dataReader).GetValue(6) + "^" + ((SQLiteDataReader)dataReader).GetValue(7)
                                 + "^" + ((SQLiteDataReader)dataReader).GetValue(8));
@@ -149,7 +149,7 @@ namespace AlmeVo.Shares
                             else
                             {
                                 tmpList.Add(((SQLiteDataReader)dataReader).GetInt32(0) + "^" + ((SQLiteDataReader)dataReader).GetString(1)
-                                    + "^" + ((SQLiteDataReader)dataReader).GetString(2));
+                                    + "^" + ((SQLiteDataReader)dataReader).GetValue(2));
                             }
                         }
                         ((SQLiteDataReader)dataReader).Close();
@@ -163,7 +163,7 @@ namespace AlmeVo.Shares
                             if (loadAll)
                             {
                                 tmpList.Add(((SqlDataReader)dataReader).GetInt32(0) + "^" + ((SqlDataReader)dataReader).GetString(1)
-                                + "^" + ((SqlDataReader)dataReader).GetString(2) + "^" + ((SqlDataReader)dataReader).GetValue(3)
+                                + "^" + ((SqlDataReader)dataReader).GetValue(2) + "^" + ((SqlDataReader)dataReader).GetValue(3)
                                 + "^" + ((SqlDataReader)dataReader).GetValue(4) + "^" + ((SqlDataReader)dataReader).GetValue(5)
                                 + "^" + ((SqlDataReader)dataReader).GetValue(6) + "^" + ((SqlDataReader)dataReader).GetValue(7)
                                 + "^" + ((SqlDataReader)dataReader).GetValue(8));
@@ -171,7 +171,7 @@ namespace AlmeVo.Shares
                             else
                             {
                                 tmpList.Add(((SqlDataReader)dataReader).GetInt32(0) + "^" + ((SqlDataReader)dataReader).GetString(1)
-                                    + "^" + ((SqlDataReader)dataReader).GetString(2));
+                                    + "^" + ((SqlDataReader)dataReader).GetValue(2));
                             }
                         }
                         ((SqlDataReader)dataReader).Close();
@@ -220,9 +220,12 @@ namespace AlmeVo.Shares
                     }
                     else if (dbType.ToLower().Equals("sqlite"))
                     {
-                        sbSQl = new StringBuilder("select a.wbs_id, nvl2(parent_wbs_id,parent_wbs_id,0) as parent_wbs_id, project.proj_id , project.proj_short_name ");
-                        sbSQl.Append("FROM projwbs a INNER JOIN project on (a.proj_id=project.proj_id) start with  a.delete_date is null and a.parent_wbs_id is null ");
-                        sbSQl.Append("CONNECT BY prior a.wbs_id = a.parent_wbs_id AND a.proj_node_flag='Y' ");
+                        sbSQl = new StringBuilder("WITH Recursive Hierarchy(wbs_id,parent_wbs_id, proj_id, proj_short_name) AS (");
+                        sbSQl.Append("SELECT wbs_id, 0, proj_id, wbs_short_name FROM projwbs AS first WHERE delete_date is null and parent_wbs_id IS NULL ");
+                        sbSQl.Append("UNION ALL ");
+                        sbSQl.Append("SELECT child.wbs_id, child.parent_wbs_id, project.proj_id, project.proj_short_name FROM projwbs AS child ");
+                        sbSQl.Append("INNER JOIN Hierarchy AS parent ON child.parent_wbs_id= parent.wbs_id INNER JOIN project on project.proj_id=child.proj_id WHERE child.proj_node_flag='Y' AND child.delete_date is null ");
+                        sbSQl.Append(")SELECT * FROM Hierarchy ");
                         cmd = new SQLiteCommand(sbSQl.ToString(), (SQLiteConnection)conn);
                         dataReader = ((SQLiteCommand)cmd).ExecuteReader();
                         while (((SQLiteDataReader)dataReader).Read())
@@ -466,9 +469,11 @@ namespace AlmeVo.Shares
                     }
                     else if (dbType.ToLower().Equals("sqlite"))
                     {
-                        sbSQl = new StringBuilder("select a.wbs_id, nvl2(parent_wbs_id,parent_wbs_id,0) as parent_wbs_id, a.seq_num, a.wbs_short_name,a.wbs_name");
-                        sbSQl.Append(" FROM projwbs a start with a.delete_date is null and a.proj_node_flag='Y' AND a.proj_id= ")
-                            .Append(proj_id).Append(" CONNECT BY prior a.wbs_id = a.parent_wbs_id  ");
+                        sbSQl = new StringBuilder("WITH Recursive Hierarchy(wbs_id,parent_wbs_id, seq_num, wbs_short_name,wbs_name) AS (");
+                        sbSQl.Append("SELECT wbs_id, parent_wbs_id, seq_num, wbs_short_name,wbs_name FROM projwbs AS first WHERE delete_date is null and proj_node_flag='Y' AND proj_id=").Append(proj_id).Append(" UNION ALL ");
+                        sbSQl.Append("SELECT child.wbs_id, child.parent_wbs_id, child.seq_num, child.wbs_short_name,child.wbs_name FROM projwbs AS child ");
+                        sbSQl.Append("INNER JOIN Hierarchy AS parent ON child.parent_wbs_id= parent.wbs_id ");
+                        sbSQl.Append(")SELECT * FROM Hierarchy ");
                         cmd = new SQLiteCommand(sbSQl.ToString(), (SQLiteConnection)conn);
                         SQLiteDataReader dataReader = ((SQLiteCommand)cmd).ExecuteReader();
                         while (((SQLiteDataReader)dataReader).Read())

@@ -375,7 +375,7 @@ namespace AlmeVo.Shares
          * */
         public static string transferTaskRsrcs(int proj_id, int nextProjId, Dictionary<int, int> tasks, Dictionary<int, int> taskRsrcMap, Dictionary<int, int> rsrcMap, object connSrc, string dbType, object connDest, string destDBType)
         {
-            string msg = "";
+            string msg = "", strError;
             object cmdSrc = null;
             StringBuilder cmdInsert;
             int nTask_rsrc_id;
@@ -522,11 +522,13 @@ namespace AlmeVo.Shares
                             cmdInsert.Append(")");
                             if (cmdInsert.Length > 10)
                             {
-                                msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
-                                if (!String.IsNullOrEmpty(msg))
+                                strError = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
+                                if (!String.IsNullOrEmpty(strError))
                                 {
                                     // A failed insert is not logged. The loop simply moves to the
-                                    // next row, and msg keeps the failure text.
+                                    // next row, and msg keeps the failure text, so a later row
+                                    // that succeeds does not hide it.
+                                    msg = strError;
                                     continue;
                                 }
                                 nTask_rsrc_id++;
@@ -607,9 +609,10 @@ namespace AlmeVo.Shares
                             cmdInsert.Append(")");
                             if (cmdInsert.Length > 10)
                             {
-                                msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
-                                if (!String.IsNullOrEmpty(msg))
+                                strError = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
+                                if (!String.IsNullOrEmpty(strError))
                                 {
+                                    msg = strError;
                                     continue;
                                 }
                                 nTask_rsrc_id++;
@@ -685,9 +688,10 @@ namespace AlmeVo.Shares
                             cmdInsert.Append(")");
                             if (cmdInsert.Length > 10)
                             {
-                                msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
-                                if (!String.IsNullOrEmpty(msg))
+                                strError = Common.createObject(cmdInsert.ToString(), connDest, destDBType);
+                                if (!String.IsNullOrEmpty(strError))
                                 {
+                                    msg = strError;
                                     continue;
                                 }
                                 nTask_rsrc_id++;
@@ -945,7 +949,7 @@ namespace AlmeVo.Shares
                                         {
                                             cmdInsert = new StringBuilder();
                                             // The Oracle branch keeps the unmapped source task id
-                                            // so the log names it. The SQLite branch logs the next
+                                            // so the log names it. The other branches log the next
                                             // link id instead.
                                             nTask_pred_id = oraReader.GetInt32(col);
                                             break;
@@ -1070,7 +1074,15 @@ namespace AlmeVo.Shares
                                     if (sqlReader.GetName(col).Equals("task_pred_id"))
                                         continue;
                                     else if (sqlReader.GetName(col).Equals("task_id") || sqlReader.GetName(col).Equals("pred_task_id"))
-                                        cmdInsert.Append(",").Append(tasks.ContainsKey(sqlReader.GetInt32(col)) ? tasks[sqlReader.GetInt32(col)] : 1);
+                                    {
+                                        if (tasks.ContainsKey(sqlReader.GetInt32(col)))
+                                            cmdInsert.Append(",").Append(tasks[sqlReader.GetInt32(col)]);
+                                        else
+                                        {
+                                            cmdInsert = new StringBuilder();
+                                            break;
+                                        }
+                                    }
                                     else if (sqlReader.GetName(col).Equals("pred_proj_id"))
                                         cmdInsert.Append(",").Append(nextProjId);
                                     else if (sqlReader.GetValue(col) is int)
@@ -1211,6 +1223,7 @@ namespace AlmeVo.Shares
                                             if (String.IsNullOrEmpty(msg))
                                             { // the srcDB max(memo_type_id) is increase on the destDB
                                                 nMemoTypeId_dest = nMemoTypeId;
+                                                memoTypesDest.Add(nMemoTypeId, strMemoType);
                                                 nMemoTypeId++;
                                             }
                                         }
@@ -1303,6 +1316,7 @@ namespace AlmeVo.Shares
                                             if (String.IsNullOrEmpty(msg))
                                             { // the srcDB max(memo_type_id) is increase on the destDB
                                                 nMemoTypeId_dest = nMemoTypeId;
+                                                memoTypesDest.Add(nMemoTypeId, strMemoType);
                                                 nMemoTypeId++;
                                             }
                                         }
@@ -1317,10 +1331,9 @@ namespace AlmeVo.Shares
                                     else if (sqlReader.GetName(col).ToLower().Equals("task_memo"))
                                     {
                                         // In this branch the memo arrives as text and is turned
-                                        // into bytes with ASCII encoding. Any character outside
-                                        // 0–127 is stored as '?', so "café" becomes the five bytes
-                                        // for "caf?".
-                                        ASCIIEncoding encoding = new ASCIIEncoding();
+                                        // into bytes with UTF-8 encoding, which createObject reads
+                                        // back, so "café" is stored as "café".
+                                        UTF8Encoding encoding = new UTF8Encoding();
                                         memoBlob = sqlReader.GetValue(col) != DBNull.Value ? encoding.GetBytes(sqlReader.GetString(col)) : new byte[1]; // For cannot null column
                                         cmdInsert.Append(",@task_memo");
                                     }
@@ -1391,6 +1404,7 @@ namespace AlmeVo.Shares
                                             if (String.IsNullOrEmpty(msg))
                                             { // the srcDB max(memo_type_id) is increase on the destDB
                                                 nMemoTypeId_dest = nMemoTypeId;
+                                                memoTypesDest.Add(nMemoTypeId, strMemoType);
                                                 nMemoTypeId++;
                                             }
                                         }
@@ -1405,7 +1419,7 @@ namespace AlmeVo.Shares
                                         cmdInsert.Append(",").Append(Math.Round(sqlReader.GetDecimal(col), 2));
                                     else if (sqlReader.GetName(col).ToLower().Equals("task_memo"))
                                     {
-                                        ASCIIEncoding encoding = new ASCIIEncoding();
+                                        UTF8Encoding encoding = new UTF8Encoding();
                                         memoBlob = sqlReader.GetValue(col) != DBNull.Value ? encoding.GetBytes(sqlReader.GetString(col)) : new byte[1]; // For cannot null column
                                         cmdInsert.Append(",@task_memo");
                                     }
@@ -1709,6 +1723,8 @@ namespace AlmeVo.Shares
             StringBuilder cmdInsert;
             Dictionary<int, int> udfTypesIdMap;
             Dictionary<int, int> udfCodesIdMap;
+            Dictionary<int, string> udfTypesSrc;
+            string strTable;
 
             List<string> udfValueSet;
             int nFk_id, nFk_id_dest = 0, nUdf_type_id = 0, nUdf_type_id_dest = 0, nUdf_code_id_dest = 0;
@@ -1720,6 +1736,8 @@ namespace AlmeVo.Shares
                 {
                     udfTypesIdMap = UDF.addUDFTypesFromSrcToDest(connSrc, dbType, connDest, destDBType);
                     udfCodesIdMap = UDF.addUDFCodesFromSrcToDest(udfTypesIdMap, connSrc, dbType, connDest, destDBType);
+                    // The source type's table_name tells which table fk_id points into.
+                    udfTypesSrc = UDF.loadUDFTypes("", connSrc, dbType);
                     // Holds destination (udf type, fk) pairs as "type-fk" to avoid inserting
                     // duplicate keys.
                     udfValueSet = UDF.loadUDFValue(connDest, destDBType); // prevent dup key
@@ -1780,27 +1798,27 @@ namespace AlmeVo.Shares
                                     else if (oraReader.GetName(col).ToLower().Equals("fk_id"))
                                     {
                                         nFk_id = oraReader.GetInt32(col);
-                                        // fk_id is resolved by testing the project, then WBS, then
-                                        // task, then resource, then assignment. The first map that
-                                        // holds the id wins, so one number found in several maps
-                                        // goes to the earliest.
-                                        if (nFk_id == proj_id)
+                                        strTable = udfTypesSrc.ContainsKey(oraReader.GetInt32(0)) ? udfTypesSrc[oraReader.GetInt32(0)].Split('|')[0] : "";
+                                        // fk_id is resolved in the map of the table the value's
+                                        // type belongs to (project, WBS, task, resource or
+                                        // assignment), since ids of different tables overlap.
+                                        if (nFk_id == proj_id && strTable.Equals("PROJECT"))
                                         { // StaticDB Type 0
                                             nFk_id_dest = nextProjId;
                                         }
-                                        else if (wbsMap.ContainsKey(oraReader.GetValue(col)))
+                                        else if (wbsMap.ContainsKey(oraReader.GetValue(col)) && strTable.Equals("PROJWBS"))
                                         { // StaticDB Type 1
                                             nFk_id_dest = Convert.ToInt32(wbsMap[oraReader.GetValue(col)]);
                                         }
-                                        else if (tasks.ContainsKey(nFk_id))
+                                        else if (tasks.ContainsKey(nFk_id) && strTable.Equals("TASK"))
                                         { // StaticDB Type 2
                                             nFk_id_dest = tasks[nFk_id];
                                         }
-                                        else if (rsrcMap.ContainsKey(nFk_id))
+                                        else if (rsrcMap.ContainsKey(nFk_id) && strTable.Equals("RSRC"))
                                         { // StaticDB Type 3
                                             nFk_id_dest = rsrcMap[nFk_id];
                                         }
-                                        else if (taskRsrc.ContainsKey(nFk_id))
+                                        else if (taskRsrc.ContainsKey(nFk_id) && strTable.Equals("TASKRSRC"))
                                         { // StaticDB Type 4
                                             nFk_id_dest = taskRsrc[nFk_id];
                                         }
@@ -1872,23 +1890,24 @@ namespace AlmeVo.Shares
                                     else if (sqlReader.GetName(col).ToLower().Equals("fk_id"))
                                     {
                                         nFk_id = sqlReader.GetInt32(col);
-                                        if (nFk_id == proj_id)
+                                        strTable = udfTypesSrc.ContainsKey(sqlReader.GetInt32(0)) ? udfTypesSrc[sqlReader.GetInt32(0)].Split('|')[0] : "";
+                                        if (nFk_id == proj_id && strTable.Equals("PROJECT"))
                                         { // StaticDB Type 0
                                             nFk_id_dest = nextProjId;
                                         }
-                                        else if (wbsMap.ContainsKey(sqlReader.GetValue(col)))
+                                        else if (wbsMap.ContainsKey(sqlReader.GetValue(col)) && strTable.Equals("PROJWBS"))
                                         { // StaticDB Type 1
                                             nFk_id_dest = Convert.ToInt32(wbsMap[sqlReader.GetValue(col)]);
                                         }
-                                        else if (tasks.ContainsKey(nFk_id))
+                                        else if (tasks.ContainsKey(nFk_id) && strTable.Equals("TASK"))
                                         { // StaticDB Type 2
                                             nFk_id_dest = tasks[nFk_id];
                                         }
-                                        else if (rsrcMap.ContainsKey(nFk_id))
+                                        else if (rsrcMap.ContainsKey(nFk_id) && strTable.Equals("RSRC"))
                                         { // StaticDB Type 3
                                             nFk_id_dest = rsrcMap[nFk_id];
                                         }
-                                        else if (taskRsrc.ContainsKey(nFk_id))
+                                        else if (taskRsrc.ContainsKey(nFk_id) && strTable.Equals("TASKRSRC"))
                                         { // StaticDB Type 4
                                             nFk_id_dest = taskRsrc[nFk_id];
                                         }
@@ -1950,23 +1969,24 @@ namespace AlmeVo.Shares
                                     else if (sqlReader.GetName(col).Equals("fk_id"))
                                     {
                                         nFk_id = sqlReader.GetInt32(col);
-                                        if (nFk_id == proj_id)
+                                        strTable = udfTypesSrc.ContainsKey(sqlReader.GetInt32(0)) ? udfTypesSrc[sqlReader.GetInt32(0)].Split('|')[0] : "";
+                                        if (nFk_id == proj_id && strTable.Equals("PROJECT"))
                                         { // StaticDB Type 0
                                             nFk_id_dest = nextProjId;
                                         }
-                                        else if (wbsMap.ContainsKey(sqlReader.GetValue(col)))
+                                        else if (wbsMap.ContainsKey(sqlReader.GetValue(col)) && strTable.Equals("PROJWBS"))
                                         { // StaticDB Type 1
                                             nFk_id_dest = Convert.ToInt32(wbsMap[sqlReader.GetValue(col)]);
                                         }
-                                        else if (tasks.ContainsKey(nFk_id))
+                                        else if (tasks.ContainsKey(nFk_id) && strTable.Equals("TASK"))
                                         { // StaticDB Type 2
                                             nFk_id_dest = tasks[nFk_id];
                                         }
-                                        else if (rsrcMap.ContainsKey(nFk_id))
+                                        else if (rsrcMap.ContainsKey(nFk_id) && strTable.Equals("RSRC"))
                                         { // StaticDB Type 3
                                             nFk_id_dest = rsrcMap[nFk_id];
                                         }
-                                        else if (taskRsrc.ContainsKey(nFk_id))
+                                        else if (taskRsrc.ContainsKey(nFk_id) && strTable.Equals("TASKRSRC"))
                                         { // StaticDB Type 4
                                             nFk_id_dest = taskRsrc[nFk_id];
                                         }

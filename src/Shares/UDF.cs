@@ -91,8 +91,8 @@ namespace AlmeVo.Shares
                         sb.Append(dr.GetValue(0));
                     else
                     {
-                        list = sb.ToString();
-                        if (!list.Contains(dr.GetValue(0) + ",") && !list.Contains("," + dr.GetValue(0)))
+                        list = "," + sb + ",";
+                        if (!list.Contains("," + dr.GetValue(0) + ","))
                             sb.Append(",").Append(dr.GetValue(0));
                     }
                 }
@@ -119,8 +119,8 @@ namespace AlmeVo.Shares
                         sb.Append(dr.GetValue(0));
                     else
                     {
-                        list = sb.ToString();
-                        if (!list.Contains(dr.GetValue(0) + ",") && !list.Contains("," + dr.GetValue(0)))
+                        list = "," + sb + ",";
+                        if (!list.Contains("," + dr.GetValue(0) + ","))
                             sb.Append(",").Append(dr.GetValue(0));
                     }
                 }
@@ -148,8 +148,8 @@ namespace AlmeVo.Shares
                         sb.Append(dr.GetValue(0));
                     else
                     {
-                        list = sb.ToString();
-                        if (!list.Contains(dr.GetValue(0) + ",") && !list.Contains("," + dr.GetValue(0)))
+                        list = "," + sb + ",";
+                        if (!list.Contains("," + dr.GetValue(0) + ","))
                             sb.Append(",").Append(dr.GetValue(0));
                     }
                 }

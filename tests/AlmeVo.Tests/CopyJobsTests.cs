@@ -140,15 +140,18 @@ namespace AlmeVo.Tests
             Assert.Equal("project_proj_id|5,projwbs_wbs_id|8,task_task_id|5", Rows("SELECT * FROM NEXTKEY ORDER BY 1"));
         }
 
-        [Fact]
-        public void CopyProjectsReportsAFailedStepWithItsErrorNotAsDone()
+        // The second case fails only the first of P2's two assignments.
+        [Theory]
+        [InlineData("DROP TABLE TASKRSRC;", "")]
+        [InlineData("ALTER TABLE TASKRSRC DROP COLUMN skill_level;", "INSERT INTO TASKRSRC(taskrsrc_id,proj_id,task_id,rsrc_id,skill_level) VALUES(3000,12,1003,41,2);")]
+        public void CopyProjectsReportsAFailedStepWithItsErrorNotAsDone(string destSql, string srcSql)
         {
             TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
             frmMain main = new frmMain();
             main.Show();
             using (Dialogs d = new Dialogs())
             {
-                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "DROP TABLE TASKRSRC;");
+                FrmCopyProjects form = Open(main, "mnuCopyProjects", "SQLite", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, destSql, srcSql);
                 TestUtil.Field<DataGridView>(form, "gridProjects").Rows[1].Cells[0].Value = true;
                 TestUtil.Click(form, "btnGoTransfer");
                 TestUtil.Field<TreeView>(form, "treeEPS").Nodes[0].Checked = true;
@@ -276,12 +279,13 @@ namespace AlmeVo.Tests
             main.Show();
             using (Dialogs d = new Dialogs())
             {
-                FrmCopyProjects form = Open(main, "mnuCopyProjectCodes", srcSql: "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,seq_num,proj_catg_short_name,proj_catg_name) VALUES(29,27,2,'N','Northern');");
+                FrmCopyProjects form = Open(main, "mnuCopyProjectCodes", srcSql: "INSERT INTO PCATVAL(proj_catg_id,proj_catg_type_id,seq_num,proj_catg_short_name,parent_proj_catg_id,proj_catg_name) VALUES(29,27,2,'N',null,'Northern'),(30,27,3,'L',null,'Largest'),(31,27,1,'L.1',30,'Large one');");
                 d.Answers.Enqueue(DialogResult.Yes);
                 TestUtil.Click(form, "btnProjCodes");
             }
             main.Dispose();
-            Assert.Equal("1|1N,2|2L,3|2N", Rows("SELECT proj_catg_id,proj_catg_type_id||proj_catg_short_name FROM PCATVAL ORDER BY 1"));
+            // The second 'L' of type Size is the one already added, and its child goes under it.
+            Assert.Equal("1|1N|,2|2L|,3|2N|,4|2L.1|2", Rows("SELECT proj_catg_id,proj_catg_type_id||proj_catg_short_name,parent_proj_catg_id FROM PCATVAL ORDER BY 1"));
         }
 
         [Fact]
@@ -292,12 +296,39 @@ namespace AlmeVo.Tests
             using (Dialogs d = new Dialogs())
             {
                 FrmCopyProjects form = Open(main, "mnuCopyUDFs", destSql: "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(3,'TASK','user_text_2','Note','FT_TEXT'),(31,'TASK','user_text_2','Note','FT_TEXT');"
-                    + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_text) VALUES(31,1,1,'a'),(31,2,1,'b');");
+                    + "INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_text) VALUES(31,1,1,'a'),(31,2,1,'b');",
+                    // The source's type 3 has a value; its digits occur in the coded types 30 and 36.
+                    srcSql: "INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type) VALUES(3,'TASK','user_field_3','Cost','FT_FLOAT_2_DECIMALS'),(30,'TASK','user_field_4','Grade','FT_TEXT');"
+                    + "INSERT INTO UDFCODE(udf_code_id,udf_type_id,seq_num,short_name,udf_code_name) VALUES(39,30,1,'G1','Grade one');INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(3,1001,11,1);");
                 d.Answers.Enqueue(DialogResult.Yes);
                 TestUtil.Click(form, "btnCopyUDFs");
             }
             main.Dispose();
             Assert.Equal("3|1|a,3|2|b", Rows("SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 2"));
+            Assert.Equal("Cost,Grade,Kind,Note,Note,Weight", Rows("SELECT udf_type_label FROM UDFTYPE ORDER BY 1"));
+        }
+
+        // P2 gains a task whose id is also a WBS id, a link from a task of P1 (not copied) and two
+        // notes of a type the destination lacks.
+        [Fact]
+        public void CopyProjectsFromSqlServerKeepsNotesLinksAndValuesOnTheirTasks()
+        {
+            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
+            frmMain main = new frmMain();
+            main.Show();
+            using (Dialogs d = new Dialogs())
+            {
+                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "",
+                    "INSERT INTO TASK(task_id,proj_id,wbs_id,clndr_id,task_code,task_name) VALUES(121,12,121,71,'B20','Check');INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(35,121,12,7);"
+                    + "INSERT INTO TASKPRED(task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id,pred_type) VALUES(2002,12,1003,1001,11,'PR_FS');"
+                    + "INSERT INTO TASKMEMO(memo_id,proj_id,task_id,memo_type_id,task_memo) VALUES(4002,12,1003,31,'Café'),(4003,12,121,31,'Naïve');"), 1));
+            }
+            main.Dispose();
+            server.Stop();
+            Assert.Equal("1|1|7,1|2|4", Rows("SELECT udf_type_id,fk_id,udf_number FROM UDFVALUE ORDER BY 2"));
+            Assert.Equal("0", Rows("SELECT count(*) FROM TASKPRED"));
+            Assert.Equal("1|Notes", Rows("SELECT memo_type_id,memo_type FROM MEMOTYPE"));
+            Assert.Equal("2|1|Café,1|1|Naïve", Rows("SELECT task_id,memo_type_id,task_memo FROM TASKMEMO ORDER BY memo_id"));
         }
     }
 }

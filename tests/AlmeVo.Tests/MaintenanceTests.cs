@@ -144,18 +144,20 @@ namespace AlmeVo.Tests
         [Fact]
         public void ProjectSettingsThatDifferAreListed()
         {
-            Db("compare", "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag,clndr_id,def_duration_type,name_sep_char) VALUES(1,'A','Y',1,'DT_FixedDrtn','.'),(2,'B','Y',2,'DT_FixedDUR','.');"
+            // Project C has no project node; it is listed all the same.
+            Db("compare", "INSERT INTO PROJECT(proj_id,proj_short_name,project_flag,clndr_id,def_duration_type,name_sep_char) VALUES(1,'A','Y',1,'DT_FixedDrtn','.'),(2,'B','Y',2,'DT_FixedDUR','.'),(3,'C','Y',1,'DT_FixedDrtn','.');"
                 + "INSERT INTO PROJWBS(wbs_id,proj_id,proj_node_flag,wbs_name) VALUES(11,1,'Y','Alpha'),(12,2,'Y','Beta');");
             string rows = null;
             string result = Modal<FrmProjectsCompare>("mnuProjComparison", f =>
             {
+                rows = TestUtil.Field<ComboBox>(f, "cboProject1").Items.Count + ",";
                 TestUtil.Field<ComboBox>(f, "cboProject1").SelectedIndex = 0;
                 TestUtil.Field<ComboBox>(f, "cboProject2").SelectedIndex = 1;
                 TestUtil.Click(f, "btnCompare");
                 foreach (ListViewItem item in TestUtil.Field<ListView>(f, "lstSettings").Items)
                     rows += item.Text + "|" + item.SubItems[1].Text + "|" + item.SubItems[2].Text + ",";
             });
-            Assert.Equal("clndr_id|1|2,def_duration_type|DT_FixedDrtn|DT_FixedDUR,", rows);
+            Assert.Equal("3,clndr_id|1|2,def_duration_type|DT_FixedDrtn|DT_FixedDUR,", rows);
             Assert.Equal("2 settings differ.", result);
         }
     }
