@@ -289,6 +289,8 @@ namespace AlmeVo.Tests
 
         // The source also holds a deleted role, a role limit nobody updated, and a deleted user's
         // engine link; the destination a user of digger's source id with his engine and settings.
+        // P2 gains a task whose id is also a WBS id, a link from a task of P1 (not copied) and two
+        // notes of a type the destination lacks.
         [Fact]
         public void CopyProjectsFromSqlServerCopiesTheCalendarsRolesAndUsers()
         {
@@ -307,7 +309,10 @@ namespace AlmeVo.Tests
                         "INSERT INTO ROLES(role_id,role_short_name,role_name,seq_num,def_cost_qty_link_flag,cost_qty_type,delete_date) VALUES(52,'OLD','Retired',2,'Y','QT_Hour','2020-01-01');"
                         + "INSERT INTO ROLELIMIT(rolelimit_id,role_id,start_date,max_qty_per_hr) VALUES(55,51,'2024-01-01',8);INSERT INTO USERS(user_id,user_name,delete_date) VALUES(63,'gone','2020-01-01');"
                         + "INSERT INTO USERENG VALUES(71,61,'PM',null),(72,63,'MM',null);INSERT INTO USERDATA VALUES(81,61,'pm_settings','d',null);"
-                        + "UPDATE CALENDAR SET day_hr_cnt=7.5,clndr_data=X'3CC3A93E' WHERE clndr_id=71;UPDATE PROJECT SET critical_drtn_hr_cnt=0.5;UPDATE PROJWBS SET orig_cost=2.5;"), 1));
+                        + "UPDATE CALENDAR SET day_hr_cnt=7.5,clndr_data=X'3CC3A93E' WHERE clndr_id=71;UPDATE PROJECT SET critical_drtn_hr_cnt=0.5;UPDATE PROJWBS SET orig_cost=2.5;"
+                        + "INSERT INTO TASK(task_id,proj_id,wbs_id,clndr_id,task_code,task_name) VALUES(121,12,121,71,'B20','Check');INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(35,121,12,7);"
+                        + "INSERT INTO TASKPRED(task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id,pred_type) VALUES(2002,12,1003,1001,11,'PR_FS');"
+                        + "INSERT INTO TASKMEMO(memo_id,proj_id,task_id,memo_type_id,task_memo) VALUES(4002,12,1003,31,'Café'),(4003,12,121,31,'Naïve');"), 1));
                     Assert.Equal("The connection is successful.\nThe connection is successful.", d.All());
                 }
             }
@@ -319,9 +324,13 @@ namespace AlmeVo.Tests
             server.Stop();
             Assert.Equal("1|Standard|7.5|<\u00e9>,2|P1 Days||<d>", Rows("SELECT clndr_id,clndr_name,day_hr_cnt,CAST(clndr_data AS TEXT) FROM CALENDAR"));
             Assert.Equal("0.5,2.5,2.5", Rows("SELECT critical_drtn_hr_cnt FROM PROJECT WHERE proj_id>1 UNION ALL SELECT orig_cost FROM PROJWBS WHERE wbs_id>1"));
-            Assert.Equal("2|1,1|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
+            Assert.Equal("2|1,1|1,2|1", Rows("SELECT proj_id,clndr_id FROM PROJECT WHERE proj_id>1 UNION ALL SELECT task_id,clndr_id FROM TASK"));
             Assert.Equal("1|ENG|,1|2024-01-01|8", Rows("SELECT role_id,role_short_name,'' FROM ROLES UNION ALL SELECT role_id,substr(start_date,1,10),max_qty_per_hr FROM ROLELIMIT"));
             Assert.Equal("1|61|PM,2|62|PM,1|61|b,2|62|d", Rows("SELECT user_eng_id,user_id,db_engine_type FROM USERENG UNION ALL SELECT user_data_id,user_id,user_data FROM USERDATA"));
+            Assert.Equal("1|1|7,1|2|4", Rows("SELECT udf_type_id,fk_id,udf_number FROM UDFVALUE ORDER BY 2"));
+            Assert.Equal("0", Rows("SELECT count(*) FROM TASKPRED"));
+            Assert.Equal("1|Notes", Rows("SELECT memo_type_id,memo_type FROM MEMOTYPE"));
+            Assert.Equal("2|1|Café,1|1|Naïve", Rows("SELECT task_id,memo_type_id,task_memo FROM TASKMEMO ORDER BY memo_id"));
         }
 
         [Fact]
@@ -358,29 +367,6 @@ namespace AlmeVo.Tests
             main.Dispose();
             Assert.Equal("3|1|a,3|2|b", Rows("SELECT udf_type_id,fk_id,udf_text FROM UDFVALUE ORDER BY 2"));
             Assert.Equal("Cost,Grade,Kind,Note,Note,Weight", Rows("SELECT udf_type_label FROM UDFTYPE ORDER BY 1"));
-        }
-
-        // P2 gains a task whose id is also a WBS id, a link from a task of P1 (not copied) and two
-        // notes of a type the destination lacks.
-        [Fact]
-        public void CopyProjectsFromSqlServerKeepsNotesLinksAndValuesOnTheirTasks()
-        {
-            TcpListener server = SqlServerStandIn.Server.Start(0, TestUtil.Folder);
-            frmMain main = new frmMain();
-            main.Show();
-            using (Dialogs d = new Dialogs())
-            {
-                Assert.EndsWith("...done.\r\n", Copy(Open(main, "mnuCopyProjects", "MS SQL Server", "127.0.0.1," + ((IPEndPoint)server.LocalEndpoint).Port, "",
-                    "INSERT INTO TASK(task_id,proj_id,wbs_id,clndr_id,task_code,task_name) VALUES(121,12,121,71,'B20','Check');INSERT INTO UDFVALUE(udf_type_id,fk_id,proj_id,udf_number) VALUES(35,121,12,7);"
-                    + "INSERT INTO TASKPRED(task_pred_id,proj_id,task_id,pred_task_id,pred_proj_id,pred_type) VALUES(2002,12,1003,1001,11,'PR_FS');"
-                    + "INSERT INTO TASKMEMO(memo_id,proj_id,task_id,memo_type_id,task_memo) VALUES(4002,12,1003,31,'Café'),(4003,12,121,31,'Naïve');"), 1));
-            }
-            main.Dispose();
-            server.Stop();
-            Assert.Equal("1|1|7,1|2|4", Rows("SELECT udf_type_id,fk_id,udf_number FROM UDFVALUE ORDER BY 2"));
-            Assert.Equal("0", Rows("SELECT count(*) FROM TASKPRED"));
-            Assert.Equal("1|Notes", Rows("SELECT memo_type_id,memo_type FROM MEMOTYPE"));
-            Assert.Equal("2|1|Café,1|1|Naïve", Rows("SELECT task_id,memo_type_id,task_memo FROM TASKMEMO ORDER BY memo_id"));
         }
     }
 }
