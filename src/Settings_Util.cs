@@ -59,7 +59,6 @@ namespace AlmeVo
                 int ivLen = Convert.ToBase64String(sa.IV).Length;
                 String v = settings.Settings.password.Substring(0, ivLen);
                 byte[] r = Convert.FromBase64String(v);
-                r = Convert.FromBase64String(v);
                 sa = DesCrypto.generate("DES_KEY_PLACEHOLDER", r);
                 String pwd = settings.Settings.password.Substring(ivLen);
                 settings.Settings.password = DesCrypto.Decrypt(Convert.FromBase64String(pwd), sa);

@@ -98,7 +98,7 @@ namespace AlmeVo.Shares
         /// <summary>
         /// Reads a setting from the config file.
         /// </summary>
-        /// <param name="key">The key to add.</param>
+        /// <param name="key">The key to read.</param>
         public string ReadSetting(string key)
         {
             string result = "";

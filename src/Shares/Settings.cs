@@ -1,4 +1,3 @@
-using System.Text;
 using System.Collections.Generic;
 using System.Configuration;
 
@@ -37,8 +36,6 @@ namespace AlmeVo.Shares
         /// </summary>
         public MyAppSettings()
         {
-            UTF8Encoding temp = new UTF8Encoding();
-
             version = ConfigurationManager.AppSettings.Get("version");
             hostname = ConfigurationManager.AppSettings.Get("hostname");
             instance = ConfigurationManager.AppSettings.Get("instance");

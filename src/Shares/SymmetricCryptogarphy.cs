@@ -78,12 +78,12 @@ namespace AlmeVo.Shares
             MemoryStream msDecrypt = new MemoryStream(data);
             CryptoStream decStream = new CryptoStream(
                 msDecrypt, key.CreateDecryptor(), CryptoStreamMode.Read);
-            StreamReader msDecryptWriter = new StreamReader(decStream);
+            StreamReader msDecryptReader = new StreamReader(decStream);
             //Read all data from the stream.
-            string outString = msDecryptWriter.ReadToEnd();
+            string outString = msDecryptReader.ReadToEnd();
 
             //Release the handles to the streams
-            msDecryptWriter.Close();
+            msDecryptReader.Close();
             decStream.Close();
             msDecrypt.Close();
             return outString;
