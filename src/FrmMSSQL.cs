@@ -324,7 +324,7 @@ namespace AlmeVo
             SqlConnection conn = null;
             SqlCommand cmd = null;
             object obj = null;
-            int num = 0;
+            int maxKey = 0;
             string name,col;
             int seq = 0;
 
@@ -348,11 +348,11 @@ namespace AlmeVo
                         obj = cmd.ExecuteScalar();
                         if (obj != null && obj != DBNull.Value )
                         {
-                            num = Convert.ToInt32(obj) + 1;
-                            if (seq != num)
+                            maxKey = Convert.ToInt32(obj) + 1;
+                            if (seq != maxKey)
                             {
                                 cmd.CommandText = "UPDATE nextkey SET key_seq_num=0"
-                                + num + " WHERE key_name=@keyName";
+                                + maxKey + " WHERE key_name=@keyName";
                                 cmd.Parameters.AddWithValue("@keyName", name + "_" + col);
                                 cmd.ExecuteNonQuery();
                                 Console.WriteLine(cmd.CommandText);

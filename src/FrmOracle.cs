@@ -422,8 +422,8 @@ namespace AlmeVo
                     {
                         ocom = new OracleCommand(sqlStr.ToString(), oconn);
                         ocom.ExecuteNonQuery();
-                        // The timeout is set only after the statement has run a second time, so
-                        // the directory DDL itself runs with the default timeout; the long timeout
+                        // The timeout is set only before the statement runs a second time, so
+                        // the directory DDL first runs with the default timeout; the long timeout
                         // matters for the Data Pump block that follows, which blocks until the job
                         // ends.
                         ocom.CommandTimeout = 7200;
@@ -813,7 +813,7 @@ namespace AlmeVo
                             maxKey = Convert.ToInt32(myResult) + 1;
                             if (sequenceKey != maxKey)
                             {
-                                // As above, the leading 0 only pads the number; a maxKey of 501
+                                // The leading 0 only pads the number; a maxKey of 501
                                 // gives key_seq_num=0501, stored as 501.
                                 myOracleCommand.CommandText = "UPDATE nextkey SET key_seq_num=0" + maxKey
                                                     + " WHERE key_name='" + table_name + "_" + key_field + "'";
