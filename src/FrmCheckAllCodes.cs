@@ -805,15 +805,15 @@ namespace AlmeVo
         }
 
         /// <summary>
-        /// Merges the dropped code or UDF types into typeId on SQL Server. The codesNew parameter
-        /// receives the caller's codesOld, that is the values of the types being dropped. Values
+        /// Merges the dropped code or UDF types into typeId on SQL Server. codesOld holds the values
+        /// of the types being dropped. Values
         /// not in codesRemove move under typeId as they are. Values in codesRemove have their
         /// assignments repointed through removeIdMap, and then the value rows go. Last, the
         /// assignments still tied to the dropped type ids are deleted with those types, or for UDFs
         /// the values still on the dropped UDF types move to typeId where the record has none, and
         /// the dropped UDF types go.
         /// </summary>
-        private string consolidateCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             SqlConnection conn = null;
@@ -825,7 +825,7 @@ namespace AlmeVo
             {
                 // Gathers the dropped values that have no equal survivor value. These are kept and
                 // moved under the surviving type.
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
@@ -987,7 +987,7 @@ namespace AlmeVo
         /// <summary>
         /// Same steps as consolidateCodes, run through an Oracle connection.
         /// </summary>
-        private string consolidateOracleCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateOracleCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             OracleConnection conn = null;
@@ -997,7 +997,7 @@ namespace AlmeVo
             string oldId;
             try
             {
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
@@ -1146,7 +1146,7 @@ namespace AlmeVo
         /// <summary>
         /// Same steps as consolidateCodes, run through a SQLite connection.
         /// </summary>
-        private string consolidateSQLiteCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateSQLiteCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             SQLiteConnection conn = null;
@@ -1156,7 +1156,7 @@ namespace AlmeVo
             string oldId;
             try
             {
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);

@@ -495,11 +495,11 @@ namespace AlmeVo
             }
             
             //sorting
-            int maxIndex, temp, tempIndex;
+            int currentNum, temp, tempIndex;
             // This is a selection sort by count, highest first, done in place on codeTypeList. For
             // example, ["A^^1","B^^3","C^^2"] comes out as B, C, A. Names with equal counts keep
             // no defined order.
-            maxIndex = temp = 0;
+            currentNum = temp = 0;
             for (int i = 0; i < codeTypeList.Count; i ++)
             {
                 maxKey = codeTypeList[i];
@@ -510,11 +510,11 @@ namespace AlmeVo
                 for (int j = i + 1; j < codeTypeList.Count; j ++)
                 {
                     maxKey = codeTypeList[j];
-                    maxIndex = Convert.ToInt32(maxKey.Substring(maxKey.IndexOf("^^") + 2));
-                    if (maxIndex > temp)
+                    currentNum = Convert.ToInt32(maxKey.Substring(maxKey.IndexOf("^^") + 2));
+                    if (currentNum > temp)
                     {
                         tempIndex = j;
-                        temp = maxIndex;
+                        temp = currentNum;
                         // The swap happens on each larger value found, not once at the end.
                         // Position i therefore always holds the largest count seen so far, and
                         // temp tracks it.
@@ -686,9 +686,9 @@ namespace AlmeVo
         /// <summary>
         /// consolidate data to merge the duplicated actv code types into the selected one
         /// typeIdsToGo: ,id1,id2, - the type ids to be removed
-        /// codesNew: key is code id, value is code short name
+        /// otherCodes: key is code id, value is code short name
         /// TASKACTV.actv_code_type_id, TASKACTV.actv_code_id, ACTVCODE.actv_code_id, ACTVTYPE.actv_code_type_id
-        /// 1) update ACTVCODE set actv_code_type_id = typeId where actv_code_id in (keys of codesNew not in codesRemove)
+        /// 1) update ACTVCODE set actv_code_type_id = typeId where actv_code_id in (keys of otherCodes not in codesRemove)
         /// 2) update TASKACTV set actv_code_type_id = typeId where actv_code_id in (the same keys), once the assignments of activities already holding typeId, or a moved value of a lower type id, are deleted
         /// 3) update TASKACTV set actv_code_type_id = typeId, actv_code_id = removeIdMap[actv_code_id] where actv_code_id = keys in removeIdMap, likewise
         /// 4) delete from actvcode where actv_code_id = keys in removeIdMap
@@ -699,10 +699,10 @@ namespace AlmeVo
         /// <param name="typeId">the type id to be merged in</param>
         /// <param name="scope">scope of the typeid, if it's Project then needs to be changed to Global</param>
         /// <param name="typeIdsToGo">the type id list to be removed, separated by ","</param>
-        /// <param name="codesNew">the codes of the types to be removed</param>
+        /// <param name="otherCodes">the codes of the types to be removed</param>
         /// <param name="codesRemove">a list of code ids that have been duplicated</param>
         /// <param name="removeIdMap">a map contains: idToRemove, idToLeft</param>
-        private String consolidateActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> codesNew, List<String> codesRemove, Dictionary<String, String> removeIdMap)
+        private String consolidateActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> otherCodes, List<String> codesRemove, Dictionary<String, String> removeIdMap)
         {
             String errMsg = "";
             SqlConnection connection = null;
@@ -712,7 +712,7 @@ namespace AlmeVo
             Exception exc;
             try
             {
-                foreach(String s in codesNew.Keys)
+                foreach(String s in otherCodes.Keys)
                 {
                     item = s;
                     // These are the value ids of removed types that have no same-named value in
@@ -799,7 +799,7 @@ namespace AlmeVo
             }
             return errMsg;
         }
-        private String consolidateOracleActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> codesNew, List<String> codesRemove, Dictionary<String, String> removeIdMap)
+        private String consolidateOracleActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> otherCodes, List<String> codesRemove, Dictionary<String, String> removeIdMap)
         {
             String errMsg = "";
             OracleConnection connection = null;
@@ -811,7 +811,7 @@ namespace AlmeVo
             {
                 // This follows the same steps and order as consolidateActvCode, with Oracle
                 // connection and command types.
-                foreach (String s in codesNew.Keys)
+                foreach (String s in otherCodes.Keys)
                 {
                     item = s;
                     if (!codesRemove.Contains(item)) sb.Append(sb.Length > 0 ? "," : "").Append(item);
@@ -886,7 +886,7 @@ namespace AlmeVo
             }
             return errMsg;
         }
-        private String consolidateSQLiteActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> codesNew, List<String> codesRemove, Dictionary<String, String> removeIdMap)
+        private String consolidateSQLiteActvCode(int typeId, String scope, String typeIdsToGo, Dictionary<String, String> otherCodes, List<String> codesRemove, Dictionary<String, String> removeIdMap)
         {
             String errMsg = "";
             SQLiteConnection connection = null;
@@ -898,7 +898,7 @@ namespace AlmeVo
             {
                 // This follows the same steps and order as consolidateActvCode, with SQLite
                 // connection and command types.
-                foreach (String s in codesNew.Keys)
+                foreach (String s in otherCodes.Keys)
                 {
                     item = s;
                     if (!codesRemove.Contains(item)) sb.Append(sb.Length > 0 ? "," : "").Append(item);
