@@ -713,7 +713,7 @@ namespace AlmeVo
             while (lsvi.Index < lstActvCodes.Items.Count - 1 && (lsvi = lstActvCodes.Items[lsvi.Index + 1]) != null)
             {
                 if (!typeName.Equals(lsvi.Text.Trim())) break;
-                flag = lsvi.SubItems[3].Text.ToString();
+                flag = lsvi.SubItems[3].Text;
                 codes.Append(lsvi.Tag).Append(",");
                 topcode = lsvi;
             }
@@ -819,7 +819,6 @@ namespace AlmeVo
             SqlConnection conn = null;
             SqlCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {
@@ -993,7 +992,6 @@ namespace AlmeVo
             OracleConnection conn = null;
             OracleCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {
@@ -1152,7 +1150,6 @@ namespace AlmeVo
             SQLiteConnection conn = null;
             SQLiteCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {

@@ -605,7 +605,7 @@ namespace AlmeVo
                     {
                         break;
                     }
-                    scope = tempItemTop.SubItems[2].Text.ToString();
+                    scope = tempItemTop.SubItems[2].Text;
                     sb.Append(tempItemTop.Tag).Append(",");
                     if (currItem != null && currItem.SubItems[2].Text.Equals("Global")) continue;
                     if (scope.Equals("Global"))
@@ -709,7 +709,6 @@ namespace AlmeVo
             SqlCommand cmd = null;
             StringBuilder sb = new StringBuilder();
             String item;
-            Exception exc;
             try
             {
                 foreach(String s in otherCodes.Keys)
@@ -733,9 +732,8 @@ namespace AlmeVo
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    catch (Exception exc2)
+                    catch (Exception exc)
                     {
-                        exc = exc2;
                         Shares.Common.writeLog("update TASKACTV or ACTVCODE error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                     }
                 }
@@ -754,8 +752,7 @@ namespace AlmeVo
                             cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id =" + typeId + ", actv_code_id = " + removeIdMap[item] + " WHERE actv_code_id = " + item;
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
-                        }catch(Exception exc2){
-                            exc = exc2;
+                        }catch(Exception exc){
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                         }                        
                     }
@@ -792,8 +789,7 @@ namespace AlmeVo
                 // codeTypes is not reloaded, so the in-memory lists still show the old values
                 // until the form is opened again.
                 lblResult.Text = "The selected activity code [" + codeTypes[typeId].Substring(0, codeTypes[typeId].IndexOf("^^")) + "] has been merged.";
-            }catch (Exception exc2){
-                exc = exc2;
+            }catch (Exception exc){
                 lblResult.Text = exc.Message;
                 Shares.Common.writeLog(exc.Message + (cmd != null ? ", sql:" + cmd.CommandText : ""), "consolidate");
             }
@@ -806,7 +802,6 @@ namespace AlmeVo
             OracleCommand cmd = null;
             StringBuilder sb = new StringBuilder();
             String item;
-            Exception exc;
             try
             {
                 // This follows the same steps and order as consolidateActvCode, with Oracle
@@ -829,9 +824,8 @@ namespace AlmeVo
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    catch (Exception exc2)
+                    catch (Exception exc)
                     {
-                        exc = exc2;
                         Shares.Common.writeLog("update TASKACTV or ACTVCODE error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                     }
                 }
@@ -848,9 +842,8 @@ namespace AlmeVo
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
                         }
-                        catch (Exception exc2)
+                        catch (Exception exc)
                         {
-                            exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                         }
                     }
@@ -878,9 +871,8 @@ namespace AlmeVo
                 }
                 lblResult.Text = "The selected activity code [" + codeTypes[typeId].Substring(0, codeTypes[typeId].IndexOf("^^")) + "] has been merged.";
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 lblResult.Text = exc.Message;
                 Shares.Common.writeLog(exc.Message + (cmd != null ? ", sql:" + cmd.CommandText : ""), "consolidate");
             }
@@ -893,7 +885,6 @@ namespace AlmeVo
             SQLiteCommand cmd = null;
             StringBuilder sb = new StringBuilder();
             String item;
-            Exception exc;
             try
             {
                 // This follows the same steps and order as consolidateActvCode, with SQLite
@@ -916,9 +907,8 @@ namespace AlmeVo
                         cmd.CommandText = "UPDATE TASKACTV SET actv_code_type_id = " + typeId + " WHERE actv_code_id in (" + sb.ToString() + ")";
                         cmd.ExecuteNonQuery();
                     }
-                    catch (Exception exc2)
+                    catch (Exception exc)
                     {
-                        exc = exc2;
                         Shares.Common.writeLog("update TASKACTV or ACTVCODE error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                     }
                 }
@@ -935,9 +925,8 @@ namespace AlmeVo
                             cmd.ExecuteNonQuery();
                             sb.Append(sb.Length > 0 ? "," : "").Append(item);
                         }
-                        catch (Exception exc2)
+                        catch (Exception exc)
                         {
-                            exc = exc2;
                             Shares.Common.writeLog("update TASKACTV error " + exc.Message + ", sql:" + cmd.CommandText, "ACTVCODEUpdate");
                         }
                     }
@@ -965,9 +954,8 @@ namespace AlmeVo
                 }
                 lblResult.Text = "The selected activity code [" + codeTypes[typeId].Substring(0, codeTypes[typeId].IndexOf("^^")) + "] has been merged.";
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                exc = exc2;
                 lblResult.Text = exc.Message;
                 Shares.Common.writeLog(exc.Message + (cmd != null ? ", sql:" + cmd.CommandText : ""), "consolidate");
             }
