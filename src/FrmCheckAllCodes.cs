@@ -713,7 +713,7 @@ namespace AlmeVo
             while (lsvi.Index < lstActvCodes.Items.Count - 1 && (lsvi = lstActvCodes.Items[lsvi.Index + 1]) != null)
             {
                 if (!typeName.Equals(lsvi.Text.Trim())) break;
-                flag = lsvi.SubItems[3].Text.ToString();
+                flag = lsvi.SubItems[3].Text;
                 codes.Append(lsvi.Tag).Append(",");
                 topcode = lsvi;
             }
@@ -805,27 +805,26 @@ namespace AlmeVo
         }
 
         /// <summary>
-        /// Merges the dropped code or UDF types into typeId on SQL Server. The codesNew parameter
-        /// receives the caller's codesOld, that is the values of the types being dropped. Values
+        /// Merges the dropped code or UDF types into typeId on SQL Server. codesOld holds the values
+        /// of the types being dropped. Values
         /// not in codesRemove move under typeId as they are. Values in codesRemove have their
         /// assignments repointed through removeIdMap, and then the value rows go. Last, the
         /// assignments still tied to the dropped type ids are deleted with those types, or for UDFs
         /// the values still on the dropped UDF types move to typeId where the record has none, and
         /// the dropped UDF types go.
         /// </summary>
-        private string consolidateCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             SqlConnection conn = null;
             SqlCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {
                 // Gathers the dropped values that have no equal survivor value. These are kept and
                 // moved under the surviving type.
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
@@ -987,17 +986,16 @@ namespace AlmeVo
         /// <summary>
         /// Same steps as consolidateCodes, run through an Oracle connection.
         /// </summary>
-        private string consolidateOracleCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateOracleCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             OracleConnection conn = null;
             OracleCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
@@ -1146,17 +1144,16 @@ namespace AlmeVo
         /// <summary>
         /// Same steps as consolidateCodes, run through a SQLite connection.
         /// </summary>
-        private string consolidateSQLiteCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesNew, List<string> codesRemove, Dictionary<string, string> removeIdMap)
+        private string consolidateSQLiteCodes(int typeId, string typeIdsToGo, Dictionary<string, string> codesOld, List<string> codesRemove, Dictionary<string, string> removeIdMap)
         {
             string ret = "";
             SQLiteConnection conn = null;
             SQLiteCommand cmd = null;
             StringBuilder sb = new StringBuilder();
-            StringBuilder sbupd = new StringBuilder();
             string oldId;
             try
             {
-                foreach (string id in codesNew.Keys)
+                foreach (string id in codesOld.Keys)
                 {
                     oldId = id;
                     if (!codesRemove.Contains(oldId)) sb.Append(sb.Length > 0 ? "," : "").Append(oldId);
