@@ -141,16 +141,16 @@ namespace AlmeVo.Shares
             Object commReader = null;
 
             StringBuilder sbSql = null;
-            String projName = "";
+            String clndrName = "";
 
             byte[] blob = new byte[1];
 
             try
             {
-                projName = getCalendarName(old_clndr_id, sbConnSrc, dbType);
+                clndrName = getCalendarName(old_clndr_id, sbConnSrc, dbType);
 
                 //名字为空，该字段可空
-                if (!String.IsNullOrEmpty(projName))
+                if (!String.IsNullOrEmpty(clndrName))
                 {
 
                     //ORACLE
@@ -169,7 +169,7 @@ namespace AlmeVo.Shares
                         connDest = new SqlConnection(sbConnDest);
                         ((SqlConnection)connDest).Open();
                     }
-                    clndr_id = getCalendarId(projName, connDest, destDBType);
+                    clndr_id = getCalendarId(clndrName, connDest, destDBType);
 
                     if(clndr_id == 0) {
                         //取得最新的CALENDAR ID
@@ -210,8 +210,8 @@ namespace AlmeVo.Shares
 
                                         if (reader.GetName(i).ToLower().Equals("base_clndr_id"))
                                         {
-                                            projName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
-                                            base_clndr_id = getCalendarId(projName,connDest,destDBType);
+                                            clndrName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
+                                            base_clndr_id = getCalendarId(clndrName,connDest,destDBType);
 
                                             if (base_clndr_id < 1)
                                             {
@@ -277,8 +277,8 @@ namespace AlmeVo.Shares
 
                                         if (reader.GetName(i).ToLower().Equals("base_clndr_id"))
                                         {
-                                            projName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
-                                            base_clndr_id = getCalendarId(projName, connDest, destDBType);
+                                            clndrName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
+                                            base_clndr_id = getCalendarId(clndrName, connDest, destDBType);
 
                                             if (base_clndr_id < 1)
                                             {
@@ -341,8 +341,8 @@ namespace AlmeVo.Shares
 
                                         if (reader.GetName(i).Equals("base_clndr_id"))
                                         {
-                                            projName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
-                                            base_clndr_id = getCalendarId(projName, connDest, destDBType);
+                                            clndrName = getCalendarName(reader.GetInt32(i), sbConnSrc, dbType);
+                                            base_clndr_id = getCalendarId(clndrName, connDest, destDBType);
                                             if (base_clndr_id < 1)
                                             {
                                                 base_clndr_id = createCalendar(reader.GetInt32(i), sbConnSrc, dbType, sbConnDest, destDBType);

@@ -290,7 +290,7 @@ namespace AlmeVo.Shares
         public static Dictionary<int, int> addPcatValsFromSrcToDest(Dictionary<int, int> pcatTypes, object connSrc, string dbType, object connDest, string destDBType)
         {
             int pcatRefId, new_proj_catg_id, pcatDestId, pcatTypeId, parentRootId;
-            String data, hb_proj_short, proj_name;
+            String data, shortName, catgName;
             Dictionary<int, int> treeCache = new Dictionary<int, int>();
 
             Dictionary<int, String> pcatTreesRef = loadPcatVals(connSrc, dbType);
@@ -301,14 +301,14 @@ namespace AlmeVo.Shares
                 pcatRefId = k;
                 pcatDestId = 0;
                 strData = pcatTreesRef[pcatRefId].Split('|');
-                hb_proj_short = strData[0];
-                proj_name = strData[4];
+                shortName = strData[0];
+                catgName = strData[4];
                 foreach (int val in new List<int>(pcatTreesDest.Keys))
                 {
                     strData = pcatTreesDest[val].Split('|');
                     // An existing target value counts as the same value when both its short name
                     // and its name are equal.
-                    if (strData[0].Equals(hb_proj_short) && strData[4].Equals(proj_name))
+                    if (strData[0].Equals(shortName) && strData[4].Equals(catgName))
                     {
                         pcatDestId = val;
                         break;
@@ -328,8 +328,8 @@ namespace AlmeVo.Shares
                 {
                     bool isFound = false;
                     strData = pcatTreesRef[pcatRefId].Split('|');
-                    hb_proj_short = strData[0];
-                    proj_name = strData[4];
+                    shortName = strData[0];
+                    catgName = strData[4];
                     pcatTypeId = Convert.ToInt32(strData[1]);
                     if (pcatTypes.ContainsKey(pcatTypeId))
                         pcatTypeId = pcatTypes[pcatTypeId];
@@ -342,7 +342,7 @@ namespace AlmeVo.Shares
                         // Only target entries whose last field is "5000" can match here. Every
                         // value inserted below is recorded with that marker, so a later source
                         // value with the same short name and type is not inserted a second time.
-                        if (strData[0].Equals(hb_proj_short) && Convert.ToInt32(strData[1]) == pcatTypeId && strData[5].Equals("5000"))
+                        if (strData[0].Equals(shortName) && Convert.ToInt32(strData[1]) == pcatTypeId && strData[5].Equals("5000"))
                         {
                             isFound = true;
                             treeCache[pcatRefId] = pcatDestId;

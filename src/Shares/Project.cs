@@ -318,7 +318,7 @@ namespace AlmeVo.Shares
         /// </summary>
         public static int getWBSId(int projId, string wbsShortName, object conn, string dbType)
         {
-            int projId2 = 0;
+            int wbsId = 0;
             object dbBackVal;
             object cmd = null;
             try
@@ -329,21 +329,21 @@ namespace AlmeVo.Shares
                     cmd = new OracleCommand(sqlStr, (OracleConnection)conn);
                     dbBackVal = ((OracleCommand)cmd).ExecuteScalar();
                     if (dbBackVal != DBNull.Value)
-                        projId2 = System.Convert.ToInt32(dbBackVal);
+                        wbsId = System.Convert.ToInt32(dbBackVal);
                 }
                 else if (dbType.ToLower().Equals("sqlite"))
                 {
                     cmd = new SQLiteCommand(sqlStr, (SQLiteConnection)conn);
                     dbBackVal = ((SQLiteCommand)cmd).ExecuteScalar();
                     if (dbBackVal != DBNull.Value)
-                        projId2 = System.Convert.ToInt32(dbBackVal);
+                        wbsId = System.Convert.ToInt32(dbBackVal);
                 }
                 else
                 {
                     cmd = new SqlCommand(sqlStr, (SqlConnection)conn);
                     dbBackVal = ((SqlCommand)cmd).ExecuteScalar();
                     if (dbBackVal != DBNull.Value)
-                        projId2 = System.Convert.ToInt32(dbBackVal);
+                        wbsId = System.Convert.ToInt32(dbBackVal);
                 }
             }
             catch (Exception ee) 
@@ -352,7 +352,7 @@ namespace AlmeVo.Shares
                 MessageBox.Show("getWBSId error:\r\n " + ee.Message);
             }
             Common.destroyObject(cmd);
-            return projId2;
+            return wbsId;
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace AlmeVo.Shares
         /// </summary>
         public static string addWBSData(string projectId, List<object[]> wbsData, object conn, string dbType)
         {  
-            string seqNum,wbsCode, newParentCode,guid;
+            string fullCode,wbsCode, wbsIdText,guid;
             string ret = "";
             StringBuilder sbSQl;
             List<object[]> tmpLst = new List<object[]>();
@@ -610,16 +610,14 @@ namespace AlmeVo.Shares
                     // resolved.
                     foreach (object[] a in tmpLst)
                     {
-                        seqNum = Convert.ToString(a[0]);
+                        fullCode = Convert.ToString(a[0]);
                         // A code whose only dot is at position 0, or that has no dot, keeps its
                         // full text.
-                        if (seqNum.LastIndexOf('.') > 0)
+                        if (fullCode.LastIndexOf('.') > 0)
                         {
-                            wbsCode=seqNum.Substring(seqNum.LastIndexOf(".") + 1);
-                            // a[1] here is the new wbs_id, not a parent code, despite the variable
-                            // name.
-                            newParentCode=Convert.ToString(a[1]);
-                            sbSQl = new StringBuilder("UPDATE PROJWBS set wbs_short_name=").Append(Common.addEscape(wbsCode, dbType)).Append(" WHERE wbs_id=").Append(newParentCode);
+                            wbsCode=fullCode.Substring(fullCode.LastIndexOf(".") + 1);
+                            wbsIdText=Convert.ToString(a[1]);
+                            sbSQl = new StringBuilder("UPDATE PROJWBS set wbs_short_name=").Append(Common.addEscape(wbsCode, dbType)).Append(" WHERE wbs_id=").Append(wbsIdText);
                             ret = Common.createObject(sbSQl.ToString(), conn, dbType);
                             if (!string.IsNullOrEmpty(ret))
                                 Common.writeLog(ret, "RemoveWBSParentCode",false);

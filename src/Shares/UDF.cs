@@ -208,7 +208,7 @@ namespace AlmeVo.Shares
         /// <returns>返回错误信息</returns>
         public static string addUDFCode(int udf_code_id, string codeData, Dictionary<int, int> udfTypes, Dictionary<int, int> udfCodes, object conn, string dbType)
         {
-            string dr;
+            string err;
             int udfTypeId,parentId;
             string[] codes = codeData.Split('|');
             udfTypeId = Convert.ToInt32(codes[1]);
@@ -237,20 +237,20 @@ namespace AlmeVo.Shares
                 sbCmd.Append("null,'").Append(codes[4].Replace("'", "''")).Append("')");
             else
                 sbCmd.Append(parentId).Append(",'").Append(codes[4].Replace("'", "''")).Append("')");
-            dr = Common.createObject(sbCmd.ToString(), conn, dbType);
-            return dr;
+            err = Common.createObject(sbCmd.ToString(), conn, dbType);
+            return err;
         }
 
         public static string addUDFType(int udf_type_id, string typeData, object conn, string dbType)
         {
-            string field, dr;
+            string field, err;
             string[] udfTypeFields = new string[] { "udf_code_short_len", "formula", "indicator_expression", "disp_data_flag", "disp_indicator_flag", "summary_indicator_expression", "summary_method" };
             string[] typeDetail = typeData.Split('|');
             StringBuilder sbCmd = new StringBuilder("INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type,super_flag");
             if (typeDetail.Length != (udfTypeFields.Length + 5))
             {
-                dr = "The given data count is not match the field count, insert UDFType failed.";
-                return dr;
+                err = "The given data count is not match the field count, insert UDFType failed.";
+                return err;
             }
             int i = 5;
             for (; i < typeDetail.Length; i++)
@@ -287,8 +287,8 @@ namespace AlmeVo.Shares
                 }
             }
             sbCmd.Append(")");
-            dr = Common.createObject(sbCmd.ToString(), conn, dbType);
-            return dr;
+            err = Common.createObject(sbCmd.ToString(), conn, dbType);
+            return err;
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace AlmeVo.Shares
         {
             int udfTypeId, maxTypeId;
             string udf, err;
-            string[] destValue;
+            string[] srcFields;
             Dictionary<int, int> udfTypes = new Dictionary<int, int>();
             udf = getUDFTypeList(connSrc, dbType);
             Dictionary<int, string> srcUdfTypes = loadUDFTypes(udf, connSrc, dbType);
@@ -313,8 +313,8 @@ namespace AlmeVo.Shares
             foreach (int srcTypeId in srcUdfTypes.Keys)
             {
                 udfTypeId = 0;
-                destValue = srcUdfTypes[srcTypeId].Split('|');
-                udf = destValue[0] + "|" + destValue[1] + "|" + destValue[2] + "|" + destValue[3];
+                srcFields = srcUdfTypes[srcTypeId].Split('|');
+                udf = srcFields[0] + "|" + srcFields[1] + "|" + srcFields[2] + "|" + srcFields[3];
                 foreach (int destTypeId in new List<int>(destUdfTypes.Keys))
                 {
                     if (destUdfTypes[destTypeId].StartsWith(udf))
@@ -348,7 +348,7 @@ namespace AlmeVo.Shares
 
         public static Dictionary<int, int> addUDFCodesFromSrcToDest(Dictionary<int, int> udfTypes, object connSrc, string dbType, object connDest, string destDBType)
         {
-            int udfCodeId, maxCodeMaxId;
+            int udfCodeId, maxCodeId;
             string codeData,name,err;
             Dictionary<int, int> udfCodes = new Dictionary<int, int>();
             Dictionary<int, string> srcUdfCodes = UDF.loadUDFCodes(connSrc, dbType);
@@ -369,16 +369,16 @@ namespace AlmeVo.Shares
                 }
                 udfCodes.Add(srcCodeId, udfCodeId);
             }
-            maxCodeMaxId = Common.getNextId("udf_code_id", "UDFCODE", Common.sbDestConn.ToString(), destDBType);
+            maxCodeId = Common.getNextId("udf_code_id", "UDFCODE", Common.sbDestConn.ToString(), destDBType);
             foreach (int k in new List<int>(udfCodes.Keys))
             {
                 if (udfCodes[k] == 0)
                 {
-                    err = UDF.addUDFCode(maxCodeMaxId, srcUdfCodes[k], udfTypes, udfCodes, connDest, destDBType);
+                    err = UDF.addUDFCode(maxCodeId, srcUdfCodes[k], udfTypes, udfCodes, connDest, destDBType);
                     if (string.IsNullOrEmpty(err))
                     {
-                        udfCodes[k] = maxCodeMaxId;
-                        maxCodeMaxId++;
+                        udfCodes[k] = maxCodeId;
+                        maxCodeId++;
                     }
                     else
                         System.Windows.Forms.MessageBox.Show("addUDFCodesFromSrcToDest error: \r\n" + srcUdfCodes[k] + "\r\n" + err);
