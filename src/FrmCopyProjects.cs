@@ -1886,7 +1886,7 @@ namespace AlmeVo
       // form's map before any copy task starts.
       AlmeVo.Shares.Task.projIdMap = projIdMap;
 
-      List<System.Threading.Tasks.Task> nameList = new List<System.Threading.Tasks.Task>();
+      List<System.Threading.Tasks.Task> copyTasks = new List<System.Threading.Tasks.Task>();
       // Each checked row gets its own task and a destination proj_id from a running counter. For
       // example, with getNextId returning 500 and three checked rows, the projects get 500, 501
       // and 502.
@@ -1918,7 +1918,7 @@ namespace AlmeVo
           // ErrorText is used as a lookup key from task id to grid row, so showCopyResult can find
           // the project's names.
           row.ErrorText = Convert.ToString(task.Id);
-          nameList.Add(task);
+          copyTasks.Add(task);
           // The task keeps its own copy of the id. Its baselines take the ids directly after it,
           // so the counter skips them.
           nextProjId++;
@@ -1930,7 +1930,7 @@ namespace AlmeVo
         }
       }
       // wait for all transfer tasks are completed
-      System.Threading.Tasks.Task.WaitAll(nameList.ToArray());
+      System.Threading.Tasks.Task.WaitAll(copyTasks.ToArray());
       //update PROJECT,CLNDR_ID to transferred CLNDR_ID
       string[] keys = new string[calendarMap.Keys.Count];
       // The keys are copied to an array first because entries of calendarMap are reassigned inside
@@ -2100,10 +2100,10 @@ namespace AlmeVo
     {
       // Children are found by scanning every entry, so building the tree costs parents × nodes
       // lookups.
-      ArrayList score = getChildProjectNodes((int)node.Tag, epsParent);
-      if (score.Count > 0)
+      ArrayList childIds = getChildProjectNodes((int)node.Tag, epsParent);
+      if (childIds.Count > 0)
       {
-        foreach (int id in score)
+        foreach (int id in childIds)
         {
           string[] pair = eps[id].Split(new char[] { '|' });
           TreeNode cNode = new TreeNode(pair[1]);
@@ -2177,11 +2177,10 @@ namespace AlmeVo
           connDestLocal = Common.createDBConnection(sbDestConn.ToString(), destDBType);
           Common.writeLog("new proj_id: " + proj_id + "orig_proj_id: " + orig_proj_id + ", wbs: " + wbs_short_name + ", db src: " + srcDBType + ", target db: " + destDBType, "CopyProject", false);
 
-          // The method returns the matching proj_id (column 0), not a calendar id. Any nonzero
-          // value means a project with the same short name already exists in the destination, and
-          // the copy is skipped.
-          int existedClndrId = checkProjectInTarget(wbs_short_name, connDestLocal);
-          if (existedClndrId == 0)
+          // The method returns the matching proj_id (column 0). Any nonzero value means a project
+          // with the same short name already exists in the destination, and the copy is skipped.
+          int existingProjId = checkProjectInTarget(wbs_short_name, connDestLocal);
+          if (existingProjId == 0)
           {
             // transfer project
             result = transferProjectData(proj_id, orig_proj_id, nextProjId, connSrcLocal, connDestLocal);
@@ -2255,7 +2254,7 @@ namespace AlmeVo
     }
     private string transferProjectData(int proj_id, int orig_proj_id, int nextProjId, object myConnSrc, object myConnDest)
     {
-      string mesg;
+      string calendarKey;
       string result = "";
       object cmd = null;
       object dr = null;
@@ -2304,8 +2303,8 @@ namespace AlmeVo
                   {
                     int cId = AlmeVo.Shares.Calendar.createCalendar(clndr_id, sbSrcConn.ToString(), srcDBType, sbDestConn.ToString(), destDBType);
                     calendars.Add(clndr_id, cId);
-                    mesg = Common.getCalendarKey(calendarMap, clndr_id);
-                    if (!string.IsNullOrEmpty(mesg)) calendarMap[mesg] = cId;
+                    calendarKey = Common.getCalendarKey(calendarMap, clndr_id);
+                    if (!string.IsNullOrEmpty(calendarKey)) calendarMap[calendarKey] = cId;
                   }
                   sb.Append(",").Append(calendars[clndr_id]);
                 }
@@ -2367,8 +2366,8 @@ namespace AlmeVo
                   {
                     int cId = AlmeVo.Shares.Calendar.createCalendar(clndr_id, sbSrcConn.ToString(), srcDBType, sbDestConn.ToString(), destDBType);
                     calendars.Add(clndr_id, cId);
-                    mesg = Common.getCalendarKey(calendarMap, clndr_id);
-                    if (!string.IsNullOrEmpty(mesg)) calendarMap[mesg] = cId;
+                    calendarKey = Common.getCalendarKey(calendarMap, clndr_id);
+                    if (!string.IsNullOrEmpty(calendarKey)) calendarMap[calendarKey] = cId;
                   }
                   sb.Append(",").Append(calendars[clndr_id]);
                 }
@@ -2427,8 +2426,8 @@ namespace AlmeVo
                   {
                     int cId = AlmeVo.Shares.Calendar.createCalendar(clndr_id, sbSrcConn.ToString(), srcDBType, sbDestConn.ToString(), destDBType);
                     calendars.Add(clndr_id, cId);
-                    mesg = Common.getCalendarKey(calendarMap, clndr_id);
-                    if (!string.IsNullOrEmpty(mesg)) calendarMap[mesg] = cId;
+                    calendarKey = Common.getCalendarKey(calendarMap, clndr_id);
+                    if (!string.IsNullOrEmpty(calendarKey)) calendarMap[calendarKey] = cId;
                   }
                   sb.Append(",").Append(calendars[clndr_id]);
                 }
@@ -2844,7 +2843,7 @@ namespace AlmeVo
     private int checkProjectInTarget(string proj_short_name, object conn)
     {
       object cmd = null;
-      int clndr_id = 0;
+      int projId = 0;
       try
       {
         // Without a destination connection string the method returns 0, which the caller treats as
@@ -2858,7 +2857,7 @@ namespace AlmeVo
             OracleDataReader dr = ((OracleCommand)cmd).ExecuteReader();
             if (dr.Read())
             {
-              clndr_id = dr.GetInt32(0);
+              projId = dr.GetInt32(0);
             }
             dr.Close();
           }
@@ -2869,7 +2868,7 @@ namespace AlmeVo
             SQLiteDataReader dr = ((SQLiteCommand)cmd).ExecuteReader();
             if (dr.Read())
             {
-              clndr_id = dr.GetInt32(0);
+              projId = dr.GetInt32(0);
             }
             dr.Close();
           }
@@ -2880,7 +2879,7 @@ namespace AlmeVo
             SqlDataReader dr = ((SqlCommand)cmd).ExecuteReader();
             while (dr.Read())
             {
-              clndr_id = dr.GetInt32(0);
+              projId = dr.GetInt32(0);
             }
             dr.Close();
           }
@@ -2895,7 +2894,7 @@ namespace AlmeVo
       {
         Common.destroyObject(cmd);
       }
-      return clndr_id;
+      return projId;
     }
     private int getObsId(int eps_id, object myConnDest)
     {
@@ -2989,7 +2988,7 @@ namespace AlmeVo
       }
       return proj_ids;
     }
-    public Dictionary<string, int> getWbsNameMap(int nextProjId, object connSrc, string dbType)
+    public Dictionary<string, int> getWbsNameMap(int nextProjId, object conn, string dbType)
     {
       Dictionary<string, int> wbs = new Dictionary<string, int>();
       object cmd = null;
@@ -2998,7 +2997,7 @@ namespace AlmeVo
       {
         if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
         {
-          cmd = new OracleCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (OracleConnection)connSrc);
+          cmd = new OracleCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (OracleConnection)conn);
           OracleDataReader reader = ((OracleCommand)cmd).ExecuteReader();
           dr = reader;
           while (reader.Read())
@@ -3010,7 +3009,7 @@ namespace AlmeVo
         }
         else if (dbType.ToLower().Equals("sqlite"))
         {
-          cmd = new SQLiteCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (SQLiteConnection)connSrc);
+          cmd = new SQLiteCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (SQLiteConnection)conn);
           SQLiteDataReader reader = ((SQLiteCommand)cmd).ExecuteReader();
           dr = reader;
           while (reader.Read())
@@ -3021,7 +3020,7 @@ namespace AlmeVo
         }
         else
         {
-          cmd = new SqlCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (SqlConnection)connSrc);
+          cmd = new SqlCommand("select wbs_id,wbs_short_name from projwbs where proj_id=0" + nextProjId, (SqlConnection)conn);
           SqlDataReader reader = ((SqlCommand)cmd).ExecuteReader();
           dr = reader;
           while (reader.Read())
