@@ -581,7 +581,6 @@ namespace AlmeVo.Shares
                 if (conn != null && !String.IsNullOrEmpty(strSql))
                 {
                     comm = new SQLiteCommand(strSql, conn);
-                    comm.CommandText = strSql.ToString();
 
                     SQLiteParameter para = new SQLiteParameter
                         (
@@ -689,7 +688,6 @@ namespace AlmeVo.Shares
                 if (conn != null && !String.IsNullOrEmpty(strSql))
                 {
                     comm = new SqlCommand(strSql, conn);
-                    comm.CommandText = strSql.ToString();
 
                     String byteString = Encoding.UTF8.GetString(value,0,value.Length);
                     SqlParameter para = new SqlParameter();

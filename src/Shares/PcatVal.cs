@@ -145,7 +145,6 @@ namespace AlmeVo.Shares
         /// </summary>
         public static string addPcatVal(int proj_catg_id, string codeData, Dictionary<int, int> pcatTypes, Dictionary<int, int> pcatVals, object conn, string dbType)
         {
-            string result;
             int pcatTypeId, pcatParentId;
             string[] data = codeData.Split('|');
 
@@ -194,8 +193,7 @@ namespace AlmeVo.Shares
                 else
                     sql_insert.Append("',0").Append(toSqlNumber(data[5])).Append(")");
             }
-            result = Common.createObject(sql_insert.ToString(), conn, dbType);
-            return result;
+            return Common.createObject(sql_insert.ToString(), conn, dbType);
         }
 
         /// <summary>
@@ -204,7 +202,6 @@ namespace AlmeVo.Shares
         /// </summary>
         public static string addPcatType(int proj_catg_type_id, string typeData, object conn, string dbType)
         {
-            string result;
             String[] data = typeData.Split('|');
 
             StringBuilder sql_insert = new StringBuilder("INSERT INTO PCATTYPE(proj_catg_type_id,seq_num,proj_catg_short_len,proj_catg_type");
@@ -226,8 +223,7 @@ namespace AlmeVo.Shares
             else
                 sql_insert.Append("')");
 
-            result = Common.createObject(sql_insert.ToString(), conn, dbType);
-            return result;
+            return Common.createObject(sql_insert.ToString(), conn, dbType);
         }
 
         /// <summary>
@@ -238,7 +234,7 @@ namespace AlmeVo.Shares
         public static Dictionary<int, int> addPcatTypesFromSrcToDest(object connSrc, string dbType, object connDest, string destDBType)
         {
             int pcatTypeRefId, new_proj_catg_type_id, destTypeId;
-            string data, msg;
+            string data;
             Dictionary<int, int> treeCache = new Dictionary<int, int>();
 
             Dictionary<int, String> pcatTypesSrc = loadPcatTypes(connSrc, dbType);
@@ -289,7 +285,7 @@ namespace AlmeVo.Shares
         /// </summary>
         public static Dictionary<int, int> addPcatValsFromSrcToDest(Dictionary<int, int> pcatTypes, object connSrc, string dbType, object connDest, string destDBType)
         {
-            int pcatRefId, new_proj_catg_id, pcatDestId, pcatTypeId, parentRootId;
+            int pcatRefId, new_proj_catg_id, pcatDestId, pcatTypeId;
             String data, shortName, catgName;
             Dictionary<int, int> treeCache = new Dictionary<int, int>();
 
@@ -386,7 +382,7 @@ namespace AlmeVo.Shares
         public static string addProjectCodes(List<string> pcatData, List<object[]> pcatValData, object conn, string dbType)
         {
             int typeId, valId, new_id;
-            string msg, parId;
+            string parId;
             string result = "";
             Dictionary<int, String> pcatTypes = loadPcatTypes(conn, dbType);
             Dictionary<int, String> pcatVals = loadPcatVals(conn, dbType);

@@ -277,13 +277,11 @@ namespace AlmeVo.Shares
 
         public static string addCostType(int cost_id, string costData, Dictionary<int, int> costTypes, Object conn, string dbType)
         {
-            string rtn;
             string[] costAry = costData.Split('|');
             StringBuilder strIns = new StringBuilder("INSERT INTO COSTTYPE(cost_type_id,seq_num,cost_type) VALUES(");
             strIns.Append(cost_id).Append(",0").Append(costAry[0]).Append(",'").Append(costAry[1].Replace("'", "''")).Append("')");
 
-            rtn = Common.createObject(strIns.ToString(), conn, dbType);
-            return rtn;
+            return Common.createObject(strIns.ToString(), conn, dbType);
         }
 
         public static Dictionary<int, int> addCostTypesFromSrcToDest(Object connSrc, string dbType,

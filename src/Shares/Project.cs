@@ -365,7 +365,6 @@ namespace AlmeVo.Shares
             string guid;
             string ret = "";
             StringBuilder sbSQl;
-            Dictionary<string, int> oldIds = new Dictionary<string, int>();
             int newWbsId, obsId, newProjId;
             int projId = 0;
             try
@@ -457,15 +456,15 @@ namespace AlmeVo.Shares
                             .Append(proj_id).Append(" CONNECT BY prior a.wbs_id = a.parent_wbs_id  ");
                         cmd = new OracleCommand(sbSQl.ToString(), (OracleConnection)conn);
                         OracleDataReader dataReader = ((OracleCommand)cmd).ExecuteReader();
-                        while (((OracleDataReader)dataReader).Read())
+                        while (dataReader.Read())
                         {
-                            tmpList.Add(((OracleDataReader)dataReader).GetInt32(0)
-                                + "^" + ((OracleDataReader)dataReader).GetString(3)
-                                + "^" + ((OracleDataReader)dataReader).GetString(4)
-                                + "^" + ((OracleDataReader)dataReader).GetValue(1)
-                                + "^" + ((OracleDataReader)dataReader).GetValue(2));
+                            tmpList.Add(dataReader.GetInt32(0)
+                                + "^" + dataReader.GetString(3)
+                                + "^" + dataReader.GetString(4)
+                                + "^" + dataReader.GetValue(1)
+                                + "^" + dataReader.GetValue(2));
                         }
-                        ((OracleDataReader)dataReader).Close();
+                        dataReader.Close();
                     }
                     else if (dbType.ToLower().Equals("sqlite"))
                     {
@@ -476,15 +475,15 @@ namespace AlmeVo.Shares
                         sbSQl.Append(")SELECT * FROM Hierarchy ");
                         cmd = new SQLiteCommand(sbSQl.ToString(), (SQLiteConnection)conn);
                         SQLiteDataReader dataReader = ((SQLiteCommand)cmd).ExecuteReader();
-                        while (((SQLiteDataReader)dataReader).Read())
+                        while (dataReader.Read())
                         {
-                            tmpList.Add(((SQLiteDataReader)dataReader).GetInt32(0)
-                                + "^" + ((SQLiteDataReader)dataReader).GetString(3)
-                                + "^" + ((SQLiteDataReader)dataReader).GetString(4)
-                                + "^" + ((SQLiteDataReader)dataReader).GetValue(1)
-                                + "^" + ((SQLiteDataReader)dataReader).GetValue(2));
+                            tmpList.Add(dataReader.GetInt32(0)
+                                + "^" + dataReader.GetString(3)
+                                + "^" + dataReader.GetString(4)
+                                + "^" + dataReader.GetValue(1)
+                                + "^" + dataReader.GetValue(2));
                         }
-                        ((SQLiteDataReader)dataReader).Close();
+                        dataReader.Close();
                     }
                     else
                     {

@@ -61,15 +61,13 @@ namespace AlmeVo.Shares
 
         public static String addRsrcCurv(int curv_id, String curvData, Dictionary<int,int> rsrcCurvs, Object conn, String dbType)
         {
-            String errorCode = null;
             // Fields are name, default flag and curve data. The name and flag are inlined with
             // quotes doubled; the data goes in as the @curv_data parameter.
             String[] strFields = curvData.Split('~');
             StringBuilder sbInsert = new StringBuilder("INSERT INTO RSRCCURV(curv_id,curv_name,default_flag,curv_data) VALUES(");
             sbInsert.Append(curv_id).Append(",'").Append(strFields[0].Replace("'", "''")).Append("','").Append(strFields[1].Replace("'", "''"))
                 .Append("',@curv_data)");
-            errorCode = Common.createObject(sbInsert.ToString(), conn, dbType, "@curv_data", strFields[2], null);
-            return errorCode;
+            return Common.createObject(sbInsert.ToString(), conn, dbType, "@curv_data", strFields[2], null);
         }
 
         public static Dictionary<int, int> addRsrcCurvsFromSrcToDest(Object connSrc, String dbType, Object connDest, String destDBType)

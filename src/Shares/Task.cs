@@ -1263,7 +1263,7 @@ namespace AlmeVo.Shares
                             cmdInsert.Append(")");
                             // The returned message is not inspected. A failed memo insert is not
                             // logged, and the loop goes on to the next row.
-                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, (byte[])memoBlob);
+                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, memoBlob);
                             nMemoId++;
                         }
                         oraReader.Close();
@@ -1351,7 +1351,7 @@ namespace AlmeVo.Shares
                                 }
                             }
                             cmdInsert.Append(")");
-                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, (byte[])memoBlob);
+                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, memoBlob);
                             nMemoId++;
                         }
                         sqlReader.Close();
@@ -1437,7 +1437,7 @@ namespace AlmeVo.Shares
                                 }
                             }
                             cmdInsert.Append(")");
-                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, (byte[])memoBlob);
+                            msg = Common.createObject(cmdInsert.ToString(), connDest, destDBType, "@task_memo", null, memoBlob);
                             nMemoId++;
                         }
                         sqlReader.Close();
@@ -2089,16 +2089,14 @@ namespace AlmeVo.Shares
 
         public static string addMemoTypes(int memo_type_id, string memo_type, object conn, string dbType)
         {
-            string msg;
             // The new memo type is enabled only at task level, with seq_num fixed at 300. That
             // matches the task_flag='Y' filter used by loadMemoTypes, so the type is found on the
             // next load.
             StringBuilder cmdInsert = new StringBuilder("INSERT INTO MEMOTYPE(memo_type_id,seq_num,eps_flag,proj_flag,wbs_flag,task_flag,memo_type)VALUES(");
             cmdInsert.Append(memo_type_id).Append(",300,'N','N','N','Y','").Append(memo_type.Replace("'", "''")).Append("')");
-            msg = Common.createObject(cmdInsert.ToString(), conn, dbType);
             // Returns the message from Common.createObject. An empty message means the insert
             // succeeded.
-            return msg; // Assume that all with same order number
+            return Common.createObject(cmdInsert.ToString(), conn, dbType); // Assume that all with same order number
         }
 
         /// <summary>

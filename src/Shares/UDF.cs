@@ -394,7 +394,6 @@ namespace AlmeVo.Shares
             Dictionary<string, string> typeDetails = new Dictionary<string, string>();
             object comm = null;
             Dictionary<string, int> udfTypes = new Dictionary<string, int>();
-            Dictionary<string, int> vTypeId = new Dictionary<string, int>();
             StringBuilder sb = new StringBuilder("SELECT udf_type_id,table_name,udf_type_name FROM UDFTYPE WHERE delete_date is null AND udf_type_id<22");
             if (dbType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase))
             {
