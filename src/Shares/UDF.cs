@@ -208,7 +208,6 @@ namespace AlmeVo.Shares
         /// <returns>返回错误信息</returns>
         public static string addUDFCode(int udf_code_id, string codeData, Dictionary<int, int> udfTypes, Dictionary<int, int> udfCodes, object conn, string dbType)
         {
-            string err;
             int udfTypeId,parentId;
             string[] codes = codeData.Split('|');
             udfTypeId = Convert.ToInt32(codes[1]);
@@ -237,20 +236,18 @@ namespace AlmeVo.Shares
                 sbCmd.Append("null,'").Append(codes[4].Replace("'", "''")).Append("')");
             else
                 sbCmd.Append(parentId).Append(",'").Append(codes[4].Replace("'", "''")).Append("')");
-            err = Common.createObject(sbCmd.ToString(), conn, dbType);
-            return err;
+            return Common.createObject(sbCmd.ToString(), conn, dbType);
         }
 
         public static string addUDFType(int udf_type_id, string typeData, object conn, string dbType)
         {
-            string field, err;
+            string field;
             string[] udfTypeFields = new string[] { "udf_code_short_len", "formula", "indicator_expression", "disp_data_flag", "disp_indicator_flag", "summary_indicator_expression", "summary_method" };
             string[] typeDetail = typeData.Split('|');
             StringBuilder sbCmd = new StringBuilder("INSERT INTO UDFTYPE(udf_type_id,table_name,udf_type_name,udf_type_label,logical_data_type,super_flag");
             if (typeDetail.Length != (udfTypeFields.Length + 5))
             {
-                err = "The given data count is not match the field count, insert UDFType failed.";
-                return err;
+                return "The given data count is not match the field count, insert UDFType failed.";
             }
             int i = 5;
             for (; i < typeDetail.Length; i++)
@@ -287,8 +284,7 @@ namespace AlmeVo.Shares
                 }
             }
             sbCmd.Append(")");
-            err = Common.createObject(sbCmd.ToString(), conn, dbType);
-            return err;
+            return Common.createObject(sbCmd.ToString(), conn, dbType);
         }
 
         /// <summary>
