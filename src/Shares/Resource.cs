@@ -10,7 +10,6 @@ using System.Data.OleDb;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using NPOI.SS.UserModel;
-using LOGIC = AlmeVo.Shares;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 
@@ -141,7 +140,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -283,7 +282,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             if (!calendars.ContainsKey(clndr_id)) calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -435,7 +434,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1396,7 +1395,7 @@ namespace AlmeVo.Shares
 
                 res = transferShift(shiftMap, connSrc, dbType, connDest, destDBType);
                 res = transferShiftPer(shiftPerMap, shiftMap, connSrc, dbType, connDest, destDBType);
-                rolesMap = LOGIC.Role.addRolesFromSrcToDest(connSrc, dbType, connDest, destDBType);
+                rolesMap = Role.addRolesFromSrcToDest(connSrc, dbType, connDest, destDBType);
 
                 userMap = Users.transferUsers(connSrc, dbType, connDest, destDBType, sbConnSrc, sbConnDest);
                 res = Users.transferFilterProp(userMap, connSrc, dbType, connDest, destDBType);
@@ -1468,7 +1467,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1567,7 +1566,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1661,7 +1660,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -2570,7 +2569,7 @@ namespace AlmeVo.Shares
             {
                 if (conn != null)
                 {
-                    clndr_id = LOGIC.Calendar.getCalendarId("Default", conn, dbType);
+                    clndr_id = Calendar.getCalendarId("Default", conn, dbType);
                     int seq_num = 1;
                     foreach (object[] data in rsrcData)
                     {
