@@ -219,7 +219,7 @@ namespace AlmeVo.Shares
         public static string addOBSData(int obsId, List<object[]> obsData, dynamic conn, string dbType)
         {
             string guid;
-            string descr ="";
+            string parentName ="";
             string errMsg = "";
             StringBuilder sbSql;
             // Maps a name inserted in this call to its new id. A child can only find its parent
@@ -246,12 +246,12 @@ namespace AlmeVo.Shares
                             guid = guid.Substring(0, 20);
                         // "NoOBS" is only a lookup key. Unless an earlier item was itself named
                         // "NoOBS", the lookup misses and the row goes under obsId.
-                        descr = item[2] == null ? "NoOBS" : item[2].ToString();
+                        parentName = item[2] == null ? "NoOBS" : item[2].ToString();
                         sbSql = new StringBuilder("INSERT INTO OBS (obs_id,parent_obs_id,seq_num,obs_name,obs_descr,guid) VALUES(");
                         // The parent is the id of an earlier item with the matching name,
                         // otherwise obsId. seq_num counts from 1 within this call.
                         sbSql.Append(nextId).Append(",").
-                            Append(obsSeqMap.ContainsKey(descr)? obsSeqMap[descr]: obsId).Append(",")
+                            Append(obsSeqMap.ContainsKey(parentName)? obsSeqMap[parentName]: obsId).Append(",")
                             .Append(seq++).Append(",")
                             .Append(Common.addEscape(item[0].ToString(), dbType)).Append(",")
                             .Append("@obs_descr,'").Append(guid).Append("')");

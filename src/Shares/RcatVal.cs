@@ -194,7 +194,7 @@ namespace AlmeVo.Shares
         /// <returns>a Dictionary with old and new Code type Ids</returns>
         public static Dictionary<int, int> addRcatTypesFromSrcToDest(object connSrc, string dbType, object connDest, string destDBType) {
             int destValue, nextIdDest;
-            string typeSubStr, currCost;
+            string typeSubStr, errMsg;
             Dictionary<int, int> rctTypes = new Dictionary<int, int>();
             Dictionary<int, string> srcRcatTypes = RcatVal.loadRcatTypes(connSrc, dbType);
             Dictionary<int, string> dstRcatTypes = RcatVal.loadRcatTypes(connDest, destDBType);
@@ -224,17 +224,17 @@ namespace AlmeVo.Shares
                 int srcValue = key;
                 if (rctTypes[srcValue] == 0)
                 {
-                    currCost = RcatVal.addRcatType(nextIdDest, srcRcatTypes[srcValue], connDest, destDBType);
+                    errMsg = RcatVal.addRcatType(nextIdDest, srcRcatTypes[srcValue], connDest, destDBType);
                     // On failure the mapping stays 0, and the next type reuses the same id.
-                    if (string.IsNullOrEmpty(currCost))
+                    if (string.IsNullOrEmpty(errMsg))
                     {
                         rctTypes[srcValue] = nextIdDest;
                         nextIdDest++;
                     }
                     else
                     {
-                        Common.writeLog(currCost,"addRcatTypesFromSrcToDest");
-                        MessageBox.Show("addRcatTypesFromSrcToDest error: \r\n" + srcRcatTypes[srcValue] + "\r\n" + currCost);
+                        Common.writeLog(errMsg,"addRcatTypesFromSrcToDest");
+                        MessageBox.Show("addRcatTypesFromSrcToDest error: \r\n" + srcRcatTypes[srcValue] + "\r\n" + errMsg);
                     }
                 }//if rctTypes = 0
             }//foreach rctTypes
@@ -253,7 +253,7 @@ namespace AlmeVo.Shares
         /// <returns>a Dictionary with old and new Code Value Ids</returns>
         public static Dictionary<int, int> addRcatValsFromSrcToDest(Dictionary<int, int> rcatTypes,object connSrc, string dbType, object connDest, string destDBType) {
             int destValue, nextIdDest;
-            string clasSubStr, splitCode, currCost;
+            string clasSubStr, splitCode, errMsg;
             Dictionary<int, int> rccValues = new Dictionary<int, int>();
             Dictionary<int, string> srcRcatVals = RcatVal.loadRcatVals(connSrc, dbType);
             Dictionary<int, string> dstRcatVals = RcatVal.loadRcatVals(connDest, destDBType);
@@ -284,16 +284,16 @@ namespace AlmeVo.Shares
                 {
                     // rccValues is passed as the parent map. A parent already inserted gets its
                     // new id; one still at 0 is stored as null.
-                    currCost = RcatVal.addRcatVal(nextIdDest, srcRcatVals[srcValue], rcatTypes, rccValues, connDest, destDBType);
-                    if (string.IsNullOrEmpty(currCost))
+                    errMsg = RcatVal.addRcatVal(nextIdDest, srcRcatVals[srcValue], rcatTypes, rccValues, connDest, destDBType);
+                    if (string.IsNullOrEmpty(errMsg))
                     {
                         rccValues[srcValue] = nextIdDest;
                         nextIdDest++;
                     }
                     else
                     {
-                        Common.writeLog(currCost,"addRcatValFromSrcToDest");
-                        MessageBox.Show("addRcatValFromSrcToDest error: \r\n" + srcRcatVals[srcValue] + "\r\n" + currCost);
+                        Common.writeLog(errMsg,"addRcatValFromSrcToDest");
+                        MessageBox.Show("addRcatValFromSrcToDest error: \r\n" + srcRcatVals[srcValue] + "\r\n" + errMsg);
                     }
                 }//if rccValues = 0
             }//foreach rccValues
@@ -321,7 +321,7 @@ namespace AlmeVo.Shares
             Dictionary<string, int> pcrValNew = new Dictionary<string, int>();
             // These dictionaries stay empty, so addRcatVal writes the type id and parent exactly
             // as built here.
-            Dictionary<int, int> dblkVals = new Dictionary<int, int>();
+            Dictionary<int, int> emptyMap = new Dictionary<int, int>();
             int seqNum = 23;
             nextId = Common.getNextId("rsrc_catg_type_id", "RCATTYPE", Common.sbDestConn.ToString(), dbType);
             foreach (string row in rcatData)
@@ -366,7 +366,7 @@ namespace AlmeVo.Shares
                     else
                         pcrParent = "";
                     codeData = Convert.ToString(row[1]) + "|" + pcrTypeId + "|" + seqNum + "|" + pcrParent + "|" + Convert.ToString(row[0]);
-                    errStr = addRcatVal(nextId, codeData, dblkVals, dblkVals, conn, dbType);
+                    errStr = addRcatVal(nextId, codeData, emptyMap, emptyMap, conn, dbType);
                     if (string.IsNullOrEmpty(errStr))
                     {
                         pcatValues.Add(nextId, codeData);

@@ -1404,13 +1404,13 @@ namespace AlmeVo.Shares
                 addRSRCFromSrcToDest(0, rsrcMap, rolesMap, userMap, calendars, unitMap, shiftMap, connSrc, dbType, connDest, destDBType);
 
                 defaultRole = defaultUser = 0;
-                foreach (int rsrc_id in rolesMap.Values)
+                foreach (int roleId in rolesMap.Values)
                 {
-                    defaultRole = rsrc_id; break;
+                    defaultRole = roleId; break;
                 }
-                foreach (int rsrc_id in userMap.Values)
+                foreach (int userId in userMap.Values)
                 {
-                    defaultUser = rsrc_id; break;
+                    defaultUser = userId; break;
                 }
                 if (connSrc != null)
                 {
@@ -1962,11 +1962,11 @@ namespace AlmeVo.Shares
             {
                 int nextId = Common.getNextId("rsrc_rate_id", "RSRCRATE ", Common.sbDestConn.ToString(), dbType);
 
-                DateTime cal1960;
-                cal1960 = System.DateTime.Now;
-                cal1960 = cal1960.AddDays(-60);
+                DateTime startDate;
+                startDate = System.DateTime.Now;
+                startDate = startDate.AddDays(-60);
 
-                date = cal1960.ToString("s");
+                date = startDate.ToString("s");
                 double rateValue;
                 if (!double.TryParse(rate, NumberStyles.Float, CultureInfo.InvariantCulture, out rateValue)) rateValue = 0;
                 strBuilder.Append("INSERT INTO RSRCRATE(rsrc_rate_id,rsrc_id,start_date,max_qty_per_hr,cost_per_qty,cost_per_qty2) VALUES(")
@@ -2415,8 +2415,8 @@ namespace AlmeVo.Shares
         public static void addRsrcRoleFromSrcToDest(Dictionary<int, int> rsrcMap, Dictionary<int, int> rolesMap, object connSrc, string dbType, object connDest, string destDBType)
         {
             int rsrcId, roleId, newRsrcId, newRoleId, defaultRsrcId, defaultRoleId;
-            string skillLevel;
-            string keyToSQLite, keyFromSQLite;
+            string destKey;
+            string roleIdText, rsrcIdText;
             Dictionary<string, string> srcRsrcRole = loadRsrcRole(connSrc, dbType);
             Dictionary<string, string> destRsrcRole = loadRsrcRole(connDest, destDBType);
             Dictionary<string, string> rsrcRoleKeys = new Dictionary<string, string>();
@@ -2428,13 +2428,13 @@ namespace AlmeVo.Shares
                 foreach (int id in rsrcMap.Keys) { defaultRsrcId = rsrcMap[id]; break; }
             foreach (string key in srcRsrcRole.Keys)
             {
-                keyToSQLite = key;
-                string[] keys = keyToSQLite.Split('|');
-                keyFromSQLite = keys[0];
-                keyToSQLite = keys[1];
-                skillLevel = "0";
-                rsrcId = Convert.ToInt32(keyFromSQLite);
-                roleId = Convert.ToInt32(keyToSQLite);
+                roleIdText = key;
+                string[] keys = roleIdText.Split('|');
+                rsrcIdText = keys[0];
+                roleIdText = keys[1];
+                destKey = "0";
+                rsrcId = Convert.ToInt32(rsrcIdText);
+                roleId = Convert.ToInt32(roleIdText);
                 if (!rsrcMap.ContainsKey(rsrcId) || !rolesMap.ContainsKey(roleId)) continue;
                 if (rsrcMap.ContainsKey(rsrcId))
                     newRsrcId = rsrcMap[rsrcId];
@@ -2450,28 +2450,28 @@ namespace AlmeVo.Shares
                     string[] ss = keyTo.Split('|');
                     if (newRoleId == Convert.ToInt32(ss[1]) && newRsrcId == Convert.ToInt32(ss[0]))
                     {
-                        skillLevel = keyTo;
+                        destKey = keyTo;
                         break;
                     }
                 }
-                rsrcRoleKeys.Add(key, skillLevel);
+                rsrcRoleKeys.Add(key, destKey);
             }
             foreach (string key in (new List<string>(rsrcRoleKeys.Keys)))
             {
 
                 if (rsrcRoleKeys[key].Equals("0"))
                 {
-                    keyFromSQLite = key.Substring(0, key.IndexOf('|'));
-                    keyToSQLite = key.Substring(key.IndexOf('|')+1);
+                    rsrcIdText = key.Substring(0, key.IndexOf('|'));
+                    roleIdText = key.Substring(key.IndexOf('|')+1);
                     string[] dates = srcRsrcRole[key].Split('|');
-                    StringBuilder insertSQLite = new StringBuilder("INSERT INTO rsrcrole (rsrc_id, role_id,skill_level, update_date,update_user, create_date, create_user) VALUES(");
-                    insertSQLite.Append(rsrcMap.ContainsKey(Convert.ToInt32(keyFromSQLite)) ? rsrcMap[Convert.ToInt32(keyFromSQLite)] : defaultRsrcId).Append(",")
-                        .Append(rolesMap.ContainsKey(Convert.ToInt32(keyToSQLite)) ? rolesMap[Convert.ToInt32(keyToSQLite)] : defaultRoleId).Append(",").Append(dates[0]);
-                    if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase)) insertSQLite.Append(",TO_DATE('").Append(dates[1]).Append("', 'yyyy-MM-dd'),'").Append(dates[2]).Append("',TO_DATE('").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("', 'yyyy-MM-dd'),'admin')");
-                    else insertSQLite.Append(",'").Append(dates[1]).Append("','").Append(dates[2]).Append("',")
+                    StringBuilder insertSql = new StringBuilder("INSERT INTO rsrcrole (rsrc_id, role_id,skill_level, update_date,update_user, create_date, create_user) VALUES(");
+                    insertSql.Append(rsrcMap.ContainsKey(Convert.ToInt32(rsrcIdText)) ? rsrcMap[Convert.ToInt32(rsrcIdText)] : defaultRsrcId).Append(",")
+                        .Append(rolesMap.ContainsKey(Convert.ToInt32(roleIdText)) ? rolesMap[Convert.ToInt32(roleIdText)] : defaultRoleId).Append(",").Append(dates[0]);
+                    if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase)) insertSql.Append(",TO_DATE('").Append(dates[1]).Append("', 'yyyy-MM-dd'),'").Append(dates[2]).Append("',TO_DATE('").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("', 'yyyy-MM-dd'),'admin')");
+                    else insertSql.Append(",'").Append(dates[1]).Append("','").Append(dates[2]).Append("',")
                         .Append("'").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("','admin')");
 
-                    string res = Common.createObject(insertSQLite.ToString(), connDest, destDBType);
+                    string res = Common.createObject(insertSql.ToString(), connDest, destDBType);
                     if (!string.IsNullOrEmpty(res))
                     {
                         Common.writeLog("addRsrcRoleFromSrcToDest error: \r\n" + srcRsrcRole[key] + "\r\n" + res, "addRsrcRole");

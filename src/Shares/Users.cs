@@ -747,9 +747,9 @@ namespace AlmeVo.Shares {
                 // The search key is everything from the last tab onward, i.e. a tab plus
                 // prof_name. For "Y\tN\tP\tAdmin" it is "\tAdmin", so a target profile counts as a
                 // match when its name ends the same way; the first such key wins.
-                string sc_type = profsSrc[prof_id].Substring(profsSrc[prof_id].LastIndexOf('\t'));
+                string profNameKey = profsSrc[prof_id].Substring(profsSrc[prof_id].LastIndexOf('\t'));
                 foreach (int i in profsDest.Keys) {
-                    if (profsDest[i].EndsWith(sc_type)) {
+                    if (profsDest[i].EndsWith(profNameKey)) {
                         ret_id = i;
                         break;
                     }
