@@ -469,7 +469,7 @@ namespace AlmeVo.Shares
                                 sb.Append(")");
                                 // The first failed insert stops the loop. obsMap is still returned
                                 // with the rows mapped so far.
-                                errMsg = errMsg = Common.createObject(sb.ToString(), connDest, destDBType, "@obs_descr", obs_descr, null);
+                                errMsg = Common.createObject(sb.ToString(), connDest, destDBType, "@obs_descr", obs_descr, null);
                                 if (!string.IsNullOrEmpty(errMsg))
                                 {
                                     Common.writeLog(errMsg, "Create OBS");
@@ -592,7 +592,7 @@ namespace AlmeVo.Shares
                                 }
 
                                 sb.Append(")");
-                                errMsg = errMsg = Common.createObject(sb.ToString(), connDest, destDBType, "@obs_descr", obs_descr, null);
+                                errMsg = Common.createObject(sb.ToString(), connDest, destDBType, "@obs_descr", obs_descr, null);
                                 if (!string.IsNullOrEmpty(errMsg))
                                 {
                                     Common.writeLog(errMsg, "Create OBS");

@@ -113,7 +113,6 @@ namespace AlmeVo.Shares
         /// <returns>returns an empty string if ok, else returns an error description</returns>
         public static string addRcatVal(int rsrc_catg_id, string codeData, Dictionary<int, int> rcatTypes,Dictionary<int,int> rcatVals, object conn, string dbType)
         {
-            string objCmd;
             // The expected layout is "short_name|type_id|seq_num|parent_id|name", and at least
             // five fields are required.
             string[] codeDataArray = codeData.Split(new Char[] { '|' });
@@ -149,8 +148,7 @@ namespace AlmeVo.Shares
                 insertStrb.Append("null,'").Append(codeDataArray[4].Replace("'", "''")).Append("')");
             else
                 insertStrb.Append(parent).Append(",'").Append(codeDataArray[4].Replace("'", "''")).Append("')");
-            objCmd = Common.createObject(insertStrb.ToString(), conn, dbType);
-            return objCmd;
+            return Common.createObject(insertStrb.ToString(), conn, dbType);
         }//addRcatVal
 
         /// <summary>
@@ -161,15 +159,13 @@ namespace AlmeVo.Shares
         /// <returns>returns an empty string if ok, else returns an error description</returns>
         public static string addRcatType(int rsrc_catg_type_id, string typeData, object conn, string dbType)
         {
-            string objCmd;
             // The expected layout is "type|seq_num|short_len"; any fields after these, such as
             // super_flag, are not written.
             string[] codeDataArray = typeData.Split(new Char[] { '|' });
             StringBuilder insertStrb = new StringBuilder("INSERT INTO RCATTYPE(rsrc_catg_type_id,seq_num,rsrc_catg_short_len,rsrc_catg_type) VALUES(");
             insertStrb.Append(rsrc_catg_type_id).Append(",").Append(numericLiteral(codeDataArray[1])).Append(",")
                 .Append(numericLiteral(codeDataArray[2])).Append(",'").Append(codeDataArray[0].Replace("'", "''")).Append("')");
-            objCmd = Common.createObject(insertStrb.ToString(), conn, dbType);
-            return objCmd;
+            return Common.createObject(insertStrb.ToString(), conn, dbType);
         }//addRcatType
 
         /// <summary>

@@ -179,7 +179,7 @@ namespace AlmeVo.Shares
                                         strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i), destDBType));
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? srcReader.GetOracleBlob(i).Value : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? srcReader.GetOracleBlob(i).Value : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
@@ -322,7 +322,7 @@ namespace AlmeVo.Shares
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
                                         System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
@@ -474,7 +474,7 @@ namespace AlmeVo.Shares
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
                                         System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
