@@ -2428,8 +2428,7 @@ namespace AlmeVo.Shares
                 foreach (int id in rsrcMap.Keys) { defaultRsrcId = rsrcMap[id]; break; }
             foreach (string key in srcRsrcRole.Keys)
             {
-                roleIdText = key;
-                string[] keys = roleIdText.Split('|');
+                string[] keys = key.Split('|');
                 rsrcIdText = keys[0];
                 roleIdText = keys[1];
                 destKey = "0";
