@@ -10,7 +10,6 @@ using System.Data.OleDb;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using NPOI.SS.UserModel;
-using LOGIC = AlmeVo.Shares;
 using NPOI.HSSF.UserModel;
 using NPOI.XSSF.UserModel;
 
@@ -141,7 +140,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -180,7 +179,7 @@ namespace AlmeVo.Shares
                                         strBuilder.Append(",").Append(Common.addEscape(srcReader.GetString(i), destDBType));
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? srcReader.GetOracleBlob(i).Value : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? srcReader.GetOracleBlob(i).Value : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
@@ -283,7 +282,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             if (!calendars.ContainsKey(clndr_id)) calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -323,7 +322,7 @@ namespace AlmeVo.Shares
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
                                         System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
@@ -435,7 +434,7 @@ namespace AlmeVo.Shares
                                         clndr_id = srcReader.GetInt32(i);
                                         if (!calendars.ContainsKey(clndr_id))
                                         {
-                                            new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
+                                            new_clndr_id = Calendar.createCalendar(clndr_id, Common.sbSrcConn.ToString(), dbType, Common.sbDestConn.ToString(), destDBType);
                                             calendars.Add(clndr_id, new_clndr_id);
                                         }
                                         if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -475,7 +474,7 @@ namespace AlmeVo.Shares
                                     else if (srcReader.GetName(i).ToLower().Equals("rsrc_notes"))
                                     {
                                         System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : (blobBytes = new byte[1]);
+                                        blobBytes = srcReader.GetValue(i) != DBNull.Value ? encoding.GetBytes(srcReader.GetString(i)) : new byte[1];
                                         strBuilder.Append(",@rsrc_notes");
                                     }
                                     else
@@ -1396,7 +1395,7 @@ namespace AlmeVo.Shares
 
                 res = transferShift(shiftMap, connSrc, dbType, connDest, destDBType);
                 res = transferShiftPer(shiftPerMap, shiftMap, connSrc, dbType, connDest, destDBType);
-                rolesMap = LOGIC.Role.addRolesFromSrcToDest(connSrc, dbType, connDest, destDBType);
+                rolesMap = Role.addRolesFromSrcToDest(connSrc, dbType, connDest, destDBType);
 
                 userMap = Users.transferUsers(connSrc, dbType, connDest, destDBType, sbConnSrc, sbConnDest);
                 res = Users.transferFilterProp(userMap, connSrc, dbType, connDest, destDBType);
@@ -1405,13 +1404,13 @@ namespace AlmeVo.Shares
                 addRSRCFromSrcToDest(0, rsrcMap, rolesMap, userMap, calendars, unitMap, shiftMap, connSrc, dbType, connDest, destDBType);
 
                 defaultRole = defaultUser = 0;
-                foreach (int rsrc_id in rolesMap.Values)
+                foreach (int roleId in rolesMap.Values)
                 {
-                    defaultRole = rsrc_id; break;
+                    defaultRole = roleId; break;
                 }
-                foreach (int rsrc_id in userMap.Values)
+                foreach (int userId in userMap.Values)
                 {
-                    defaultUser = rsrc_id; break;
+                    defaultUser = userId; break;
                 }
                 if (connSrc != null)
                 {
@@ -1468,7 +1467,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1567,7 +1566,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1661,7 +1660,7 @@ namespace AlmeVo.Shares
                                             clndr_id = srcReader.GetInt32(i);
                                             if (!calendars.ContainsKey(clndr_id))
                                             {
-                                                new_clndr_id = LOGIC.Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
+                                                new_clndr_id = Calendar.createCalendar(clndr_id, sbConnSrc, dbType, sbConnDest, destDBType);
                                                 calendars.Add(clndr_id, new_clndr_id);
                                             }
                                             if (calendars[clndr_id] == 0) clndr_id = 0;
@@ -1963,11 +1962,11 @@ namespace AlmeVo.Shares
             {
                 int nextId = Common.getNextId("rsrc_rate_id", "RSRCRATE ", Common.sbDestConn.ToString(), dbType);
 
-                DateTime cal1960;
-                cal1960 = System.DateTime.Now;
-                cal1960 = cal1960.AddDays(-60);
+                DateTime startDate;
+                startDate = System.DateTime.Now;
+                startDate = startDate.AddDays(-60);
 
-                date = cal1960.ToString("s");
+                date = startDate.ToString("s");
                 double rateValue;
                 if (!double.TryParse(rate, NumberStyles.Float, CultureInfo.InvariantCulture, out rateValue)) rateValue = 0;
                 strBuilder.Append("INSERT INTO RSRCRATE(rsrc_rate_id,rsrc_id,start_date,max_qty_per_hr,cost_per_qty,cost_per_qty2) VALUES(")
@@ -2416,8 +2415,8 @@ namespace AlmeVo.Shares
         public static void addRsrcRoleFromSrcToDest(Dictionary<int, int> rsrcMap, Dictionary<int, int> rolesMap, object connSrc, string dbType, object connDest, string destDBType)
         {
             int rsrcId, roleId, newRsrcId, newRoleId, defaultRsrcId, defaultRoleId;
-            string skillLevel;
-            string keyToSQLite, keyFromSQLite;
+            string destKey;
+            string roleIdText, rsrcIdText;
             Dictionary<string, string> srcRsrcRole = loadRsrcRole(connSrc, dbType);
             Dictionary<string, string> destRsrcRole = loadRsrcRole(connDest, destDBType);
             Dictionary<string, string> rsrcRoleKeys = new Dictionary<string, string>();
@@ -2429,13 +2428,12 @@ namespace AlmeVo.Shares
                 foreach (int id in rsrcMap.Keys) { defaultRsrcId = rsrcMap[id]; break; }
             foreach (string key in srcRsrcRole.Keys)
             {
-                keyToSQLite = key;
-                string[] keys = keyToSQLite.Split('|');
-                keyFromSQLite = keys[0];
-                keyToSQLite = keys[1];
-                skillLevel = "0";
-                rsrcId = Convert.ToInt32(keyFromSQLite);
-                roleId = Convert.ToInt32(keyToSQLite);
+                string[] keys = key.Split('|');
+                rsrcIdText = keys[0];
+                roleIdText = keys[1];
+                destKey = "0";
+                rsrcId = Convert.ToInt32(rsrcIdText);
+                roleId = Convert.ToInt32(roleIdText);
                 if (!rsrcMap.ContainsKey(rsrcId) || !rolesMap.ContainsKey(roleId)) continue;
                 if (rsrcMap.ContainsKey(rsrcId))
                     newRsrcId = rsrcMap[rsrcId];
@@ -2451,28 +2449,28 @@ namespace AlmeVo.Shares
                     string[] ss = keyTo.Split('|');
                     if (newRoleId == Convert.ToInt32(ss[1]) && newRsrcId == Convert.ToInt32(ss[0]))
                     {
-                        skillLevel = keyTo;
+                        destKey = keyTo;
                         break;
                     }
                 }
-                rsrcRoleKeys.Add(key, skillLevel);
+                rsrcRoleKeys.Add(key, destKey);
             }
             foreach (string key in (new List<string>(rsrcRoleKeys.Keys)))
             {
 
                 if (rsrcRoleKeys[key].Equals("0"))
                 {
-                    keyFromSQLite = key.Substring(0, key.IndexOf('|'));
-                    keyToSQLite = key.Substring(key.IndexOf('|')+1);
+                    rsrcIdText = key.Substring(0, key.IndexOf('|'));
+                    roleIdText = key.Substring(key.IndexOf('|')+1);
                     string[] dates = srcRsrcRole[key].Split('|');
-                    StringBuilder insertSQLite = new StringBuilder("INSERT INTO rsrcrole (rsrc_id, role_id,skill_level, update_date,update_user, create_date, create_user) VALUES(");
-                    insertSQLite.Append(rsrcMap.ContainsKey(Convert.ToInt32(keyFromSQLite)) ? rsrcMap[Convert.ToInt32(keyFromSQLite)] : defaultRsrcId).Append(",")
-                        .Append(rolesMap.ContainsKey(Convert.ToInt32(keyToSQLite)) ? rolesMap[Convert.ToInt32(keyToSQLite)] : defaultRoleId).Append(",").Append(dates[0]);
-                    if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase)) insertSQLite.Append(",TO_DATE('").Append(dates[1]).Append("', 'yyyy-MM-dd'),'").Append(dates[2]).Append("',TO_DATE('").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("', 'yyyy-MM-dd'),'admin')");
-                    else insertSQLite.Append(",'").Append(dates[1]).Append("','").Append(dates[2]).Append("',")
+                    StringBuilder insertSql = new StringBuilder("INSERT INTO rsrcrole (rsrc_id, role_id,skill_level, update_date,update_user, create_date, create_user) VALUES(");
+                    insertSql.Append(rsrcMap.ContainsKey(Convert.ToInt32(rsrcIdText)) ? rsrcMap[Convert.ToInt32(rsrcIdText)] : defaultRsrcId).Append(",")
+                        .Append(rolesMap.ContainsKey(Convert.ToInt32(roleIdText)) ? rolesMap[Convert.ToInt32(roleIdText)] : defaultRoleId).Append(",").Append(dates[0]);
+                    if (destDBType.Equals("Oracle", StringComparison.CurrentCultureIgnoreCase)) insertSql.Append(",TO_DATE('").Append(dates[1]).Append("', 'yyyy-MM-dd'),'").Append(dates[2]).Append("',TO_DATE('").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("', 'yyyy-MM-dd'),'admin')");
+                    else insertSql.Append(",'").Append(dates[1]).Append("','").Append(dates[2]).Append("',")
                         .Append("'").Append(DateTime.Now.ToString("yyyy-MM-dd")).Append("','admin')");
 
-                    string res = Common.createObject(insertSQLite.ToString(), connDest, destDBType);
+                    string res = Common.createObject(insertSql.ToString(), connDest, destDBType);
                     if (!string.IsNullOrEmpty(res))
                     {
                         Common.writeLog("addRsrcRoleFromSrcToDest error: \r\n" + srcRsrcRole[key] + "\r\n" + res, "addRsrcRole");
@@ -2570,7 +2568,7 @@ namespace AlmeVo.Shares
             {
                 if (conn != null)
                 {
-                    clndr_id = LOGIC.Calendar.getCalendarId("Default", conn, dbType);
+                    clndr_id = Calendar.getCalendarId("Default", conn, dbType);
                     int seq_num = 1;
                     foreach (object[] data in rsrcData)
                     {
